@@ -1,0 +1,208 @@
+using System.Collections.Generic;
+using JetBrains.Annotations;
+using UnityEngine;
+
+/// <summary>
+/// Pools are keyed by name. ObjectDictionary holds the prefab to clone and PoolDictionary holds the
+/// inactive instances. Push derives the key from the instance name, so pool names must match prefab
+/// names.
+/// </summary>
+public class ObjectPoolManager
+{
+    private Dictionary<string, Stack<GameObject>> PoolDictionary = new Dictionary<string, Stack<GameObject>>();
+    private Dictionary<string, GameObject> ObjectDictionary = new Dictionary<string, GameObject>();
+
+    private static ObjectPoolManager _instance = null;
+
+    public static ObjectPoolManager Instance
+    {
+        get
+        {
+            if (_instance == null)
+            {
+                _instance = new ObjectPoolManager();
+            }
+
+            return _instance;
+        }
+    }
+
+    /// <summary>
+    /// Reuses a pooled instance if one exists, otherwise clones the registered prefab, otherwise
+    /// registers prefab. Logs and returns null when there is neither.
+    /// </summary>
+    public GameObject SafePop(string name, [CanBeNull] GameObject prefab)
+    {
+        Stack<GameObject> stack = null;
+        if (PoolDictionary.TryGetValue(name, out stack))
+        {
+            if (stack.Count > 0)
+            {
+                GameObject metoo = stack.Pop();
+                // Push deactivates instances, so they are reactivated here.
+                metoo.SetActive(true);
+                return metoo;
+            }
+            else
+            {
+                GameObject meLove = null;
+                if (ObjectDictionary.TryGetValue(name, out meLove))
+                {
+                    return Object.Instantiate(meLove);
+                }
+                else if (prefab != null)
+                {
+                    // Registered under prefab.name rather than name, so later lookups by name find
+                    // it only when the two are equal.
+                    ObjectDictionary.Add(prefab.name, prefab);
+                    return Object.Instantiate(prefab);
+                }
+                else
+                {
+                    LogTool.Error("no such prefab " + name);
+                }
+            }
+        }
+        else
+        {
+            GameObject meLove = null;
+            if (ObjectDictionary.TryGetValue(name, out meLove))
+            {
+                PoolDictionary.Add(name, new Stack<GameObject>());
+                return Object.Instantiate(meLove);
+            }
+            else if (prefab != null)
+            {
+                ObjectDictionary.Add(prefab.name, prefab);
+                PoolDictionary.Add(name, new Stack<GameObject>());
+                return Object.Instantiate(prefab);
+            }
+            else
+            {
+                LogTool.Error("no such prefab " + name);
+            }
+        }
+
+        return null;
+    }
+
+    public GameObject SafePopWithPath(string name, string path)
+    {
+        // Once a pool exists under name, path is ignored.
+        if (PoolDictionary.ContainsKey(name))
+        {
+            return NotSafePop(name);
+        }
+        else
+        {
+            GameObject o = Resources.Load<GameObject>(path);
+            if (o != null)
+            {
+                ObjectDictionary.Add(name, o);
+                Stack<GameObject> stack = new Stack<GameObject>();
+                PoolDictionary.Add(name, stack);
+
+                return Object.Instantiate(o);
+            }
+            else
+            {
+                LogTool.Error("Can not find " + name + " at " + path);
+            }
+
+            return null;
+        }
+    }
+
+    /// <summary>
+    /// Returns null when there is no pool. If a pool exists with no registered prefab, Instantiate
+    /// receives null and throws.
+    /// </summary>
+    public GameObject NotSafePop(string name)
+    {
+        Stack<GameObject> stack = null;
+        PoolDictionary.TryGetValue(name, out stack);
+        if (stack == null)
+        {
+            return null;
+        }
+
+        if (stack.Count > 0)
+        {
+            GameObject metoo = stack.Pop();
+            metoo.SetActive(true);
+            return metoo;
+        }
+
+        GameObject meLove = null;
+        ObjectDictionary.TryGetValue(name, out meLove);
+
+        return Object.Instantiate(meLove);
+    }
+
+    public void Push(GameObject gobj)
+    {
+        if (gobj == null)
+        {
+            return;
+        }
+
+        // The pool comes from the instance name. For example, "Coin(Clone)" goes to "Coin". An
+        // unknown name gets a new stack with no prefab.
+        string c = gobj.name.Replace("(Clone)", string.Empty);
+        Stack<GameObject> stack = null;
+        if (PoolDictionary.ContainsKey(c))
+        {
+            PoolDictionary.TryGetValue(c, out stack);
+        }
+        else
+        {
+            LogTool.Warn("no such pool " + c);
+            stack = new Stack<GameObject>();
+            PoolDictionary.Add(c, stack);
+        }
+
+        gobj.SetActive(false);
+        stack.Push(gobj);
+    }
+
+    public void AddPool(GameObject gobj, string pname = null)
+    {
+        // pname overrides the derived name. If a prefab or pool already exists under that name,
+        // both are left unchanged.
+        string c = pname ?? gobj.name.Replace("(Clone)", string.Empty);
+        if (ObjectDictionary.ContainsKey(c) || PoolDictionary.ContainsKey(c))
+        {
+            LogTool.Warn("already have this pool " + c);
+            return;
+        }
+
+        ObjectDictionary.Add(c, gobj);
+        PoolDictionary.Add(c, new Stack<GameObject>());
+    }
+
+    public bool HasPool(string name)
+    {
+        return PoolDictionary.ContainsKey(name);
+    }
+
+    /// <summary>
+    /// Only references are dropped. Pooled instances are not destroyed.
+    /// </summary>
+    public void ClearPool(string name)
+    {
+        GameObject metoo;
+        if (ObjectDictionary.TryGetValue(name, out metoo))
+        {
+            ObjectDictionary.Remove(name);
+            metoo = null;
+        }
+
+        Stack<GameObject> stack;
+        if (PoolDictionary.TryGetValue(name, out stack))
+        {
+            PoolDictionary.Remove(name);
+            stack.Clear();
+            stack = null;
+        }
+    }
+}

@@ -1,0 +1,136 @@
+using System.Collections.Generic;
+
+namespace Tool
+{
+    public class TimeCountTool
+    {
+        private static Dictionary<string, Stack<TimeCount>> _timeDictionary = new Dictionary<string, Stack<TimeCount>>();
+
+        public static void StartCount(string id)
+        {
+            if (_timeDictionary.ContainsKey(id))
+            {
+                _timeDictionary.Remove(id);
+            }
+
+            Stack<TimeCount> timeCountList = new Stack<TimeCount>();
+            TimeCount timeCount = new TimeCount();
+            timeCount.StartTime = TimerController.Instance.GetRunTime(true);
+
+            timeCountList.Push(timeCount);
+
+            _timeDictionary.Add(id, timeCountList);
+        }
+
+        /// <summary>
+        /// 暂停
+        /// </summary>
+        public static void PauseCount(string id)
+        {
+            Stack<TimeCount> timeCountList;
+            if (_timeDictionary.TryGetValue(id, out timeCountList))
+            {
+                TimeCount temp = timeCountList.Pop();
+
+                if (temp.Type == 2)
+                {
+                    timeCountList.Push(temp);
+                    return;
+                }
+                temp.Type = 1;
+
+                temp.EndTime = TimerController.Instance.GetRunTime(true);
+                timeCountList.Push(temp);
+            }
+            else
+            {             
+                LogTool.Warn("PauseCount "+id+" not start!");
+            }
+        }
+
+        /// <summary>
+        /// 继续
+        /// </summary>
+        public static void ResumeCount(string id)
+        {
+            Stack<TimeCount> timeCountList;
+            if (_timeDictionary.TryGetValue(id, out timeCountList))
+            {
+                TimeCount temp = new TimeCount();
+                
+                if (temp.Type == 2)
+                {
+                    return;
+                } 
+                
+                temp.Type = 0;
+                temp.StartTime = TimerController.Instance.GetRunTime(true);
+                timeCountList.Push(temp);
+            }
+            else
+            {
+                LogTool.Warn("ResumeCount "+id+" not start!");
+            }
+        }
+
+        /// <summary>
+        /// 结束
+        /// </summary>
+        public static void EndCount(string id)
+        {
+            Stack<TimeCount> timeCountList;
+            if (_timeDictionary.TryGetValue(id, out timeCountList))
+            {
+                TimeCount temp = timeCountList.Pop();
+                if (temp.Type == 0)
+                {
+                    temp.EndTime = TimerController.Instance.GetRunTime(true);
+                }
+               
+                temp.Type = 2;
+                timeCountList.Push(temp);
+            }
+            else
+            {
+                LogTool.Warn("EndCount "+id+" not start!");
+            }
+        }
+
+        /// <summary>
+        /// 取得实际运行时间（去掉中间的暂停
+        /// </summary>
+        public static float GetCountTime(string id)
+        {
+            Stack<TimeCount> timeCountList;
+            if (_timeDictionary.TryGetValue(id, out timeCountList))
+            {
+                float realTime = 0;
+                
+                while (timeCountList.Count > 0)
+                {
+                    TimeCount temp = timeCountList.Pop();
+
+                    realTime += temp.EndTime - temp.StartTime;
+                    
+                    if (temp.Type == 2)
+                    { 
+                        break;
+                    }
+                }
+                
+                _timeDictionary.Remove(id);
+                
+                return realTime;
+            }
+
+            return 0;
+        }
+    }
+
+    class TimeCount
+    {
+        public float StartTime;
+        public float EndTime;
+        public int Type;
+    }
+}
