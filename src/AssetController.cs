@@ -7,6 +7,7 @@ using DG.Tweening;
 using FairyGUI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using XChange;
 
 public class AssetController : MonoBehaviour
 {

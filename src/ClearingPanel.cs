@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BaseClass;
 using FairyGUI;
-using Unity.Xchange.Ad;
 using UnityEngine;
 using XChange;
 

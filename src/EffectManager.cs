@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using BaseClass;
 using UnityEngine;
-using UnityEngine.UI;
 using Random = System.Random;
 
 /// <summary>

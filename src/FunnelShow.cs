@@ -1,7 +1,5 @@
 using UnityEngine;
 using FairyGUI;
-using Spine.Unity;
-using PrisaLor;
 using DG.Tweening;
 using BaseClass;
 

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using BaseClass;
 using Random = UnityEngine.Random;
+using Tool;
 
 /// <summary>
 /// 所有漏斗数据管理类

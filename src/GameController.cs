@@ -3,6 +3,7 @@ using BaseClass;
 using EnumConfig;
 using System.Collections.Generic;
 using DG.Tweening;
+using XChange;
 using EventType = BaseClass.EventType;
 
 public class GameController : MonoBehaviour, InputInterface

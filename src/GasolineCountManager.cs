@@ -1,6 +1,7 @@
 using BaseClass;
 using LitJson;
 using UnityEngine;
+using Tool;
 
 public class GasolineCountManager : Singleton<GasolineCountManager>
 {

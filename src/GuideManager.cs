@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using BaseClass;
-using CustomComponent;
 using EnumConfig;
 using FairyGUI;
 using UnityEngine;
@@ -369,7 +368,7 @@ public class GuideManager : Singleton<GuideManager>
     /// step equals _curStep). Level triggers use exact equality, so a player who passes the level
     /// without this check running never gets that guide.
     /// </summary>
-    public bool CheckIsGuide(GuideId guideId, int step)
+    public bool CheckIsGuide(GuideId guideId, int step = 1)
     {
         if (guideId == GuideId.NewPlayer)
         {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using BaseClass;
 using FairyGUI;
-using FairyGUI.Utils;
 using DG.Tweening;
 using EnumConfig;
 using EventType = BaseClass.EventType;

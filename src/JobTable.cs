@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using BaseClass;
+using Tool;
 
 /// <summary>
 /// 任务数据管理类

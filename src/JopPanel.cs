@@ -6,7 +6,6 @@ using DG.Tweening;
 using FairyGUI;
 using Tool;
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 
 //兼职Page

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using LitJson;
+using Tool;
 
 /// <summary>
 /// 多语言数据管理类

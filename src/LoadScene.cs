@@ -3,7 +3,6 @@ using DG.Tweening;
 using FairyGUI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 
 public class LoadScene : MonoBehaviour
 {

@@ -37,7 +37,7 @@ public class LocalDataTool
         PlayerPrefs.SetString(Global.ConductEncryption(key), Global.ConductEncryption(data));
     }
 
-    public static string GetSecretString(string key, string defaultData)
+    public static string GetSecretString(string key, string defaultData = "")
     {
         string value = PlayerPrefs.GetString(Global.ConductEncryption(key), string.Empty);
         return value != string.Empty ? Global.ConductDecrypt(value) : defaultData;

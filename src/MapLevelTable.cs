@@ -3,6 +3,7 @@ using UnityEngine;
 using BaseClass;
 using Random = UnityEngine.Random;
 using LitJson;
+using Tool;
 
 /// <summary>
 /// 关卡地图配置表格数据管理

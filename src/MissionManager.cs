@@ -1,9 +1,9 @@
 using System;
 using System.Collections.Generic;
 using BaseClass;
-using CustomComponent;
 using LitJson;
 using UnityEngine;
+using XChange;
 /// <summary>
 /// Holds up to three normal missions and one current special mission, saved under "NormalMissions"
 /// and "CurSpecialMission".

@@ -46,6 +46,6 @@ public class MissionProp : PropBase
         _circleSpeed = new Speed(time, time,0f);
         _circleSpeed.IsMileScale = false;
         _timerId = TimerController.Instance.AddTimer(gameObject, 0.02f, -1,
-            () => { gameObject.transform.Rotate(_circleSpeed.speed); }, isPausedAbleByMile: true);
+            () => { gameObject.transform.Rotate(_circleSpeed.speed); }, isTimeScale: true);
     }
 }

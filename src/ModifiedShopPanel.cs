@@ -6,8 +6,6 @@ using EnumConfig;
 using BaseClass;
 using DG.Tweening;
 using XChange;
-using XGame.SoundSystem;
-using FGUITool;
 
 public class ModifiedShopPanel : BaseUi
 {

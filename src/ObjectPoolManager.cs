@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using JetBrains.Annotations;
 using UnityEngine;
+using Tool;
 
 /// <summary>
 /// Pools are keyed by name. ObjectDictionary holds the prefab to clone and PoolDictionary holds the

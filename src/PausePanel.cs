@@ -4,7 +4,6 @@ using FairyGUI;
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using UnityEngine.UI;
 
 /// <summary>
 /// the Paise UI

@@ -2,7 +2,6 @@ using BaseClass;
 using DG.Tweening;
 using FairyGUI;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// the playing panel

@@ -3,7 +3,6 @@ using DG.Tweening;
 using FairyGUI;
 using UnityEngine;
 using System.Collections.Generic;
-using UnityEngine.UI;
 
 public class PreparePanel : BaseUi
 {

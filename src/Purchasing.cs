@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using UnityEngine.Purchasing;
+using Tool;
 
 public class Purchasing : IStoreListener
 {

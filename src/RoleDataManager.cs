@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using LitJson;
+using XChange;
 
 /// <summary>
 /// Keeps player progress. Currency, level and fuel values live only as encrypted strings: each
@@ -172,7 +173,7 @@ public class RoleDataManager : BaseClass.Singleton<RoleDataManager>
         GasolineFullTime = long.Parse(LocalDataTool.GetSecretString("GasolineFullTime", "0"));
         PlayerLevel = int.Parse(LocalDataTool.GetSecretString("PlayerLevel", "1"));
         _carDataDictionary =
-            LocalDataTool.GetSecretString("CarDataDictionary", new Dictionary<string, CarData> { { "1001", new CarData() } });
+            LocalDataTool.GetSecretString("CarDataDictionary", new Dictionary<string, CarData> { { "301000", new CarData() } });
         FunnelConDataDictionary =
             LocalDataTool.GetSecretString("FunnelConDataDictionary", new Dictionary<string, FunnelInfoData>());
         _startPropDataDictionary =

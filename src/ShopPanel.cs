@@ -1,6 +1,5 @@
 using BaseClass;
 using FairyGUI;
-using Funny;
 using EnumConfig;
 using System.Collections.Generic;
 using UnityEngine;
@@ -264,7 +263,7 @@ public class ShopPanel : BaseUi
                 // Rewards are granted only in the success callback, using the table row for id.
                 Purchasing.Instance.BuyProduct(id,(string successId) => { Buysuccess(id, dic); });
             }
-            else if (RoleDataManager.Instance.UseCurrency(CurrencyType.Diamond, shopData.Cost))
+            else if (RoleDataManager.Instance.UseCurrency(CurrencyType.Diamond, (long)shopData.Cost))
             {
                 RoleDataManager.Instance.MaxGasoline += shopData.LiveMax;
                 RoleDataManager.Instance.AddCurrency(CurrencyType.Gasoline, shopData.Live);

@@ -156,6 +156,12 @@ public class TimerController : MonoBehaviour //计时器控制器
         return CreateTimer(obj, tempTime, repeatTimes, repeatAction, isTimeScale, null, 0, true);
     }
 
+    // Unscaled clock; replaces the same timer.
+    public int AddTimer(object obj, float tempTime, int repeatTimes, System.Action repeatAction)
+    {
+        return CreateTimer(obj, tempTime, repeatTimes, repeatAction, false);
+    }
+
     //新增延迟性计时器
     public int AddDelayTimer(object obj, float delayTime, System.Action action, bool isTimeScale = true, bool isDeleteSame = true)
     {

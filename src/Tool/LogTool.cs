@@ -12,6 +12,11 @@ namespace Tool
             UnityEngine.Debug.Log(message, contexts);
         }
 
+        public static void LogDebug(object message)
+        {
+            UnityEngine.Debug.Log(message);
+        }
+
         public static void Warn(object message)
         {
             UnityEngine.Debug.LogWarning(message);

@@ -1,0 +1,11 @@
+namespace XChange
+{
+    /// <summary>
+    /// Sound groups: background music or effects.
+    /// </summary>
+    public enum SounLenthdType
+    {
+        Music,
+        Sound,
+    }
+}

@@ -1,0 +1,128 @@
+// Stand-in for FairyGUI's event system: EventDispatcher, EventListener, EventContext and the callback delegates.
+using System;
+using System.Collections.Generic;
+
+namespace FairyGUI
+{
+    public delegate void EventCallback0();
+    public delegate void EventCallback1(EventContext context);
+    public delegate void PlayCompleteCallback();
+    public delegate void TimerCallback(object param);
+    public delegate void GTweenCallback();
+    public delegate void ListItemRenderer(int index, GObject item);
+
+    public class EventContext
+    {
+        public EventDispatcher sender { get; internal set; }
+        public object data;
+        internal bool _stopsPropagation;
+
+        public void StopPropagation()
+        {
+            _stopsPropagation = true;
+        }
+    }
+
+    public class EventDispatcher
+    {
+        private Dictionary<string, EventListener> _listeners;
+
+        internal EventListener GetListener(string type)
+        {
+            if (_listeners == null)
+            {
+                _listeners = new Dictionary<string, EventListener>();
+            }
+            if (!_listeners.TryGetValue(type, out EventListener listener))
+            {
+                listener = new EventListener(this, type);
+                _listeners[type] = listener;
+            }
+            return listener;
+        }
+
+        public void RemoveEventListeners()
+        {
+            if (_listeners == null)
+            {
+                return;
+            }
+            foreach (EventListener listener in _listeners.Values)
+            {
+                listener.Clear();
+            }
+        }
+    }
+
+    public class EventListener
+    {
+        private readonly EventDispatcher _owner;
+        // Both callback shapes in the order they were added.
+        private readonly List<Delegate> _callbacks = new List<Delegate>();
+
+        public EventListener(EventDispatcher owner, string type)
+        {
+            _owner = owner;
+            this.type = type;
+        }
+
+        public string type { get; }
+
+        // Adding a callback again moves it to the end, so it still runs once.
+        public void Add(EventCallback0 callback)
+        {
+            _callbacks.Remove(callback);
+            _callbacks.Add(callback);
+        }
+
+        public void Add(EventCallback1 callback)
+        {
+            _callbacks.Remove(callback);
+            _callbacks.Add(callback);
+        }
+
+        public void Remove(EventCallback0 callback)
+        {
+            _callbacks.Remove(callback);
+        }
+
+        public void Remove(EventCallback1 callback)
+        {
+            _callbacks.Remove(callback);
+        }
+
+        public void Clear()
+        {
+            _callbacks.Clear();
+        }
+
+        // Runs the listeners of this object only (no bubbling); true when one stopped propagation.
+        public bool Call()
+        {
+            return Call(null);
+        }
+
+        public bool Call(object data)
+        {
+            EventContext context = new EventContext { data = data };
+            Fire(context);
+            return context._stopsPropagation;
+        }
+
+        internal void Fire(EventContext context)
+        {
+            context.sender = _owner;
+            foreach (Delegate callback in _callbacks.ToArray())
+            {
+                if (callback is EventCallback1 withContext)
+                {
+                    withContext(context);
+                }
+                else
+                {
+                    ((EventCallback0)callback)();
+                }
+            }
+        }
+    }
+}

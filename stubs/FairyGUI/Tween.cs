@@ -1,0 +1,280 @@
+// Stand-in for FairyGUI's timed parts: GTweener, EaseType, Transition, Timers, all driven by the engine's frame loop.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace FairyGUI
+{
+    public enum EaseType
+    {
+        Linear,
+        QuadOut,
+        ExpoIn
+    }
+
+    // Runs FairyGUI's per-frame steps from the engine loop; a step returns false when it is done.
+    internal static class Ticker
+    {
+        private static readonly List<Func<bool>> _steps = new List<Func<bool>>();
+        private static bool _hooked;
+
+        internal static void Add(Func<bool> step)
+        {
+            if (!_hooked)
+            {
+                _hooked = true;
+                PlayerLoop.AddUpdate(Frame);
+            }
+            _steps.Add(step);
+        }
+
+        private static void Frame()
+        {
+            foreach (Func<bool> step in _steps.ToArray())
+            {
+                bool keep = true;
+                try
+                {
+                    keep = step();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                }
+                if (!keep)
+                {
+                    _steps.Remove(step);
+                }
+            }
+        }
+    }
+
+    public class GTweener
+    {
+        private readonly float _duration;
+        private readonly Action<float> _apply;
+        private float _delay;
+        private float _elapsed;
+        private EaseType _ease = EaseType.QuadOut;
+        private GTweenCallback _onComplete;
+        private bool _done;
+
+        // apply gets the eased progress 0..1; the tween starts on the next frame.
+        internal GTweener(float duration, Action<float> apply)
+        {
+            _duration = duration;
+            _apply = apply;
+            Ticker.Add(Step);
+        }
+
+        public GTweener OnComplete(GTweenCallback callback)
+        {
+            _onComplete = callback;
+            return this;
+        }
+
+        public GTweener SetEase(EaseType ease)
+        {
+            _ease = ease;
+            return this;
+        }
+
+        public GTweener SetDelay(float delay)
+        {
+            _delay = delay;
+            return this;
+        }
+
+        internal void Kill()
+        {
+            _done = true;
+        }
+
+        private bool Step()
+        {
+            if (_done)
+            {
+                return false;
+            }
+            _elapsed += Time.deltaTime;
+            float t = _elapsed - _delay;
+            if (t < 0)
+            {
+                return true;
+            }
+            float p = t + 1e-4f >= _duration ? 1 : t / _duration;
+            _apply(Ease(p));
+            if (p < 1)
+            {
+                return true;
+            }
+            _done = true;
+            _onComplete?.Invoke();
+            return false;
+        }
+
+        private float Ease(float p)
+        {
+            switch (_ease)
+            {
+                case EaseType.QuadOut:
+                    return 1 - (1 - p) * (1 - p);
+                case EaseType.ExpoIn:
+                    return p <= 0 ? 0 : (float)Math.Pow(2, 10 * (p - 1));
+                default:
+                    return p;
+            }
+        }
+    }
+
+    // A named animation of a component; only its length is kept, nothing is animated.
+    public class Transition
+    {
+        private readonly float _duration;
+        private PlayCompleteCallback _onComplete;
+        private float _left;
+        private int _timesLeft;
+        private int _playId;
+
+        public string name { get; }
+        public bool playing { get; private set; }
+        public bool invalidateBatchingEveryFrame;
+
+        internal Transition(string name, float duration)
+        {
+            this.name = name;
+            _duration = duration;
+        }
+
+        public void Play()
+        {
+            Play(1, 0, 0, -1, null);
+        }
+
+        public void Play(PlayCompleteCallback onComplete)
+        {
+            Play(1, 0, 0, -1, onComplete);
+        }
+
+        public void Play(int times, float delay, PlayCompleteCallback onComplete)
+        {
+            Play(times, delay, 0, -1, onComplete);
+        }
+
+        // times <= 0 loops until stopped; endTime -1 is the end.
+        public void Play(int times, float delay, float startTime, float endTime, PlayCompleteCallback onComplete)
+        {
+            Stop(true, true);
+            float end = endTime < 0 ? _duration : Math.Min(endTime, _duration);
+            float once = Math.Max(0, end - startTime);
+            _onComplete = onComplete;
+            _timesLeft = times;
+            _left = delay + once;
+            playing = true;
+            int id = ++_playId;
+            Ticker.Add(() =>
+            {
+                if (id != _playId || !playing)
+                {
+                    return false;
+                }
+                _left -= Time.deltaTime;
+                if (_left > 1e-4f)
+                {
+                    return true;
+                }
+                if (_timesLeft <= 0 || --_timesLeft > 0)
+                {
+                    _left += once > 0 ? once : Time.deltaTime;
+                    return true;
+                }
+                Stop(true, true);
+                return false;
+            });
+        }
+
+        public void PlayReverse(PlayCompleteCallback onComplete)
+        {
+            Play(1, 0, 0, -1, onComplete);
+        }
+
+        public void Stop()
+        {
+            Stop(true, false);
+        }
+
+        public void Stop(bool setToComplete, bool processCallback)
+        {
+            if (!playing)
+            {
+                return;
+            }
+            playing = false;
+            _playId++;
+            PlayCompleteCallback callback = _onComplete;
+            _onComplete = null;
+            if (processCallback)
+            {
+                callback?.Invoke();
+            }
+        }
+    }
+
+    public class Timers
+    {
+        private static Timers _inst;
+        private readonly Dictionary<TimerCallback, Entry> _entries = new Dictionary<TimerCallback, Entry>();
+
+        private class Entry
+        {
+            public float Interval;
+            public int Repeat;
+            public object Param;
+            public float Elapsed;
+        }
+
+        public static Timers inst => _inst ??= new Timers();
+
+        public void Add(float interval, int repeat, TimerCallback callback)
+        {
+            Add(interval, repeat, callback, null);
+        }
+
+        // repeat 0 runs until removed; interval 0 runs every frame. Adding again restarts it.
+        public void Add(float interval, int repeat, TimerCallback callback, object callbackParam)
+        {
+            Entry entry = new Entry { Interval = interval, Repeat = repeat, Param = callbackParam };
+            _entries[callback] = entry;
+            Ticker.Add(() =>
+            {
+                if (!_entries.TryGetValue(callback, out Entry current) || current != entry)
+                {
+                    return false;
+                }
+                entry.Elapsed += Time.deltaTime;
+                if (entry.Elapsed + 1e-4f < entry.Interval)
+                {
+                    return true;
+                }
+                entry.Elapsed = 0;
+                bool last = entry.Repeat > 0 && --entry.Repeat == 0;
+                if (last)
+                {
+                    _entries.Remove(callback);
+                }
+                callback(entry.Param);
+                return !last;
+            });
+        }
+
+        public void AddUpdate(TimerCallback callback)
+        {
+            Add(0, 0, callback, null);
+        }
+
+        public void Remove(TimerCallback callback)
+        {
+            _entries.Remove(callback);
+        }
+    }
+}

@@ -1,0 +1,333 @@
+// Stand-in for FairyGUI's Window, GRoot (plus the host's DescribeScreen and Tap), Stage and UIConfig.
+using System.Globalization;
+using System.Text;
+using System.Text.RegularExpressions;
+
+namespace FairyGUI
+{
+    public class Window : GComponent
+    {
+        private GComponent _contentPane;
+        private bool _inited;
+        private bool _updating;
+
+        public bool modal;
+
+        public GComponent contentPane
+        {
+            get => _contentPane;
+            set
+            {
+                if (_contentPane == value)
+                {
+                    return;
+                }
+                if (_contentPane != null)
+                {
+                    RemoveChild(_contentPane);
+                }
+                _contentPane = value;
+                if (value != null)
+                {
+                    AddChild(value);
+                    SetSize(value.width, value.height);
+                }
+            }
+        }
+
+        public bool isShowing => parent != null;
+
+        public void Show()
+        {
+            GRoot.inst.ShowWindow(this);
+        }
+
+        public void Hide()
+        {
+            if (isShowing)
+            {
+                DoHideAnimation();
+            }
+        }
+
+        public void HideImmediately()
+        {
+            GRoot.inst.HideWindowImmediately(this);
+        }
+
+        // Runs OnInit the first time only.
+        public void Init()
+        {
+            if (_inited)
+            {
+                return;
+            }
+            _inited = true;
+            OnInit();
+        }
+
+        protected virtual void OnInit()
+        {
+        }
+
+        protected virtual void OnShown()
+        {
+        }
+
+        protected virtual void OnHide()
+        {
+        }
+
+        protected virtual void DoShowAnimation()
+        {
+            OnShown();
+        }
+
+        protected virtual void DoHideAnimation()
+        {
+            HideImmediately();
+        }
+
+        // Called every frame while the window is shown.
+        protected virtual void OnUpdate()
+        {
+        }
+
+        internal override void AddedToParent()
+        {
+            Init();
+            if (!_updating)
+            {
+                _updating = true;
+                Ticker.Add(() =>
+                {
+                    if (!isShowing)
+                    {
+                        _updating = false;
+                        return false;
+                    }
+                    OnUpdate();
+                    return true;
+                });
+            }
+            DoShowAnimation();
+        }
+
+        internal override void RemovedFromParent()
+        {
+            OnHide();
+        }
+    }
+
+    public class GRoot : GComponent
+    {
+        private static GRoot _inst;
+        private static readonly Regex AutoName = new Regex("^n[0-9]+$");
+
+        private GRoot()
+        {
+            name = "GRoot";
+            SetSize(750, 1624);
+        }
+
+        public static GRoot inst => _inst ??= new GRoot();
+
+        public void ShowWindow(Window win)
+        {
+            AddChild(win);
+        }
+
+        public void HideWindowImmediately(Window win)
+        {
+            if (win.parent == this)
+            {
+                RemoveChild(win);
+            }
+        }
+
+        // Stand-in's own, for the host: each shown window in draw order as "[Name]", then one line per
+        // visible named descendant: "  path type" plus "text" (texts, buttons), "selected",
+        // value/max (progress bars) or the url's last part (loaders). List items are named by index.
+        public string DescribeScreen()
+        {
+            StringBuilder sb = new StringBuilder();
+            foreach (GObject child in GetChildren())
+            {
+                if (child is Window win && win.visible)
+                {
+                    sb.Append('[').Append(win.name).Append("]\n");
+                    Describe(win.contentPane ?? win, "", sb);
+                }
+            }
+            return sb.ToString();
+        }
+
+        // Stand-in's own, for the host: a finger tap on the child at path (names joined by '/', a number
+        // is a list item) of the named window. Fires onClick bubbling to the parents, and the list's
+        // onClickItem for its item, unless a listener stops propagation. Null on success, else the error.
+        public string Tap(string windowName, string path)
+        {
+            Window win = null;
+            GObject[] children = GetChildren();
+            for (int i = children.Length - 1; i >= 0 && win == null; i--)
+            {
+                if (children[i] is Window w && w.name == windowName)
+                {
+                    win = w;
+                }
+            }
+            if (win == null)
+            {
+                return "no window " + windowName;
+            }
+            GObject target = win.contentPane ?? win;
+            string walked = windowName;
+            foreach (string seg in (path ?? "").Split('/', System.StringSplitOptions.RemoveEmptyEntries))
+            {
+                target = ChildOf(target, seg);
+                walked += "/" + seg;
+                if (target == null)
+                {
+                    return "no " + walked;
+                }
+            }
+            for (GObject o = target; o != null; o = o.parent ?? (GObject)o.loaderOwner)
+            {
+                if (!o.touchable)
+                {
+                    return walked + " is not touchable";
+                }
+            }
+            if (!target.shownInTree)
+            {
+                return walked + " is hidden";
+            }
+            EventContext context = new EventContext();
+            for (GObject o = target; o != null; o = o.parent ?? (GObject)o.loaderOwner)
+            {
+                if (o is GButton button && button.checkMode)
+                {
+                    button.selected = !button.selected;
+                }
+                o.onClick.Fire(context);
+                if (context._stopsPropagation)
+                {
+                    break;
+                }
+                if (o.parent is GList list)
+                {
+                    EventContext itemContext = new EventContext { data = o };
+                    list.onClickItem.Fire(itemContext);
+                    if (itemContext._stopsPropagation)
+                    {
+                        break;
+                    }
+                }
+            }
+            return null;
+        }
+
+        private static GObject ChildOf(GObject obj, string seg)
+        {
+            if (obj is GLoader loader)
+            {
+                obj = loader.component;
+            }
+            if (obj is GList list && int.TryParse(seg, out int index))
+            {
+                return index >= 0 && index < list.numChildren ? list.GetChildAt(index) : null;
+            }
+            return (obj as GComponent)?.GetChild(seg);
+        }
+
+        private static void Describe(GComponent com, string prefix, StringBuilder sb)
+        {
+            GObject[] children = com.GetChildren();
+            for (int i = 0; i < children.Length; i++)
+            {
+                GObject c = children[i];
+                bool isItem = com is GList;
+                string seg = isItem ? i.ToString() : c.name;
+                if (!c.visible || (c.group != null && !c.group.visible) || string.IsNullOrEmpty(seg))
+                {
+                    continue;
+                }
+                // Parts shown on their owner's line.
+                if ((com is GButton && seg == "title") || (com is GProgressBar && (seg == "title" || seg == "bar")))
+                {
+                    continue;
+                }
+                if (c is GLoader l && string.IsNullOrEmpty(l.url))
+                {
+                    continue;
+                }
+                string path = prefix + seg;
+                if (isItem || !AutoName.IsMatch(seg))
+                {
+                    sb.Append("  ").Append(path).Append(' ').Append(Line(c)).Append('\n');
+                }
+                if (c is GComponent inner)
+                {
+                    Describe(inner, path + "/", sb);
+                }
+                else if (c is GLoader loader && loader.component != null)
+                {
+                    Describe(loader.component, path + "/", sb);
+                }
+            }
+        }
+
+        private static string Line(GObject c)
+        {
+            switch (c)
+            {
+                case GButton b:
+                    return "button " + Quote(b.title) + (b.selected ? " selected" : "");
+                case GProgressBar p:
+                    return "progress " + Num(p.value) + "/" + Num(p.max);
+                case GList _:
+                    return "list";
+                case GLoader l:
+                    return "loader " + l.url.Substring(l.url.LastIndexOf('/') + 1);
+                case GTextField t:
+                    return "text " + Quote(t.text);
+                case GGraph _:
+                    return "graph";
+                case GImage _:
+                    return "image";
+                case GGroup _:
+                    return "group";
+                default:
+                    return string.IsNullOrEmpty(c.text) ? "component" : "component " + Quote(c.text);
+            }
+        }
+
+        private static string Quote(string s)
+        {
+            return "\"" + (s ?? "").Replace("\n", "\\n") + "\"";
+        }
+
+        private static string Num(double v)
+        {
+            return v.ToString("0.##", CultureInfo.InvariantCulture);
+        }
+    }
+
+    public class Stage
+    {
+        public static Stage inst { get; } = new Stage();
+
+        public int touchCount { get; private set; }
+
+        // Stand-in's own setter for the host.
+        public void SetTouchCount(int count)
+        {
+            touchCount = count;
+        }
+    }
+
+    public static class UIConfig
+    {
+        public static string defaultFont = "";
+    }
+}
