@@ -25,11 +25,21 @@ public static class HostRun
         start.Environment["PLAYERPREFS_DIR"] = prefsDir ?? NewPrefsDir();
         using Process process = Process.Start(start);
         Task<string> error = process.StandardError.ReadToEndAsync();
-        process.StandardInput.Write(script.Replace("; ", "\n") + "\nquit\n");
+        Task<string> output = process.StandardOutput.ReadToEndAsync();
+        // "sleep S" is the person pausing in real time before typing on (tap guards use the clock).
+        foreach (string line in (script + "; quit").Split("; "))
+        {
+            if (line.StartsWith("sleep "))
+            {
+                Thread.Sleep(TimeSpan.FromSeconds(double.Parse(line.Substring(6), System.Globalization.CultureInfo.InvariantCulture)));
+                continue;
+            }
+            process.StandardInput.WriteLine(line);
+            process.StandardInput.Flush();
+        }
         process.StandardInput.Close();
-        string output = process.StandardOutput.ReadToEnd();
         process.WaitForExit();
         Assert.True(process.ExitCode == 0, error.Result);
-        return output;
+        return output.Result;
     }
 }
