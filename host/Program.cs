@@ -84,16 +84,21 @@ public static class Program
             case "scene":
                 foreach (GameObject go in PlayerLoop.SceneObjects)
                 {
-                    if (go && go.activeInHierarchy && go.tag != "Untagged")
+                    if (go && go.activeInHierarchy && go.tag != "Untagged" && go.tag != "Wall")
                     {
                         Vector3 p = go.transform.position;
-                        Console.WriteLine($"{go.tag} {go.name} ({p.x:0.##}, {p.y:0.##}, {p.z:0.##})");
+                        Console.WriteLine($"{go.tag} {go.name} ({Round(p.x)}, {Round(p.y)}, {Round(p.z)})");
                     }
                 }
                 return null;
             default:
                 return "unknown command " + words[0];
         }
+    }
+
+    private static double Round(float value)
+    {
+        return Math.Round(value, 2) + 0.0;
     }
 
     /// <summary>
