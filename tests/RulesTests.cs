@@ -1,0 +1,259 @@
+// Rules of the engine-side classes: speed scaling, parsing, number formats, timers, tweens, events.
+using BaseClass;
+using FairyGUI;
+using UnityEngine;
+using Xunit;
+using EventType = BaseClass.EventType;
+
+public class RulesTests
+{
+    public RulesTests()
+    {
+        Fixture.FreshSave();
+    }
+
+    [Fact]
+    public void SpeedScalesByMileAndGameSpeedCappedAtFiveThenByTimeScale()
+    {
+        TimerController timer = Fixture.Timer();
+        Speed.MileScale = 2;
+        Speed.SpeedScale = 3;
+        try
+        {
+            Speed s = new Speed(0, 0, 1);
+            Assert.Equal(2f, s.z, 4);
+            s.IsSpeedScale = true;
+            Assert.Equal(5f, s.speed.z, 4);
+            s.IsMileScale = false;
+            Assert.Equal(3f, s.z, 4);
+            timer.TimeScale = 0.5f;
+            Assert.Equal(1.5f, s.speed.z, 4);
+            Assert.Equal(1f, s.noScaleSpeed.z, 4);
+        }
+        finally
+        {
+            Speed.MileScale = 1;
+            Speed.SpeedScale = 1;
+            timer.TimeScale = 1;
+        }
+    }
+
+    [Fact]
+    public void ConvertUtilsSplitsAndParsesAndRpgLinesAddTheirLane()
+    {
+        Assert.Equal(new long[] { 50001, 250 }, ConvertUtils.GetTArrByString<long>("50001:250"));
+        Assert.Equal(new List<float> { 3f, 0.5f }, ConvertUtils.GetTListByString<float>("3:0.5", ':'));
+        Assert.Equal(new List<string> { "a", "", "b" }, ConvertUtils.GetStringListByString("a;;b", ';'));
+        Assert.Equal(new List<int> { 1, 20 }, ConvertUtils.GetIntListByString("1,20"));
+        Assert.Throws<FormatException>(() => ConvertUtils.GetIntListByString(""));
+
+        // RpgTable turns each "delay:x" cell into [delay, x, lane]; "—" cells are empty slots.
+        RpgTable rpg = new RpgTable();
+        rpg.Table = new Dictionary<string, RpgData>
+        {
+            ["t"] = new RpgData
+            {
+                Id = "t",
+                LineOne = new List<string> { "3:0.5", "—" },
+                LineTwo = new List<string>(),
+                LineThree = new List<string>(),
+                LineFour = new List<string>(),
+                LineFive = new List<string> { "1:2" },
+            },
+        };
+        List<List<float>> all = rpg.GetAllRpg("t");
+        Assert.Equal(2, all.Count);
+        Assert.Equal(new List<float> { 3f, 0.5f, -2f }, all[0]);
+        Assert.Equal(new List<float> { 1f, 2f, 2f }, all[1]);
+        Assert.Empty(rpg.GetAllRpg("missing"));
+    }
+
+    [Fact]
+    public void NumberFormatsGroupThousandsAndShortenWithUnits()
+    {
+        Assert.Equal("123", Global.SetNum("123"));
+        Assert.Equal("1,234", Global.SetNum("1234"));
+        Assert.Equal("123,456", Global.SetNum("123456"));
+        Assert.Equal("1,234K", Global.SetNum("1234567"));
+        Assert.Equal("1,234M", Global.SetNum("1234567890"));
+
+        Assert.Equal("999", Global.SetNumToKMB("999"));
+        Assert.Equal("1.23K", Global.SetNumToKMB("1234"));
+        Assert.Equal("1K", Global.SetNumToKMB("1000"));
+        Assert.Equal("10.05K", Global.SetNumToKMB("10050"));
+        Assert.Equal("1.23M", Global.SetNumToKMB("1234567"));
+        // Past the last unit the unit stays Q and the digits grow.
+        Assert.Equal("12345.67Q", Global.SetNumToKMB("12345678901234567890"));
+    }
+
+    [Fact]
+    public void TimerRunsOnTheNextTickThenEveryIntervalForItsCount()
+    {
+        TimerController timer = Fixture.Timer();
+        object owner = new object();
+        int runs = 0, done = 0, once = 0, onceDone = 0, endless = 0, endlessDone = 0;
+        timer.AddTimer(owner, 0.1f, 3, () => runs++, false, () => done++);
+        timer.AddTimer(owner, 0.1f, 0, () => once++, false, () => onceDone++);
+        timer.AddTimer(owner, 0.1f, -1, () => endless++, false, () => endlessDone++);
+
+        PlayerLoop.Frame();
+        Assert.Equal(1, runs);
+        PlayerLoop.Run(0.06f);
+        Assert.Equal(1, runs);
+
+        PlayerLoop.Run(1f);
+        Assert.Equal(3, runs);
+        Assert.Equal(1, done);
+        Assert.Equal(1, once);
+        Assert.Equal(1, onceDone);
+        Assert.InRange(endless, 9, 12);
+        Assert.Equal(0, endlessDone);
+
+        timer.Remove(owner);
+        PlayerLoop.Frame();
+        int stopped = endless;
+        PlayerLoop.Run(0.3f);
+        Assert.Equal(stopped, endless);
+    }
+
+    [Fact]
+    public void PausedTimerKeepsItsRemainingWaitAndScaledTimersFollowTimeScale()
+    {
+        TimerController timer = Fixture.Timer();
+        object owner = new object();
+        int runs = 0;
+        int id = timer.AddTimer(owner, 0.1f, -1, () => runs++, false);
+        PlayerLoop.Run(0.04f);
+        Assert.Equal(1, runs);
+
+        timer.Pause(id);
+        PlayerLoop.Run(0.5f);
+        Assert.Equal(1, runs);
+        timer.Resume(id);
+        PlayerLoop.Run(0.04f);
+        Assert.Equal(1, runs);
+        PlayerLoop.Run(0.08f);
+        Assert.Equal(2, runs);
+        timer.Remove(owner);
+
+        // A delay on the scaled clock takes twice as long at half speed.
+        int fired = 0;
+        timer.TimeScale = 0.5f;
+        try
+        {
+            timer.AddDelayTimer(owner, 0.1f, () => fired++);
+            PlayerLoop.Run(0.14f);
+            Assert.Equal(0, fired);
+            PlayerLoop.Run(0.1f);
+            Assert.Equal(1, fired);
+        }
+        finally
+        {
+            timer.TimeScale = 1;
+        }
+    }
+
+    [Fact]
+    public void TimersAreRemovedByIdOwnerOrActionAndAllAtOnce()
+    {
+        TimerController timer = Fixture.Timer();
+        object a = new object(), b = new object();
+        int ra = 0, ra2 = 0, rb = 0, rid = 0, late = 0;
+        Action fa = () => ra++;
+        timer.AddTimer(a, 0f, -1, fa, false);
+        timer.AddTimer(a, 0f, -1, fa, false); // same owner and action: replaces the first
+        timer.AddTimer(a, 0f, -1, () => ra2++, false);
+        int id = timer.AddTimer(b, 0f, -1, () => rid++, false);
+        timer.AddTimer(b, 0f, -1, () => rb++, false);
+        PlayerLoop.Frame();
+        Assert.Equal((1, 1, 1, 1), (ra, ra2, rid, rb));
+
+        timer.Remove(id);
+        PlayerLoop.Frame();
+        Assert.Equal((2, 2, 1, 2), (ra, ra2, rid, rb));
+
+        timer.Remove(a, fa);
+        PlayerLoop.Frame();
+        Assert.Equal((2, 3, 1, 3), (ra, ra2, rid, rb));
+
+        timer.Remove(b);
+        PlayerLoop.Frame();
+        Assert.Equal((2, 4, 1, 3), (ra, ra2, rid, rb));
+
+        // RemoveAll drops every timer at the next tick, also one added after the call.
+        timer.RemoveAll();
+        timer.AddTimer(new object(), 0f, -1, () => late++, false);
+        PlayerLoop.Run(0.1f);
+        Assert.Equal((4, 0), (ra2, late));
+    }
+
+    [Fact]
+    public void UpDateValueCountsTheTextUpOverTime()
+    {
+        Fixture.Timer();
+        GTextField text = new GTextField();
+        Global.UpDateValue(text, 1f, 0, 5000);
+        PlayerLoop.Run(0.5f);
+        Assert.Contains(",", text.text);
+        Assert.InRange(int.Parse(text.text.Replace(",", "")), 2300, 2700);
+        PlayerLoop.Run(0.6f);
+        Assert.Equal("5,000", text.text);
+    }
+
+    [Fact]
+    public void LiftFingerSlowdownIsKilledByTheNextTouch()
+    {
+        TimerController timer = Fixture.Timer();
+        GameObject go = new GameObject("GameController");
+        go.SetActive(false); // no Start: only the input methods run
+        GameController game = go.AddComponent<GameController>();
+        try
+        {
+            game.InputOnMouseUp();
+            PlayerLoop.Run(0.5f);
+            Assert.InRange(timer.TimeScale, 0.03f, 0.99f);
+            game.InputOnMouseDown();
+            Assert.Equal(1f, timer.TimeScale);
+            PlayerLoop.Run(2f);
+            Assert.Equal(1f, timer.TimeScale);
+            Assert.False(UIManager.Instance.IsWindowOpen(UiEnum.PausePanel));
+        }
+        finally
+        {
+            timer.TimeScale = 1;
+            UnityEngine.Object.Destroy(go);
+            PlayerLoop.Frame();
+        }
+    }
+
+    [Fact]
+    public void ListenerMayRemoveItselfDuringABroadcast()
+    {
+        List<string> calls = new List<string>();
+        Action first = () => calls.Add("first");
+        Action last = () => calls.Add("last");
+        Action self = null;
+        self = () =>
+        {
+            calls.Add("self");
+            EventCenter.RemoveListener(EventType.ResurgenceResume, self);
+        };
+        EventCenter.AddListener(EventType.ResurgenceResume, first);
+        EventCenter.AddListener(EventType.ResurgenceResume, self);
+        EventCenter.AddListener(EventType.ResurgenceResume, last);
+        try
+        {
+            EventCenter.Broadcast(EventType.ResurgenceResume);
+            EventCenter.Broadcast(EventType.ResurgenceResume);
+            Assert.Equal(new[] { "first", "self", "last", "first", "last" }, calls);
+        }
+        finally
+        {
+            EventCenter.RemoveListener(EventType.ResurgenceResume, first);
+            EventCenter.RemoveListener(EventType.ResurgenceResume, last);
+        }
+        EventCenter.Broadcast(EventType.ResurgenceResume);
+        EventCenter.RemoveListener(EventType.ResurgenceResume, first);
+        Assert.Equal(5, calls.Count);
+    }
+}
