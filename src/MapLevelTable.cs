@@ -78,8 +78,8 @@ public class MapLevelTable
     /// <returns></returns>
     public int GetCurChapter(int level)
     {
-        // Level 19 gives chapter 1, level 20 gives chapter 2 and level 45 gives chapter 3.
-        return level / LevelNum + 1;
+        // Level 20 gives chapter 1, level 21 gives chapter 2 and level 45 gives chapter 3.
+        return (level - 1) / LevelNum + 1;
     }
 
     /// <summary>

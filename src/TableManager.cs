@@ -345,10 +345,10 @@ public class PropTable
     public PropData GetRandomSpecial()
     {
         List<PropData> list = new List<PropData>();
-        for (int i = 303003; i < 3; i++)
+        for (int i = 303003; i < 303006; i++)
         {
             PropData propData = GetProData(i.ToString());
-            if (propData.Unlock >= RoleDataManager.Instance.CurLevel)
+            if (propData.Unlock <= RoleDataManager.Instance.CurLevel)
             {
                 list.Add(propData);
             }

@@ -147,13 +147,14 @@ public class DataTests
         _tables.MapLevelTable = map;
 
         Assert.Equal((0, 19, 0), (map.GetLevelIndexInChapter(1), map.GetLevelIndexInChapter(20), map.GetLevelIndexInChapter(21)));
-        Assert.Equal((1, 2, 3), (map.GetCurChapter(1), map.GetCurChapter(21), map.GetCurChapter(45)));
+        Assert.Equal((1, 1, 2, 3), (map.GetCurChapter(1), map.GetCurChapter(20), map.GetCurChapter(21), map.GetCurChapter(45)));
         Assert.Equal("301000", map.GetCurCarId(20));
         Assert.Equal("301001", map.GetCurCarId(21));
         Assert.Equal("301001", map.GetCurCarId(100)); // past the last chapter: the last one
         Assert.Equal(3f, map.GetCompleteMile(1), 3);
         Assert.Equal(6.5f, map.GetCompleteMile(11), 3);
         Assert.Equal(12f, map.GetCompleteMile(21), 3);
+        Assert.Equal(9.65f, map.GetCompleteMile(20), 3);
         Assert.Equal(13.6f, map.GetCompleteMile(25), 3);
         Assert.Equal(("301001", "", "", ""), (map.GetUnlockCar(20), map.GetUnlockCar(19), map.GetUnlockCar(40), map.GetUnlockCar(1)));
 
@@ -172,5 +173,18 @@ public class DataTests
         int[][] extra = { first[1], second[1] };
         Assert.Single(extra, r => r[0] == 50002 && r[1] == 3);
         Assert.Single(extra, r => r[0] == 50003 && r[1] >= 1 && r[1] <= 2);
+    }
+
+    [Fact]
+    public void RandomSpecialPropIsOneOfTheUnlockedSpecials()
+    {
+        Assert.Null(_tables.PropTable.GetRandomSpecial());
+        RoleDataManager.Instance.CurLevel = 30;
+        var picked = new HashSet<string>();
+        for (int i = 0; i < 50; i++)
+        {
+            picked.Add(_tables.PropTable.GetRandomSpecial().Id);
+        }
+        Assert.Equal(new[] { "303003", "303004" }, picked.OrderBy(id => id));
     }
 }
