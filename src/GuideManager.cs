@@ -430,7 +430,7 @@ public class GuideManager : Singleton<GuideManager>
             if ((!IsGuided(guideId) && RoleDataManager.Instance.CurLevel == 30 && _curGuideId == GuideId.Null &&
                  step == 0) || (_curGuideId == guideId && step == _curStep))
             {
-                return false;
+                return true;
             }
         }
         else if (guideId == GuideId.SpecialProp3)
@@ -438,7 +438,7 @@ public class GuideManager : Singleton<GuideManager>
             if ((!IsGuided(guideId) && RoleDataManager.Instance.CurLevel == 50 && _curGuideId == GuideId.Null &&
                  step == 0) || (_curGuideId == guideId && step == _curStep))
             {
-                return false;
+                return true;
             }
         }
         else if (guideId == GuideId.BuyNewCar)
