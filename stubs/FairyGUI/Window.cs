@@ -191,6 +191,8 @@ namespace FairyGUI
                     return "no " + walked;
                 }
             }
+            // A finger on a loader lands on its content.
+            target = (target as GLoader)?.component ?? target;
             for (GObject o = target; o != null; o = o.parent ?? (GObject)o.loaderOwner)
             {
                 if (!o.touchable)
@@ -285,10 +287,10 @@ namespace FairyGUI
                     return "button " + Quote(b.title) + (b.selected ? " selected" : "");
                 case GProgressBar p:
                     return "progress " + Num(p.value) + "/" + Num(p.max);
-                case GList _:
-                    return "list";
+                case GList gl:
+                    return "list" + (gl.scrollPane?.percY > 0 ? " scrolled " + Num(gl.scrollPane.percY * 100) + "%" : "");
                 case GLoader l:
-                    return "loader " + l.url.Substring(l.url.LastIndexOf('/') + 1);
+                    return "loader " + l.url.Substring(l.url.LastIndexOf('/') + 1) + (l.component is GButton lb ? " " + Quote(lb.title) : "");
                 case GTextField t:
                     return "text " + Quote(t.text);
                 case GGraph _:
