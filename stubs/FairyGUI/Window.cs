@@ -282,7 +282,8 @@ namespace FairyGUI
             switch (c)
             {
                 case GButton b:
-                    return "button " + Quote(b.title) + (b.selected ? " selected" : "");
+                    // A hidden title child is not on screen.
+                    return "button" + (b.GetChild("title")?.visible == false ? "" : " " + Quote(b.title)) + (b.selected ? " selected" : "");
                 case GProgressBar p:
                     return "progress " + Num(p.value) + "/" + Num(p.max);
                 case GList _:
