@@ -416,7 +416,7 @@ public class ModifiedShopPanel : BaseUi
                 // This matches the Level - 1 that WindowUpdate shows. For example, armour at level
                 // 3 becomes 4 and the bar shows 3.
                 progresss.value = currentLevel;
-                nextDemand = playerCarTable.GetUpgradeDemand(CurrentCarID, carAttribut, true);
+                nextDemand = playerCarTable.GetUpgradeDemand(CurrentCarID, carAttribut, false);
                 list.GetChildAt(index).asCom.GetChild("UPBtn").asButton.title = Global.SetNum(nextDemand.ToString());
                 // A level of 15 before the upgrade means the part is now at 16. The button then
                 // shows text 10272 and stops taking touches, as WindowUpdate does for any level
