@@ -121,6 +121,10 @@ public class JopPanel : BaseUi {
     public void UpdateListData(int index) {
         GComponent item = Items[index];
         NormalMission Data = MissionManager.Instance.NormalMissions[index];
+        // A refreshed row holds another mission: its name and tip follow it.
+        item.GetChild("TaskNameText").data = Data.NameId;
+        item.GetChild("TaskNameText").text = TableManager.Instance.LanguageTable.GetString(Data.NameId);
+        item.GetChild("Tip").text = TableManager.Instance.LanguageTable.GetString(Data.DecId).Replace("%d", Data.Quest.ToString());
 
         if (Data.IsCompleted) {
             // An index past the last child moves a completed task below the open ones.
@@ -335,7 +339,6 @@ public class JopPanel : BaseUi {
                     // When the refresh time has passed, the entry is replaced by the refreshed
                     // mission and the row is redrawn.
                     if (normalTaskDic[Items[i]].RefreshTime < Global.GetTime()) {
-                        MissionManager.Instance.RefreshNMission(normalTaskDic[Items[i]].Id);
                         normalTaskDic[Items[i]] = MissionManager.Instance.RefreshNMission(normalTaskDic[Items[i]].Id);
                         UpdateListData(i);
                     }
