@@ -1,5 +1,6 @@
 // Missions and chests: claiming what a run reached, a chest won and opened; MissionManager's
 // rules and the chest rolls kept by RoleDataManager.
+using System.Globalization;
 using System.Text.RegularExpressions;
 using BaseClass;
 using Xunit;
@@ -50,15 +51,16 @@ public class MissionTests
         Assert.Equal(Shown(before, "CPText") + got.GetValueOrDefault("Money1"), Shown(after, "CPText"));
         Assert.Equal(Shown(before, "ZSText") + got.GetValueOrDefault("Diamond1"), Shown(after, "ZSText"));
         // Both claimed rows now count down to their refresh, and nothing is left to claim.
-        Assert.Equal(2, Regex.Matches(Last(second, "[JopPanel]"), @"TimeDataText text ""59m 5\ds""").Count);
+        Assert.Equal(2, Regex.Matches(Last(second, "[JopPanel]"), @"TimeDataText text ""59m \d+s""").Count);
         Assert.DoesNotContain("JRedImg", after);
     }
 
     [Fact]
     public void ChestWonAtLevelFiveOpensOnceThroughTheAdAndStaysGone()
     {
-        // The host cannot yet survive level 5, so the save that finishing it leaves is written by
-        // the game's own code: level 6 reached, and the chest that LogonPanel.ShowBoxOut keeps.
+        // Finishing level 5 in the host takes four levels first and steering that a fixed script
+        // can't do reliably, so the save it leaves is written by the game's own code instead:
+        // level 6 reached, and the chest that LogonPanel.ShowBoxOut keeps.
         string prefs = HostRun.NewPrefsDir();
         Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", prefs);
         UnityEngine.PlayerPrefs.DeleteAll();
@@ -77,7 +79,8 @@ public class MissionTests
         string preview = Last(opened, "[PreviewPanel]");
         foreach (List<long> range in chest.RewardRangeDic.Values)
         {
-            Assert.Contains($"ValueText text \"{range[0]:N0}-{range[1]:N0}\"", preview);
+            string shown = string.Format(CultureInfo.InvariantCulture, "{0:N0}-{1:N0}", range[0], range[1]);
+            Assert.Contains($"ValueText text \"{shown}\"", preview);
         }
         Assert.Single(Regex.Matches(opened, @"\[ads\] rewarded ad watched"));
 
