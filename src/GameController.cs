@@ -366,7 +366,7 @@ public class GameController : MonoBehaviour, InputInterface
                 TimerController.Instance.TimeScale = 0.02f;
             }
             Singleton<UIManager>.Instance.CloseWindow(UiEnum.ChangeSceneMaskPanel);
-        });
+        }, false);
     }
 
     /// <summary>

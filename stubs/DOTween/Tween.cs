@@ -329,25 +329,26 @@ namespace DG.Tweening
         }
     }
 
+    // The one-axis moves write only their own axis, so they run beside other moves of the object.
     public static class ShortcutExtensions
     {
         public static TweenerCore<Vector3> DOMove(this Transform t, Vector3 endValue, float duration) =>
             DOTween.ForTransform(t, () => t.position, v => t.position = v, _ => endValue, duration, false);
 
         public static TweenerCore<Vector3> DOMoveX(this Transform t, float endValue, float duration) =>
-            DOTween.ForTransform(t, () => t.position, v => t.position = v, s => new Vector3(endValue, s.y, s.z), duration, false);
+            DOTween.ForTransform(t, () => t.position, v => t.position = new Vector3(v.x, t.position.y, t.position.z), s => new Vector3(endValue, s.y, s.z), duration, false);
 
         public static TweenerCore<Vector3> DOMoveY(this Transform t, float endValue, float duration) =>
-            DOTween.ForTransform(t, () => t.position, v => t.position = v, s => new Vector3(s.x, endValue, s.z), duration, false);
+            DOTween.ForTransform(t, () => t.position, v => t.position = new Vector3(t.position.x, v.y, t.position.z), s => new Vector3(s.x, endValue, s.z), duration, false);
 
         public static TweenerCore<Vector3> DOMoveZ(this Transform t, float endValue, float duration) =>
-            DOTween.ForTransform(t, () => t.position, v => t.position = v, s => new Vector3(s.x, s.y, endValue), duration, false);
+            DOTween.ForTransform(t, () => t.position, v => t.position = new Vector3(t.position.x, t.position.y, v.z), s => new Vector3(s.x, s.y, endValue), duration, false);
 
         public static TweenerCore<Vector3> DOLocalMoveX(this Transform t, float endValue, float duration) =>
-            DOTween.ForTransform(t, () => t.localPosition, v => t.localPosition = v, s => new Vector3(endValue, s.y, s.z), duration, false);
+            DOTween.ForTransform(t, () => t.localPosition, v => t.localPosition = new Vector3(v.x, t.localPosition.y, t.localPosition.z), s => new Vector3(endValue, s.y, s.z), duration, false);
 
         public static TweenerCore<Vector3> DOLocalMoveZ(this Transform t, float endValue, float duration) =>
-            DOTween.ForTransform(t, () => t.localPosition, v => t.localPosition = v, s => new Vector3(s.x, s.y, endValue), duration, false);
+            DOTween.ForTransform(t, () => t.localPosition, v => t.localPosition = new Vector3(t.localPosition.x, t.localPosition.y, v.z), s => new Vector3(s.x, s.y, endValue), duration, false);
 
         public static TweenerCore<Vector3> DORotate(this Transform t, Vector3 endValue, float duration) =>
             DOTween.ForTransform(t, () => t.eulerAngles, v => t.eulerAngles = v, _ => endValue, duration, true);
