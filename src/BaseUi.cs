@@ -17,13 +17,12 @@ public class BaseUi : Window
 
     private const float WaitTime = 0.25f;
 
-    private bool _isGetAll;
     private bool _isOpen;
     private bool _isHiding;
 
     /// <summary>
-    /// Shows the window (OnInit on the first time, then GetAllComponent once), then AddEvent,
-    /// SetText and AutoSetText.
+    /// Shows the window (OnInit on the first time), then GetAllComponent, AddEvent, SetText and
+    /// AutoSetText, so a reopened panel shows the current values (TopPanel's counts).
     /// </summary>
     public virtual void OpenPanel()
     {
@@ -44,11 +43,7 @@ public class BaseUi : Window
         {
             Show();
         }
-        if (!_isGetAll)
-        {
-            _isGetAll = true;
-            GetAllComponent();
-        }
+        GetAllComponent();
         AddEvent();
         SetText();
         AutoSetText();

@@ -74,6 +74,7 @@ public class GameController : MonoBehaviour, InputInterface
     {
         InitRoad();
         SetRoadIndex();
+        PlayerCar.SetActive(true);
         SetCarModel(Singleton<RoleDataManager>.Instance.CurCarId);
         Speed.MileScale = 1;
         Speed.SpeedScale = 1;
@@ -81,7 +82,6 @@ public class GameController : MonoBehaviour, InputInterface
         _runMiles = 0;
         NextSpecialTime = 0;
         Singleton<GameConfigManager>.Instance.CurGameState = GameState.Normal;
-        PlayerCar.SetActive(true);
         PlayerCar.transform.position = new Vector3(0, 0, 4.69f);
         PlayerCar.transform.rotation = Quaternion.identity;
         PlayerCar.GetComponent<Player>().ResetQuaternion();
