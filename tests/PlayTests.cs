@@ -28,7 +28,7 @@ public class PlayTests
     public void LevelOnePlayedToTheEndLeadsToTheMenuAtLevelTwoWithGoldAndRewards()
     {
         string output = HostRun.Run("wait 5; click GuideClickPanel SquareClick; wait 1; show; touch down; wait 10; show; scene; wait 10; show; wait 60; show; "
-            + "click ClearingPanel OnClick; wait 3; show; click CompletePanel CompletedWindow/OkBtn; wait 1; show");
+            + "click ClearingPanel OnClick; wait 0.5; show; wait 2.5; show; click CompletePanel CompletedWindow/OkBtn; wait 1; show");
         string[] shows = output.Split("[PlayingPanel]");
         Assert.Contains("[PreparePanel]", shows[0]);
         Assert.Contains("ItemList/2/BoostsText text \"Shield\"", shows[0]);
@@ -41,6 +41,7 @@ public class PlayTests
         Assert.Contains("[ClearingPanel]", shows[3]);
         Assert.Contains("DataWindow/GoldText text \"22\"", shows[3]);
         Assert.Contains("TipText text \"Tap to continue\"", shows[3]);
+        Assert.Contains("[LoadPanel]", shows[4]);
         Assert.Contains("CompletedWindow/RewardList/0/ValueText text \"100\"", output);
         string menu = Last(output, "LogonPanel");
         Assert.Contains("LevelText text \"Level 2\"", menu);
