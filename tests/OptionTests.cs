@@ -13,13 +13,14 @@ public class OptionTests
         string first = HostRun.Run("wait 3; click TopPanel OptionBth; wait 1; click OptionPanel OptionWindow/SoundsBtn; "
             + "click OptionPanel OptionWindow/LastOneBtn; wait 1; show", prefs);
         // English is the last of three languages: one step back is traditional Chinese, and the
-        // open menu's level text follows at once.
+        // open menu's level text and labels follow at once.
         Assert.Contains("LevelText text \"第1關\"", first);
+        Assert.Contains("startBtn button \"開始\"", first);
 
         string second = HostRun.Run("wait 3; click TopPanel OptionBth; wait 1; show", prefs);
         Assert.Contains("LevelText text \"第1關\"", second);
-        Assert.Contains("OptionWindow/SoundsBtn button \"Sound\"\n", second);
-        Assert.Contains("OptionWindow/MusicBtn button \"Music\" selected", second);
+        Assert.Contains("OptionWindow/SoundsBtn button \"音效\"\n", second);
+        Assert.Contains("OptionWindow/MusicBtn button \"音樂\" selected", second);
     }
 
     [Fact]
