@@ -48,7 +48,7 @@ public class UpgradeTests
     [Fact]
     public void WorkshopConfirmOrRowTapSpendsGoldAndRaisesLevelOnceATapShortGoldOpensGoShop()
     {
-        string output = HostRun.Run("wait 5; click LogonPanel WSBtn; wait 1; show; "
+        string output = HostRun.Run("wait 5; click LogonPanel WSBtn; wait 1; click WorkShopPanel ItemList/0/HelpBtn; wait 0.5; show; "
             + "sleep 2; click WorkShopPanel ItemList/0/ConfirmBtn; wait 0.1; click WorkShopPanel ItemList/0/ConfirmBtn; wait 2; show; sleep 1; "
             + "click WorkShopPanel ItemList/0; wait 2; show; sleep 1; "
             + "click WorkShopPanel ItemList/3/ConfirmBtn; wait 2; show",
@@ -56,6 +56,8 @@ public class UpgradeTests
         string[] s = Shows(output);
         Assert.Equal(4, s.Length);
         Assert.Contains("ItemList/0/ItemText text \"Power Shot\"", s[0]);
+        Assert.Contains("ItemList/0/HelpTip/TipText text \"Extra bullets", s[0]);
+        Assert.DoesNotContain("ItemList/1/HelpTip", s[0]);
         Assert.Contains("ItemList/0/LevelProgressBar progress 0/10\n  ItemList/0/ConfirmBtn button \"300\"", s[0]);
         Assert.Contains("ItemList/3/ItemText text \"Nitro\"", s[0]);
         Assert.Contains("ItemList/4/UnlockWindow/UnlockLevelText text \"Level 10\"", s[0]);

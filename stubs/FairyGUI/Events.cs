@@ -57,7 +57,7 @@ namespace FairyGUI
     public class EventListener
     {
         private readonly EventDispatcher _owner;
-        // Both callback shapes in the order they were added.
+        // Both callback shapes, each in the order it was added.
         private readonly List<Delegate> _callbacks = new List<Delegate>();
 
         public EventListener(EventDispatcher owner, string type)
@@ -112,15 +112,20 @@ namespace FairyGUI
         internal void Fire(EventContext context)
         {
             context.sender = _owner;
-            foreach (Delegate callback in _callbacks.ToArray())
+            // As in the library, the callbacks that take the context run before those that don't.
+            Delegate[] callbacks = _callbacks.ToArray();
+            foreach (Delegate callback in callbacks)
             {
                 if (callback is EventCallback1 withContext)
                 {
                     withContext(context);
                 }
-                else
+            }
+            foreach (Delegate callback in callbacks)
+            {
+                if (callback is EventCallback0 plain)
                 {
-                    ((EventCallback0)callback)();
+                    plain();
                 }
             }
         }

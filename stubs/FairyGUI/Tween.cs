@@ -140,10 +140,30 @@ namespace FairyGUI
         public bool playing { get; private set; }
         public bool invalidateBatchingEveryFrame;
 
+        // Visibility keys: each target is shown or hidden when the play reaches its time.
+        private readonly List<(float time, GObject target, bool visible)> _keys = new List<(float, GObject, bool)>();
+        private float _played;
+
         internal Transition(string name, float duration)
         {
             this.name = name;
             _duration = duration;
+        }
+
+        internal void AddKey(float time, GObject target, bool visible)
+        {
+            _keys.Add((time, target, visible));
+        }
+
+        private void ApplyKeys(float from, float to)
+        {
+            foreach (var key in _keys)
+            {
+                if (key.time >= from && key.time <= to)
+                {
+                    key.target.visible = key.visible;
+                }
+            }
         }
 
         public void Play()
@@ -170,7 +190,9 @@ namespace FairyGUI
             _onComplete = onComplete;
             _timesLeft = times;
             _left = delay + once;
+            _played = startTime - delay;
             playing = true;
+            ApplyKeys(startTime, _played);
             int id = ++_playId;
             Ticker.Add(() =>
             {
@@ -179,6 +201,7 @@ namespace FairyGUI
                     return false;
                 }
                 _left -= Time.deltaTime;
+                ApplyKeys(_played + 1e-4f, _played += Time.deltaTime);
                 if (_left > 1e-4f)
                 {
                     return true;
@@ -211,6 +234,10 @@ namespace FairyGUI
             }
             playing = false;
             _playId++;
+            if (setToComplete)
+            {
+                ApplyKeys(_played + 1e-4f, _duration);
+            }
             PlayCompleteCallback callback = _onComplete;
             _onComplete = null;
             if (processCallback)

@@ -153,7 +153,16 @@ namespace FairyGUI
                 foreach (JsonElement t in transitions.EnumerateArray())
                 {
                     float duration = t.TryGetProperty("duration", out JsonElement d) ? d.GetSingle() : 0;
-                    com._transitions.Add(new Transition(Str(t, "name"), duration));
+                    Transition transition = new Transition(Str(t, "name"), duration);
+                    if (t.TryGetProperty("keys", out JsonElement keys))
+                    {
+                        // {"time":0,"target":"HelpTip","visible":true}: the child's visibility at that time.
+                        foreach (JsonElement k in keys.EnumerateArray())
+                        {
+                            transition.AddKey(k.GetProperty("time").GetSingle(), com.GetChild(Str(k, "target")), k.GetProperty("visible").GetBoolean());
+                        }
+                    }
+                    com._transitions.Add(transition);
                 }
             }
             if (com is GList || (def.TryGetProperty("scroll", out JsonElement scroll) && scroll.GetBoolean()))
