@@ -1,6 +1,5 @@
 // Missions and chests: claiming what a run reached, a chest won and opened; MissionManager's
 // rules and the chest rolls kept by RoleDataManager.
-using System.Globalization;
 using System.Text.RegularExpressions;
 using BaseClass;
 using Xunit;
@@ -58,38 +57,43 @@ public class MissionTests
     [Fact]
     public void ChestWonAtLevelFiveOpensOnceThroughTheAdAndStaysGone()
     {
-        // Finishing level 5 in the host takes four levels first and steering that a fixed script
-        // can't do reliably, so the save it leaves is written by the game's own code instead:
-        // level 6 reached, and the chest that LogonPanel.ShowBoxOut keeps.
-        string prefs = HostRun.NewPrefsDir();
-        Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", prefs);
-        UnityEngine.PlayerPrefs.DeleteAll();
-        Fixture.GameData();
-        RoleDataManager.Instance.ChestDataDic.Clear();
-        RoleDataManager.Instance.CurLevel = 6;
-        RoleDataManager.Instance.AddChestData("700000");
-        ChestData chest = RoleDataManager.Instance.GetChestData(0)[0];
+        // A player at level 5, saved by the game's own code: gems for the revives, missions as a
+        // start makes them, and the missions guide seen (it would come before the chest).
+        string prefs = Environment.GetEnvironmentVariable("PLAYERPREFS_DIR");
+        RoleDataManager.Instance.CurLevel = 5;
+        RoleDataManager.Instance.Diamond = 200;
+        UnityEngine.Random.InitState(1);
+        _missions.NormalMissions = new List<NormalMission>();
+        _missions.CurSpecialMission = null;
+        _missions.Init();
+        GuideManager.Instance.SetGuideState(GuideId.MissionComplete, true);
         LocalDataTool.SaveData();
 
-        string opened = HostRun.Run("wait 5; show; click LogonPanel ChestList/0; wait 1; show; " +
-            "click PreviewPanel PreviewWindow/OpenBtn; wait 0.5; show; wait 3; show", prefs);
-        string before = opened.Substring(0, opened.IndexOf("[PreviewPanel]"));
+        // The rating asked at level 5 is put off; the car breaks down now and then on the way and
+        // is revived for gems (a tap with no revive offered does nothing).
+        string revives = string.Concat(Enumerable.Repeat("; wait 2; click ResurgencePanel ResurgenceBtn", 75));
+        string run = HostRun.Run("wait 5; click RatePanel CloseBtn; click LogonPanel startBtn; wait 1; touch down" + revives +
+            "; click ClearingPanel OnClick; wait 5; click CompletePanel CompletedWindow/OkBtn; wait 3; show; " +
+            "click LogonPanel ChestList/0; wait 1; show; click PreviewPanel PreviewWindow/OpenBtn; wait 0.5; show; wait 3; show", prefs);
+        Assert.Contains("[analytics] FinishLevel 5", run);
+        string before = run.Substring(0, run.IndexOf("[PreviewPanel]"));
+        Assert.Contains("LevelText text \"Level 6\"", before);
         Assert.Contains("ChestList/0 button \"x1\"", before);
-        Assert.Contains("ChestList/0/icon loader Giftbox_1000", before);
-        string preview = Last(opened, "[PreviewPanel]");
-        foreach (List<long> range in chest.RewardRangeDic.Values)
-        {
-            string shown = string.Format(CultureInfo.InvariantCulture, "{0:N0}-{1:N0}", range[0], range[1]);
-            Assert.Contains($"ValueText text \"{shown}\"", preview);
-        }
-        Assert.Single(Regex.Matches(opened, @"\[ads\] rewarded ad watched"));
+        Assert.Matches(@"ChestList/0/icon loader Giftbox_\d+", before);
+        Assert.Single(Regex.Matches(run, @"\[ads\] rewarded ad watched"));
 
-        Dictionary<string, long> got = Acquired(opened);
-        Assert.Equal(chest.ChestDataDic["50001"], got["Money1"]);
-        Assert.Equal(chest.ChestDataDic["50004"], got["Gasoline1"]);
-        string after = Last(opened, "[LogonPanel]");
-        Assert.Equal(Shown(before, "CPText") + got["Money1"], Shown(after, "CPText"));
-        Assert.Equal(Shown(before, "GLText") + got["Gasoline1"], Shown(after, "GLText"));
+        // What came in is what the chest rolled within the ranges the preview showed.
+        Dictionary<string, long> got = Acquired(run);
+        Assert.NotEmpty(got);
+        MatchCollection ranges = Regex.Matches(Last(run, "[PreviewPanel]"), @"RDList/(\d+)/Icon loader (\w+)\s+PreviewWindow/RDList/\1/ValueText text ""([\d,]+)-([\d,]+)""");
+        Assert.Equal(ranges.Select(m => m.Groups[2].Value).Order(), got.Keys.Order());
+        foreach (Match range in ranges)
+        {
+            Assert.InRange(got[range.Groups[2].Value], long.Parse(range.Groups[3].Value.Replace(",", "")), long.Parse(range.Groups[4].Value.Replace(",", "")));
+        }
+        string after = Last(run, "[LogonPanel]");
+        Assert.Equal(Shown(before, "CPText") + got.GetValueOrDefault("Money1"), Shown(after, "CPText"));
+        Assert.Equal(Shown(before, "ZSText") + got.GetValueOrDefault("Diamond1"), Shown(after, "ZSText"));
         Assert.DoesNotContain("ChestList/0", after);
 
         string restarted = HostRun.Run("wait 5; show", prefs);
