@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace FairyGUI
 {
-    public class DisplayObject : EventDispatcher
+    public class DisplayObject
     {
     }
 
@@ -22,14 +22,12 @@ namespace FairyGUI
         public GameObject wrapTarget { get; set; }
     }
 
+    // Nothing is drawn: a texture keeps nothing, an image only the fields the code sets.
     public class NTexture
     {
         public NTexture(Texture texture)
         {
-            nativeTexture = texture;
         }
-
-        public Texture nativeTexture { get; }
     }
 
     public class Image : DisplayObject
@@ -37,40 +35,16 @@ namespace FairyGUI
         public Vector2 pivot;
         public NTexture texture;
         public Material material;
-        public float scaleX = 1, scaleY = 1;
 
         public void SetScale(float sx, float sy)
         {
-            scaleX = sx;
-            scaleY = sy;
         }
     }
 
-    // A scene component showing one package component as `ui`. Set packageName and componentName (the
-    // package added first) and `ui` is made on first use or by CreateUI(); or assign `ui` directly.
+    // A scene component showing a component as `ui`; the host builds and assigns it.
     public class UIPanel : MonoBehaviour
     {
-        public string packageName;
-        public string componentName;
-        private GComponent _ui;
-
-        public GComponent ui
-        {
-            get
-            {
-                if (_ui == null && !string.IsNullOrEmpty(packageName) && !string.IsNullOrEmpty(componentName))
-                {
-                    CreateUI();
-                }
-                return _ui;
-            }
-            set => _ui = value;
-        }
-
-        public void CreateUI()
-        {
-            _ui = UIPackage.CreateObject(packageName, componentName).asCom;
-        }
+        public GComponent ui;
     }
 
     // Follows a finger on the host: delta is the change since the last move, from Input.mousePosition
@@ -84,13 +58,11 @@ namespace FairyGUI
 
         public SwipeGesture(GObject host)
         {
-            this.host = host;
             host.onTouchBegin.Add(TouchBegin);
             host.onTouchMove.Add(TouchMove);
             host.onTouchEnd.Add(TouchEnd);
         }
 
-        public GObject host { get; }
         public EventListener onMove => GetListener("onMove");
         public EventListener onEnd => GetListener("onEnd");
 

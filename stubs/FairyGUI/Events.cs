@@ -7,7 +7,6 @@ namespace FairyGUI
     public delegate void EventCallback0();
     public delegate void EventCallback1(EventContext context);
     public delegate void PlayCompleteCallback();
-    public delegate void TimerCallback(object param);
     public delegate void GTweenCallback();
     public delegate void ListItemRenderer(int index, GObject item);
 
@@ -35,7 +34,7 @@ namespace FairyGUI
             }
             if (!_listeners.TryGetValue(type, out EventListener listener))
             {
-                listener = new EventListener(this, type);
+                listener = new EventListener(this);
                 _listeners[type] = listener;
             }
             return listener;
@@ -60,13 +59,10 @@ namespace FairyGUI
         // Both callback shapes, each in the order it was added.
         private readonly List<Delegate> _callbacks = new List<Delegate>();
 
-        public EventListener(EventDispatcher owner, string type)
+        internal EventListener(EventDispatcher owner)
         {
             _owner = owner;
-            this.type = type;
         }
-
-        public string type { get; }
 
         // Adding a callback again moves it to the end, so it still runs once.
         public void Add(EventCallback0 callback)
@@ -91,22 +87,15 @@ namespace FairyGUI
             _callbacks.Remove(callback);
         }
 
-        public void Clear()
+        internal void Clear()
         {
             _callbacks.Clear();
         }
 
-        // Runs the listeners of this object only (no bubbling); true when one stopped propagation.
-        public bool Call()
+        // Runs the listeners of this object only (no bubbling).
+        public void Call()
         {
-            return Call(null);
-        }
-
-        public bool Call(object data)
-        {
-            EventContext context = new EventContext { data = data };
-            Fire(context);
-            return context._stopsPropagation;
+            Fire(new EventContext());
         }
 
         internal void Fire(EventContext context)

@@ -27,7 +27,7 @@ namespace FairyGUI
                 SetChildIndex(child, index);
                 return child;
             }
-            child.RemoveFromParent();
+            child.parent?.RemoveChild(child);
             _children.Insert(InsertPosition(child, index), child);
             child.parent = this;
             ChildrenChanged();
@@ -44,7 +44,6 @@ namespace FairyGUI
             _children.Remove(child);
             child.parent = null;
             ChildrenChanged();
-            child.RemovedFromParent();
             return child;
         }
 
@@ -147,29 +146,15 @@ namespace FairyGUI
 
     public class GButton : GComponent
     {
-        private string _title;
-
         public bool selected;
         // A check button flips `selected` when tapped (package key "mode": "check").
         internal bool checkMode;
 
-        // Kept in the `title` child when there is one.
+        // Kept in the `title` child (a package button always has one).
         public string title
         {
-            get
-            {
-                GObject titleObject = GetChild("title");
-                return titleObject != null ? titleObject.text : _title;
-            }
-            set
-            {
-                _title = value;
-                GObject titleObject = GetChild("title");
-                if (titleObject != null)
-                {
-                    titleObject.text = value;
-                }
-            }
+            get => GetChild("title").text;
+            set => GetChild("title").text = value;
         }
 
         public override string text
@@ -183,7 +168,7 @@ namespace FairyGUI
     {
         private readonly Dictionary<string, Stack<GObject>> _pool = new Dictionary<string, Stack<GObject>>();
 
-        public string defaultItem;
+        internal string defaultItem;
         public ListItemRenderer itemRenderer;
         // Items are laid out in one column, or one row (package key "layout": "row").
         internal bool horizontal;
@@ -326,14 +311,13 @@ namespace FairyGUI
         }
     }
 
-    public class Controller : EventDispatcher
+    // Pages are not modelled: a controller only has its name.
+    public class Controller
     {
         public string name;
-        public int selectedIndex;
 
         public void SetSelectedIndex(int value)
         {
-            selectedIndex = value;
         }
     }
 
@@ -355,8 +339,7 @@ namespace FairyGUI
         public EventListener onScrollEnd => GetListener("onScrollEnd");
 
         public float posX => _posX;
-        public float posY => _posY;
-        public float percY => OverlapY() == 0 ? 0 : _posY / OverlapY();
+        internal float percY => OverlapY() == 0 ? 0 : _posY / OverlapY();
 
         public void SetPosX(float value, bool ani)
         {

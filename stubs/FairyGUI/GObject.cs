@@ -12,10 +12,7 @@ namespace FairyGUI
         public float alpha = 1;
         public float rotation;
 
-        private string _text;
-        private bool _visible = true;
-        private float _x, _y, _z;
-        private float _width, _height;
+        private float _z;
         private float _scaleX = 1, _scaleY = 1;
         private int _sortingOrder;
         private DisplayObject _displayObject;
@@ -29,63 +26,25 @@ namespace FairyGUI
 
         public GComponent parent { get; internal set; }
 
-        public virtual string text
-        {
-            get => _text;
-            set => _text = value;
-        }
+        // The next one up: the parent, or the loader showing this component.
+        internal GObject owner => (GObject)parent ?? loaderOwner;
 
-        public bool visible
-        {
-            get => _visible;
-            set => _visible = value;
-        }
-
-        public float x
-        {
-            get => _x;
-            set => _x = value;
-        }
-
-        public float y
-        {
-            get => _y;
-            set => _y = value;
-        }
+        public virtual string text { get; set; }
+        public bool visible { get; set; } = true;
+        public float x { get; set; }
+        public float y { get; set; }
+        public float width { get; set; }
+        public float height { get; set; }
 
         public Vector3 position
         {
-            get => new Vector3(_x, _y, _z);
+            get => new Vector3(x, y, _z);
             set
             {
-                _x = value.x;
-                _y = value.y;
+                x = value.x;
+                y = value.y;
                 _z = value.z;
             }
-        }
-
-        public float width
-        {
-            get => _width;
-            set => _width = value;
-        }
-
-        public float height
-        {
-            get => _height;
-            set => _height = value;
-        }
-
-        public float scaleX
-        {
-            get => _scaleX;
-            set => _scaleX = value;
-        }
-
-        public float scaleY
-        {
-            get => _scaleY;
-            set => _scaleY = value;
         }
 
         // Non-zero orders are drawn after the zero ones, in ascending order.
@@ -124,14 +83,17 @@ namespace FairyGUI
         public EventListener onTouchMove => GetListener("onTouchMove");
         public EventListener onTouchEnd => GetListener("onTouchEnd");
 
-        // Shown on screen: itself, its group and every parent visible.
+        // Visible itself and in its group.
+        internal bool shownHere => visible && (group == null || group.visible);
+
+        // Shown on screen: itself and every owner up the tree.
         internal bool shownInTree
         {
             get
             {
-                for (GObject o = this; o != null; o = o.parent ?? (GObject)o.loaderOwner)
+                for (GObject o = this; o != null; o = o.owner)
                 {
-                    if (!o.visible || (o.group != null && !o.group.visible))
+                    if (!o.shownHere)
                     {
                         return false;
                     }
@@ -154,8 +116,8 @@ namespace FairyGUI
 
         public void SetScale(float sx, float sy)
         {
-            scaleX = sx;
-            scaleY = sy;
+            _scaleX = sx;
+            _scaleY = sy;
         }
 
         // Centre in the parent (or the root when it has none).
@@ -165,20 +127,15 @@ namespace FairyGUI
             SetXY((int)((area.width - width) / 2), (int)((area.height - height) / 2));
         }
 
-        public void RemoveFromParent()
-        {
-            parent?.RemoveChild(this);
-        }
-
         // A local point in root coordinates: each level's scale and offset, up to the given root.
         public Vector2 LocalToRoot(Vector2 pt, GRoot r)
         {
             float px = pt.x;
             float py = pt.y;
-            for (GObject o = this; o != null && o != r; o = o.parent ?? (GObject)o.loaderOwner)
+            for (GObject o = this; o != null && o != r; o = o.owner)
             {
-                px = px * o.scaleX + o.x;
-                py = py * o.scaleY + o.y;
+                px = px * o._scaleX + o.x;
+                py = py * o._scaleY + o.y;
             }
             return new Vector2(px, py);
         }
@@ -197,15 +154,11 @@ namespace FairyGUI
 
         public GTweener TweenScale(Vector2 endValue, float duration)
         {
-            float sx = scaleX, sy = scaleY;
+            float sx = _scaleX, sy = _scaleY;
             return new GTweener(duration, p => SetScale(sx + (endValue.x - sx) * p, sy + (endValue.y - sy) * p));
         }
 
         internal virtual void AddedToParent()
-        {
-        }
-
-        internal virtual void RemovedFromParent()
         {
         }
     }

@@ -1,4 +1,4 @@
-// Stand-in for FairyGUI's timed parts: GTweener, EaseType, Transition, Timers, all driven by the engine's frame loop.
+// Stand-in for FairyGUI's timed parts: GTweener, EaseType, Transition, all driven by the engine's frame loop.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -16,15 +16,14 @@ namespace FairyGUI
     internal static class Ticker
     {
         private static readonly List<Func<bool>> _steps = new List<Func<bool>>();
-        private static bool _hooked;
+
+        static Ticker()
+        {
+            PlayerLoop.AddUpdate(Frame);
+        }
 
         internal static void Add(Func<bool> step)
         {
-            if (!_hooked)
-            {
-                _hooked = true;
-                PlayerLoop.AddUpdate(Frame);
-            }
             _steps.Add(step);
         }
 
@@ -127,7 +126,7 @@ namespace FairyGUI
         }
     }
 
-    // A named animation of a component; only its length is kept, nothing is animated.
+    // A named animation of a component: it takes its length, and shows or hides targets on the way.
     public class Transition
     {
         private readonly float _duration;
@@ -135,9 +134,9 @@ namespace FairyGUI
         private float _left;
         private int _timesLeft;
         private int _playId;
+        private bool _playing;
 
         public string name { get; }
-        public bool playing { get; private set; }
         public bool invalidateBatchingEveryFrame;
 
         // Visibility keys: each target is shown or hidden when the play reaches its time.
@@ -191,12 +190,12 @@ namespace FairyGUI
             _timesLeft = times;
             _left = delay + once;
             _played = startTime - delay;
-            playing = true;
+            _playing = true;
             ApplyKeys(startTime, _played);
             int id = ++_playId;
             Ticker.Add(() =>
             {
-                if (id != _playId || !playing)
+                if (id != _playId || !_playing)
                 {
                     return false;
                 }
@@ -228,11 +227,11 @@ namespace FairyGUI
 
         public void Stop(bool setToComplete, bool processCallback)
         {
-            if (!playing)
+            if (!_playing)
             {
                 return;
             }
-            playing = false;
+            _playing = false;
             _playId++;
             if (setToComplete)
             {
@@ -244,64 +243,6 @@ namespace FairyGUI
             {
                 callback?.Invoke();
             }
-        }
-    }
-
-    public class Timers
-    {
-        private static Timers _inst;
-        private readonly Dictionary<TimerCallback, Entry> _entries = new Dictionary<TimerCallback, Entry>();
-
-        private class Entry
-        {
-            public float Interval;
-            public int Repeat;
-            public object Param;
-            public float Elapsed;
-        }
-
-        public static Timers inst => _inst ??= new Timers();
-
-        public void Add(float interval, int repeat, TimerCallback callback)
-        {
-            Add(interval, repeat, callback, null);
-        }
-
-        // repeat 0 runs until removed; interval 0 runs every frame. Adding again restarts it.
-        public void Add(float interval, int repeat, TimerCallback callback, object callbackParam)
-        {
-            Entry entry = new Entry { Interval = interval, Repeat = repeat, Param = callbackParam };
-            _entries[callback] = entry;
-            Ticker.Add(() =>
-            {
-                if (!_entries.TryGetValue(callback, out Entry current) || current != entry)
-                {
-                    return false;
-                }
-                entry.Elapsed += Time.deltaTime;
-                if (entry.Elapsed + 1e-4f < entry.Interval)
-                {
-                    return true;
-                }
-                entry.Elapsed = 0;
-                bool last = entry.Repeat > 0 && --entry.Repeat == 0;
-                if (last)
-                {
-                    _entries.Remove(callback);
-                }
-                callback(entry.Param);
-                return !last;
-            });
-        }
-
-        public void AddUpdate(TimerCallback callback)
-        {
-            Add(0, 0, callback, null);
-        }
-
-        public void Remove(TimerCallback callback)
-        {
-            _entries.Remove(callback);
         }
     }
 }

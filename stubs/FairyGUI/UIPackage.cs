@@ -11,8 +11,6 @@ namespace FairyGUI
         private static readonly Dictionary<string, UIPackage> _packages = new Dictionary<string, UIPackage>();
         private readonly Dictionary<string, JsonElement> _components = new Dictionary<string, JsonElement>();
 
-        public string name { get; private set; }
-
         // path is "FairyGui/<Package>" under the program's Resources folder; adding a package again is harmless.
         public static UIPackage AddPackage(string assetPath)
         {
@@ -27,13 +25,13 @@ namespace FairyGUI
                 throw new FileNotFoundException("FairyGUI: package not found: " + file);
             }
             JsonElement root = JsonDocument.Parse(File.ReadAllText(file)).RootElement;
-            UIPackage pkg = new UIPackage { name = root.TryGetProperty("name", out JsonElement n) ? n.GetString() : key };
+            UIPackage pkg = new UIPackage();
             foreach (JsonProperty comp in root.GetProperty("components").EnumerateObject())
             {
                 pkg._components[comp.Name] = comp.Value;
             }
             _packages[key] = pkg;
-            _packages[pkg.name] = pkg;
+            _packages[root.TryGetProperty("name", out JsonElement n) ? n.GetString() : key] = pkg;
             return pkg;
         }
 
@@ -52,13 +50,13 @@ namespace FairyGUI
             {
                 throw new InvalidOperationException("FairyGUI: no component " + resName + " in package " + pkgName);
             }
-            GObject obj = NewObject(Str(def, "type") ?? "component", def, pkg.name);
-            obj.resourceURL = GetItemURL(pkg.name, resName);
+            GObject obj = NewObject(Str(def, "type") ?? "component", def);
+            obj.resourceURL = GetItemURL(pkgName, resName);
             Apply(obj, def);
             return obj;
         }
 
-        public static GObject CreateObjectFromURL(string url)
+        internal static GObject CreateObjectFromURL(string url)
         {
             SplitURL(url, out string pkgName, out string resName);
             return CreateObject(pkgName, resName);
@@ -82,16 +80,16 @@ namespace FairyGUI
             return slash >= 0;
         }
 
-        private static GObject BuildChild(JsonElement def, string pkgName)
+        private static GObject BuildChild(JsonElement def)
         {
             string src = Str(def, "src");
-            GObject obj = src != null ? CreateObjectFromURL(src) : NewObject(Str(def, "type") ?? "component", def, pkgName);
+            GObject obj = src != null ? CreateObjectFromURL(src) : NewObject(Str(def, "type") ?? "component", def);
             Apply(obj, def);
             return obj;
         }
 
         // The object of that type with its children, controllers, transitions and scroll pane.
-        private static GObject NewObject(string type, JsonElement def, string pkgName)
+        private static GObject NewObject(string type, JsonElement def)
         {
             GObject obj;
             switch (type)
@@ -115,7 +113,7 @@ namespace FairyGUI
             {
                 foreach (JsonElement childDef in children.EnumerateArray())
                 {
-                    com.AddChild(BuildChild(childDef, pkgName));
+                    com.AddChild(BuildChild(childDef));
                 }
                 foreach (JsonElement childDef in children.EnumerateArray())
                 {

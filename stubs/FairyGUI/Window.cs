@@ -1,5 +1,6 @@
 // Stand-in for FairyGUI's Window, GRoot (plus the host's DescribeScreen and Tap), Stage and UIConfig.
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 
@@ -16,35 +17,23 @@ namespace FairyGUI
         public GComponent contentPane
         {
             get => _contentPane;
+            // Set once, in OnInit.
             set
             {
-                if (_contentPane == value)
-                {
-                    return;
-                }
-                if (_contentPane != null)
-                {
-                    RemoveChild(_contentPane);
-                }
                 _contentPane = value;
-                if (value != null)
-                {
-                    AddChild(value);
-                    SetSize(value.width, value.height);
-                }
+                AddChild(value);
+                SetSize(value.width, value.height);
             }
         }
 
-        public bool isShowing => parent != null;
-
         public void Show()
         {
-            GRoot.inst.ShowWindow(this);
+            GRoot.inst.AddChild(this);
         }
 
         public void Hide()
         {
-            if (isShowing)
+            if (parent != null)
             {
                 DoHideAnimation();
             }
@@ -52,35 +41,15 @@ namespace FairyGUI
 
         public void HideImmediately()
         {
-            GRoot.inst.HideWindowImmediately(this);
-        }
-
-        // Runs OnInit the first time only.
-        public void Init()
-        {
-            if (_inited)
-            {
-                return;
-            }
-            _inited = true;
-            OnInit();
+            GRoot.inst.RemoveChild(this);
         }
 
         protected virtual void OnInit()
         {
         }
 
-        protected virtual void OnShown()
-        {
-        }
-
-        protected virtual void OnHide()
-        {
-        }
-
         protected virtual void DoShowAnimation()
         {
-            OnShown();
         }
 
         protected virtual void DoHideAnimation()
@@ -93,15 +62,20 @@ namespace FairyGUI
         {
         }
 
+        // OnInit the first time only.
         internal override void AddedToParent()
         {
-            Init();
+            if (!_inited)
+            {
+                _inited = true;
+                OnInit();
+            }
             if (!_updating)
             {
                 _updating = true;
                 Ticker.Add(() =>
                 {
-                    if (!isShowing)
+                    if (parent == null)
                     {
                         _updating = false;
                         return false;
@@ -112,16 +86,10 @@ namespace FairyGUI
             }
             DoShowAnimation();
         }
-
-        internal override void RemovedFromParent()
-        {
-            OnHide();
-        }
     }
 
     public class GRoot : GComponent
     {
-        private static GRoot _inst;
         private static readonly Regex AutoName = new Regex("^n[0-9]+$");
 
         private GRoot()
@@ -130,20 +98,7 @@ namespace FairyGUI
             SetSize(750, 1624);
         }
 
-        public static GRoot inst => _inst ??= new GRoot();
-
-        public void ShowWindow(Window win)
-        {
-            AddChild(win);
-        }
-
-        public void HideWindowImmediately(Window win)
-        {
-            if (win.parent == this)
-            {
-                RemoveChild(win);
-            }
-        }
+        public static GRoot inst { get; } = new GRoot();
 
         // Stand-in's own, for the host: each shown window in draw order as "[Name]", then one line per
         // visible named descendant: "  path type" plus "text" (texts, buttons), "selected",
@@ -167,15 +122,7 @@ namespace FairyGUI
         // onClickItem for its item, unless a listener stops propagation. Null on success, else the error.
         public string Tap(string windowName, string path)
         {
-            Window win = null;
-            GObject[] children = GetChildren();
-            for (int i = children.Length - 1; i >= 0 && win == null; i--)
-            {
-                if (children[i] is Window w && w.name == windowName)
-                {
-                    win = w;
-                }
-            }
+            Window win = GetChildren().LastOrDefault(c => c is Window && c.name == windowName) as Window;
             if (win == null)
             {
                 return "no window " + windowName;
@@ -193,7 +140,7 @@ namespace FairyGUI
             }
             // A finger on a loader lands on its content.
             target = (target as GLoader)?.component ?? target;
-            for (GObject o = target; o != null; o = o.parent ?? (GObject)o.loaderOwner)
+            for (GObject o = target; o != null; o = o.owner)
             {
                 if (!o.touchable)
                 {
@@ -205,7 +152,7 @@ namespace FairyGUI
                 return walked + " is hidden";
             }
             EventContext context = new EventContext();
-            for (GObject o = target; o != null; o = o.parent ?? (GObject)o.loaderOwner)
+            for (GObject o = target; o != null; o = o.owner)
             {
                 if (o is GButton button && button.checkMode)
                 {
@@ -244,13 +191,13 @@ namespace FairyGUI
 
         private static void Describe(GComponent com, string prefix, StringBuilder sb)
         {
+            bool isItem = com is GList;
             GObject[] children = com.GetChildren();
             for (int i = 0; i < children.Length; i++)
             {
                 GObject c = children[i];
-                bool isItem = com is GList;
                 string seg = isItem ? i.ToString() : c.name;
-                if (!c.visible || (c.group != null && !c.group.visible) || string.IsNullOrEmpty(seg))
+                if (!c.shownHere || string.IsNullOrEmpty(seg))
                 {
                     continue;
                 }
