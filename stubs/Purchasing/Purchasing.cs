@@ -1,14 +1,11 @@
 // Stands in for Unity IAP (UnityEngine.Purchasing): reads the catalog from data and answers every purchase unpaid.
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
 
 namespace UnityEngine.Purchasing
 {
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
     }
 
     public enum PurchaseFailureReason
@@ -19,7 +16,6 @@ namespace UnityEngine.Purchasing
     public enum PurchaseProcessingResult
     {
         Complete,
-        Pending,
     }
 
     public interface IExtensionProvider
@@ -68,17 +64,10 @@ namespace UnityEngine.Purchasing
     public class ProductCatalogItem
     {
         public string id;
-
-        public override string ToString()
-        {
-            return id;
-        }
     }
 
-    /// <summary>
-    /// The products read from Resources/Store/ProductCatalog.json (its "allProducts" ids).
-    /// </summary>
-    public class ProductCatalog
+    // The products of Resources/Store/ProductCatalog.json, read as an asset.
+    public class ProductCatalog : Object
     {
         public List<ProductCatalogItem> allProducts = new List<ProductCatalogItem>();
 
@@ -89,26 +78,13 @@ namespace UnityEngine.Purchasing
 
         public static ProductCatalog LoadDefaultCatalog()
         {
-            var catalog = new ProductCatalog();
-            var path = Path.Combine(AppContext.BaseDirectory, "Resources", "Store", "ProductCatalog.json");
-            if (File.Exists(path))
-            {
-                using var doc = JsonDocument.Parse(File.ReadAllText(path));
-                foreach (var item in doc.RootElement.GetProperty("allProducts").EnumerateArray())
-                {
-                    catalog.allProducts.Add(new ProductCatalogItem { id = item.GetProperty("id").GetString() });
-                }
-            }
+            var catalog = Resources.Load<ProductCatalog>("Store/ProductCatalog") ?? new ProductCatalog();
             Console.WriteLine("[store] catalog of " + catalog.allProducts.Count + " products");
             return catalog;
         }
     }
 
-    public interface IPurchasingModule
-    {
-    }
-
-    public class StandardPurchasingModule : IPurchasingModule
+    public class StandardPurchasingModule
     {
         public static StandardPurchasingModule Instance()
         {
@@ -120,7 +96,7 @@ namespace UnityEngine.Purchasing
     {
         internal readonly List<string> Ids = new List<string>();
 
-        public static ConfigurationBuilder Instance(IPurchasingModule module)
+        public static ConfigurationBuilder Instance(StandardPurchasingModule module)
         {
             return new ConfigurationBuilder();
         }
@@ -139,10 +115,8 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        /// <summary>
-        /// Stand-in's own switch, for tests only: when true, purchases are paid and
-        /// ProcessPurchase runs. The host never sets it.
-        /// </summary>
+        // Stand-in's own switch, for tests only: when true, purchases are paid and ProcessPurchase
+        // runs. The host never sets it.
         public static bool PayForTests;
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
