@@ -17,9 +17,7 @@ namespace XchangeAd
         {
         }
 
-        /// <summary>
-        /// Reports the ad watched and calls back with true on the next frame.
-        /// </summary>
+        // Reports the ad watched and calls back with true on the next frame.
         public void ShowRewardedAd(Action<bool> onDone)
         {
             Console.WriteLine("[ads] rewarded ad watched");

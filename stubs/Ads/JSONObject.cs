@@ -6,42 +6,34 @@ namespace XchangeAd
 {
     public class JSONObject
     {
+        // Undefined when the member is missing.
         private readonly JsonElement _value;
-        private readonly bool _exists;
 
-        public JSONObject(string json) : this(JsonDocument.Parse(json).RootElement.Clone(), true)
+        public JSONObject(string json) : this(JsonDocument.Parse(json).RootElement.Clone())
         {
         }
 
-        private JSONObject(JsonElement value, bool exists)
+        private JSONObject(JsonElement value)
         {
             _value = value;
-            _exists = exists;
         }
 
-        /// <summary>
-        /// The member of that name; a node holding nothing when missing.
-        /// </summary>
+        // The member of that name; a node holding nothing when missing.
         public JSONObject this[string key]
         {
             get
             {
-                if (_exists && _value.ValueKind == JsonValueKind.Object && _value.TryGetProperty(key, out var child))
+                if (_value.ValueKind == JsonValueKind.Object && _value.TryGetProperty(key, out var child))
                 {
-                    return new JSONObject(child, true);
+                    return new JSONObject(child);
                 }
-                return new JSONObject(default, false);
+                return new JSONObject(default(JsonElement));
             }
-        }
-
-        public override string ToString()
-        {
-            return (string)this ?? string.Empty;
         }
 
         public static implicit operator string(JSONObject node)
         {
-            if (node == null || !node._exists || node._value.ValueKind == JsonValueKind.Null)
+            if (node == null || node._value.ValueKind == JsonValueKind.Undefined || node._value.ValueKind == JsonValueKind.Null)
             {
                 return null;
             }

@@ -10,9 +10,7 @@ namespace XChange
             Console.WriteLine("[analysis] init");
         }
 
-        /// <summary>
-        /// Reports signed in and calls back on the next frame.
-        /// </summary>
+        // Reports signed in and calls back on the next frame.
         public static void FbLogin(Action onSuccess)
         {
             Console.WriteLine("[signin] facebook signed in");
