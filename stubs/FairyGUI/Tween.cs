@@ -32,14 +32,7 @@ namespace FairyGUI
             foreach (Func<bool> step in _steps.ToArray())
             {
                 bool keep = true;
-                try
-                {
-                    keep = step();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
+                World.Guard(() => keep = step());
                 if (!keep)
                 {
                     _steps.Remove(step);
