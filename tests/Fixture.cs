@@ -4,14 +4,14 @@ using UnityEngine;
 internal static class Fixture
 {
     /// <summary>
-    /// Points PlayerPrefs at a new empty folder and clears what it has cached.
+    /// Points PlayerPrefs at a new empty folder (given back, for a host run) and clears what it has cached.
     /// </summary>
-    public static void FreshSave()
+    public static string FreshSave()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "lanedrive-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
+        string dir = HostRun.NewPrefsDir();
         Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", dir);
         PlayerPrefs.DeleteAll();
+        return dir;
     }
 
     /// <summary>
@@ -21,6 +21,7 @@ internal static class Fixture
     {
         TableManager.Instance.Init();
         RoleDataManager.Instance.Init();
+        RoleDataManager.Instance.ChestDataDic.Clear(); // a new player's: Init keeps what earlier tests left in memory
         MissionManager.Instance.Init();
         UIManager.Instance.PreloadUi();
     }

@@ -42,4 +42,16 @@ public static class HostRun
         Assert.True(process.ExitCode == 0, error.Result);
         return output.Result;
     }
+
+    // The screen from the last `show` of the window on.
+    public static string Last(string output, string window)
+    {
+        return output.Substring(output.LastIndexOf("[" + window + "]"));
+    }
+
+    // Each `show` of a menu screen, in order (the menu is the bottom window).
+    public static string[] Shows(string output)
+    {
+        return output.Split("[LogonPanel]").Skip(1).ToArray();
+    }
 }

@@ -15,12 +15,7 @@ public class MissionTests
         Fixture.GameData();
         GuideManager.Instance.Init();
         _jobs = TableManager.Instance.JobTable;
-        // A new player's missions, as the first start makes them.
-        _missions.NormalMissions = new List<NormalMission>();
-        _missions.CurSpecialMission = null;
-        _missions.Init();
-        // A new save holds no chests (the in-memory ones of earlier tests go too).
-        RoleDataManager.Instance.ChestDataDic.Clear();
+        NewMissions(); // a new player's
     }
 
     [Fact]
@@ -30,7 +25,7 @@ public class MissionTests
         string run = HostRun.Run("wait 5; click LogonPanel startBtn; wait 3; touch down; wait 70; " +
             "click ClearingPanel OnClick; wait 5; click CompletePanel CompletedWindow/OkBtn; wait 3; show", prefs);
         Assert.Contains("[analytics] FinishLevel 1", run);
-        Assert.Contains("JRedImg image", Last(run, "[LogonPanel]"));
+        Assert.Contains("JRedImg image", HostRun.Last(run, "LogonPanel"));
 
         // One claim a start: the panel takes no second tap within half a second of real time.
         string claim = "wait 5; show; click LogonPanel JBtn; wait 2; click JopPanel ItemsList/1/CompleteBtn; wait 0.5; show; wait 3; " +
@@ -40,7 +35,7 @@ public class MissionTests
         Assert.Equal(2, (first + second).Split("Event NormalMissionComplete").Length - 1);
 
         string before = first.Substring(0, first.IndexOf("[JopPanel]"));
-        string after = Last(second, "[LogonPanel]");
+        string after = HostRun.Last(second, "LogonPanel");
         Dictionary<string, long> got = Acquired(first);
         foreach (KeyValuePair<string, long> pair in Acquired(second))
         {
@@ -50,7 +45,7 @@ public class MissionTests
         Assert.Equal(Shown(before, "CPText") + got.GetValueOrDefault("Money1"), Shown(after, "CPText"));
         Assert.Equal(Shown(before, "ZSText") + got.GetValueOrDefault("Diamond1"), Shown(after, "ZSText"));
         // Both claimed rows now count down to their refresh, and nothing is left to claim.
-        Assert.Equal(2, Regex.Matches(Last(second, "[JopPanel]"), @"TimeDataText text ""59m \d+s""").Count);
+        Assert.Equal(2, Regex.Matches(HostRun.Last(second, "JopPanel"), @"TimeDataText text ""59m \d+s""").Count);
         Assert.DoesNotContain("JRedImg", after);
     }
 
@@ -63,9 +58,7 @@ public class MissionTests
         RoleDataManager.Instance.CurLevel = 5;
         RoleDataManager.Instance.Diamond = 200;
         UnityEngine.Random.InitState(1);
-        _missions.NormalMissions = new List<NormalMission>();
-        _missions.CurSpecialMission = null;
-        _missions.Init();
+        NewMissions();
         GuideManager.Instance.SetGuideState(GuideId.MissionComplete, true);
         LocalDataTool.SaveData();
 
@@ -85,13 +78,13 @@ public class MissionTests
         // What came in is what the chest rolled within the ranges the preview showed.
         Dictionary<string, long> got = Acquired(run);
         Assert.NotEmpty(got);
-        MatchCollection ranges = Regex.Matches(Last(run, "[PreviewPanel]"), @"RDList/(\d+)/Icon loader (\w+)\s+PreviewWindow/RDList/\1/ValueText text ""([\d,]+)-([\d,]+)""");
+        MatchCollection ranges = Regex.Matches(HostRun.Last(run, "PreviewPanel"), @"RDList/(\d+)/Icon loader (\w+)\s+PreviewWindow/RDList/\1/ValueText text ""([\d,]+)-([\d,]+)""");
         Assert.Equal(ranges.Select(m => m.Groups[2].Value).Order(), got.Keys.Order());
         foreach (Match range in ranges)
         {
             Assert.InRange(got[range.Groups[2].Value], long.Parse(range.Groups[3].Value.Replace(",", "")), long.Parse(range.Groups[4].Value.Replace(",", "")));
         }
-        string after = Last(run, "[LogonPanel]");
+        string after = HostRun.Last(run, "LogonPanel");
         Assert.Equal(Shown(before, "CPText") + got.GetValueOrDefault("Money1"), Shown(after, "CPText"));
         Assert.Equal(Shown(before, "ZSText") + got.GetValueOrDefault("Diamond1"), Shown(after, "ZSText"));
         Assert.DoesNotContain("ChestList/0", after);
@@ -243,6 +236,14 @@ public class MissionTests
         }
     }
 
+    // The missions as the first start makes them, for the player's level.
+    private void NewMissions()
+    {
+        _missions.NormalMissions = new List<NormalMission>();
+        _missions.CurSpecialMission = null;
+        _missions.Init();
+    }
+
     private NormalMission Mission(string id)
     {
         JobData data = _jobs.GetMission(id);
@@ -252,14 +253,6 @@ public class MissionTests
             QuestType = int.Parse(data.Complete[0]), Quest = int.Parse(data.Complete[1]),
             RefreshTime = long.Parse(data.RefreshTime),
         };
-    }
-
-    /// <summary>
-    /// The screen from the last time the window was shown on.
-    /// </summary>
-    private static string Last(string output, string window)
-    {
-        return output.Substring(output.LastIndexOf(window));
     }
 
     /// <summary>

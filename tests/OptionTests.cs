@@ -2,7 +2,6 @@
 // start conditions in-process.
 using System.Text.RegularExpressions;
 using BaseClass;
-using UnityEngine;
 
 public class OptionTests
 {
@@ -31,7 +30,7 @@ public class OptionTests
             + "wait 1; show; click OptionPanel OptionWindow/BtnList/0; wait 1; click RatePanel RateNowBtn; wait 1; show", prefs);
         Assert.Single(Regex.Matches(first, @"\[signin\]"));
         Assert.Contains("ZSText text \"30\"", first);
-        Assert.Contains("OptionWindow/BtnList/0 button \"OK\"", first.Substring(first.LastIndexOf("[OptionPanel]")));
+        Assert.Contains("OptionWindow/BtnList/0 button \"OK\"", HostRun.Last(first, "OptionPanel"));
 
         string second = HostRun.Run("wait 3; click TopPanel OptionBth; wait 1; show", prefs);
         Assert.Contains("ZSText text \"30\"", second);
@@ -82,19 +81,12 @@ public class OptionTests
     [Fact]
     public void GuidesStartAtTheirLevelOnceAndOnlyOneAtATime()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "lanedrive-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", dir);
-        PlayerPrefs.DeleteAll();
-        TableManager.Instance.Init();
-        RoleDataManager.Instance.Init();
-        MissionManager.Instance.Init();
-        UIManager.Instance.PreloadUi();
+        Fixture.FreshSave();
+        Fixture.GameData();
         GuideManager guide = Singleton<GuideManager>.Instance;
         guide.Init();
         guide.EndGuide();
         RoleDataManager role = RoleDataManager.Instance;
-        role.ChestDataDic.Clear(); // a new player's (Init keeps what other tests left in memory)
         MissionManager missions = MissionManager.Instance;
 
         // Level guides start at exactly their level, at step 0 only.

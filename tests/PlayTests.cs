@@ -18,12 +18,6 @@ public class PlayTests
         return string.Concat(Enumerable.Repeat(sweep, seconds * 25 / 4));
     }
 
-    // The text after the last "[Window]" header printed.
-    private static string Last(string output, string window)
-    {
-        return output.Substring(output.LastIndexOf("[" + window + "]"));
-    }
-
     [Fact]
     public void LevelOnePlayedToTheEndLeadsToTheMenuAtLevelTwoWithGoldAndRewards()
     {
@@ -43,7 +37,7 @@ public class PlayTests
         Assert.Contains("TipText text \"Tap to continue\"", shows[3]);
         Assert.Contains("[LoadPanel]", shows[4]);
         Assert.Contains("CompletedWindow/RewardList/0/ValueText text \"100\"", output);
-        string menu = Last(output, "LogonPanel");
+        string menu = HostRun.Last(output, "LogonPanel");
         Assert.Contains("LevelText text \"Level 2\"", menu);
         Assert.Contains("GLText text \"5/5\"", menu);
         Assert.Contains("CPText text \"122\"", menu);
@@ -97,7 +91,7 @@ public class PlayTests
         Assert.Contains("Player PlayerCar (0, 0, 0)", shows[2]);
         Assert.Contains("[analytics] FinishLevel 1", output);
         Assert.DoesNotContain("FailLevel", output);
-        string menu = Last(output, "LogonPanel");
+        string menu = HostRun.Last(output, "LogonPanel");
         Assert.Contains("LevelText text \"Level 2\"", menu);
         // 10 gems for the revive, 3 from the level's rewards.
         Assert.Contains("ZSText text \"3\"", menu);
@@ -119,7 +113,7 @@ public class PlayTests
         Assert.DoesNotContain("CountDownText text \"3\"", shows[3]);
         Assert.Contains("[analytics] FailLevel 1", output);
         Assert.Contains("DataWindow/GoldText text \"180\"", shows[4]);
-        string menu = Last(output, "LogonPanel");
+        string menu = HostRun.Last(output, "LogonPanel");
         Assert.Contains("LevelText text \"Level 1\"", menu);
         Assert.Contains("CPText text \"180\"", menu);
         Assert.Contains("ZSText text \"0\"", menu);

@@ -6,18 +6,10 @@ using UnityEngine.SceneManagement;
 
 public class ShopTests
 {
-    /// <summary>
-    /// Each `show` of a menu screen, in order (the menu is the bottom window).
-    /// </summary>
-    private static string[] Shows(string output)
-    {
-        return output.Split("[LogonPanel]").Skip(1).ToArray();
-    }
-
     [Fact]
     public void GemRowSpendsGemsGrantsFuelOnceAndThePopupCloses()
     {
-        string[] shows = Shows(HostRun.Run("wait 5; click TopPanel GLAddBtn; wait 1; show; "
+        string[] shows = HostRun.Shows(HostRun.Run("wait 5; click TopPanel GLAddBtn; wait 1; show; "
             + "click ShopPanel ItemList/3/KACData/BuyBtn; click ShopPanel ItemList/3/KACData/BuyBtn; wait 0.1; show; wait 2; show"));
 
         Assert.Contains("ItemList list scrolled 30%", shows[0]);
@@ -37,7 +29,7 @@ public class ShopTests
     public void RealMoneyRowIsRefusedByTheUnpaidStore()
     {
         string output = HostRun.Run("wait 5; click TopPanel OnClick02; wait 1; show; click ShopPanel ItemList/6/BuyBtnLoader; wait 2; show");
-        string[] shows = Shows(output);
+        string[] shows = HostRun.Shows(output);
 
         Assert.Contains("ItemList list scrolled 100%", shows[0]);
         Assert.Contains("ItemList/6/NumText text \"X60\"", shows[0]);
@@ -52,7 +44,7 @@ public class ShopTests
     public void TooFewGemsOpenTheNotEnoughScreenWhoseButtonsGoToTheShopOrClose()
     {
         // The pauses let the program catch up, then pass the shop's 0.8 s tap guard.
-        string[] shows = Shows(HostRun.Run("wait 5; click TopPanel CPAddBtn; wait 1; sleep 3; "
+        string[] shows = HostRun.Shows(HostRun.Run("wait 5; click TopPanel CPAddBtn; wait 1; sleep 3; "
             + "click ShopPanel ItemList/4/KACData/BuyBtn; wait 1; show; click GoShopPanel GoShopBtn; wait 1; show; "
             + "sleep 1; click ShopPanel ItemList/4/KACData/BuyBtn; wait 1; click GoShopPanel BG; wait 1; show"));
 
@@ -65,26 +57,23 @@ public class ShopTests
         Assert.Contains("[ShopPanel]", shows[2]);
     }
 
-    private static readonly string PaidPrefs = HostRun.NewPrefsDir();
-
     /// <summary>
-    /// The game started in this process as the host starts it, on a save folder of its own.
+    /// The game started in this process as the host starts it, on a save folder of its own (given back).
     /// </summary>
-    private static readonly Lazy<bool> Game = new Lazy<bool>(() =>
+    private static readonly Lazy<string> Game = new Lazy<string>(() =>
     {
-        Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", PaidPrefs);
-        PlayerPrefs.DeleteAll();
+        string prefs = Fixture.FreshSave();
         Scenes.Register();
         SceneManager.LoadScene("LoadScene");
         PlayerLoop.Frame();
         PlayerLoop.Run(5);
-        return true;
+        return prefs;
     });
 
     [Fact]
     public void PaidBundlesGrantAndTheIncomeBundleDoublesGoldAlsoAfterARestart()
     {
-        _ = Game.Value;
+        string prefs = Game.Value;
         RoleDataManager role = RoleDataManager.Instance;
         Assert.Null(GRoot.inst.Tap("TopPanel", "ZSAddBtn"));
         PlayerLoop.Run(1);
@@ -111,7 +100,7 @@ public class ShopTests
         PlayerPrefs.Save();
 
         // A restart on that save: the button stays hidden, and a coin row's gold is doubled.
-        string[] shows = Shows(HostRun.Run("wait 5; click TopPanel ZSAddBtn; wait 1; show; click ShopPanel ItemList/12/BuyBtnLoader; wait 3; show", PaidPrefs));
+        string[] shows = HostRun.Shows(HostRun.Run("wait 5; click TopPanel ZSAddBtn; wait 1; show; click ShopPanel ItemList/12/BuyBtnLoader; wait 3; show", prefs));
         Assert.Contains("ItemList/5/KACData/ValueText text \"X2\"", shows[0]);
         Assert.DoesNotContain("ItemList/5/KACData/BuyBtn", shows[0]);
         Assert.Contains("ItemList/12/NumText text \"X2,000\"", shows[0]);

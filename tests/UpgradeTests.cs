@@ -7,15 +7,15 @@ using UnityEngine;
 public class UpgradeTests
 {
     /// <summary>
-    /// An empty save loaded as a returning player's (so nothing stays from an earlier test).
+    /// An empty save loaded as a returning player's (so nothing stays from an earlier test); its folder.
     /// </summary>
-    private static void FreshPlayer(string dir)
+    private static string FreshPlayer()
     {
-        Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", dir);
-        PlayerPrefs.DeleteAll();
+        string dir = Fixture.FreshSave();
         LocalDataTool.SetInt("IsNewPlayer", 1);
         TableManager.Instance.Init();
         RoleDataManager.Instance.Init();
+        return dir;
     }
 
     /// <summary>
@@ -23,8 +23,7 @@ public class UpgradeTests
     /// </summary>
     private static string SavedPlayer(int level, long gold, int gems, int chips)
     {
-        string dir = HostRun.NewPrefsDir();
-        FreshPlayer(dir);
+        string dir = FreshPlayer();
         RoleDataManager.Instance.CurLevel = level;
         RoleDataManager.Instance.Gold = gold;
         RoleDataManager.Instance.Diamond = gems;
@@ -39,12 +38,6 @@ public class UpgradeTests
         return n.ToString("N0", System.Globalization.CultureInfo.InvariantCulture);
     }
 
-    // One `show` each, in order (each starts with the menu window under the panels).
-    private static string[] Shows(string output)
-    {
-        return output.Split("[LogonPanel]").Skip(1).ToArray();
-    }
-
     [Fact]
     public void WorkshopConfirmOrRowTapSpendsGoldAndRaisesLevelOnceATapShortGoldOpensGoShop()
     {
@@ -53,7 +46,7 @@ public class UpgradeTests
             + "click WorkShopPanel ItemList/0; wait 2; show; sleep 1; "
             + "click WorkShopPanel ItemList/3/ConfirmBtn; wait 2; show",
             SavedPlayer(2, 1000, 10, 0));
-        string[] s = Shows(output);
+        string[] s = HostRun.Shows(output);
         Assert.Equal(4, s.Length);
         Assert.Contains("ItemList/0/ItemText text \"Power Shot\"", s[0]);
         Assert.Contains("ItemList/0/HelpTip/TipText text \"Extra bullets", s[0]);
@@ -82,7 +75,7 @@ public class UpgradeTests
             + "click ModifiedShopPanel BigList/2/UnlockWindow/UnlockBtn; wait 2; show; sleep 1; "
             + "click ModifiedShopPanel NextBtn; wait 2; show; scene",
             SavedPlayer(2, 1000, 60, 0));
-        string[] s = Shows(output);
+        string[] s = HostRun.Shows(output);
         Assert.Equal(4, s.Length);
         Assert.Contains("CarNameText text \"Scout\"", s[0]);
         Assert.Contains("BigList/0/UpProgressBar progress 0/15\n  BigList/0/UPBtn button \"100\"", s[0]);
@@ -110,7 +103,7 @@ public class UpgradeTests
         string first = HostRun.Run("wait 5; click LogonPanel ARBtn; wait 1; show; "
             + "click AircraftPanel ItemList/0/UseBtn; wait 6; show; click AircraftPanel LotteryWindow/LotteryOkBtn; wait 5; show; scene",
             prefs);
-        string[] s = Shows(first);
+        string[] s = HostRun.Shows(first);
         Assert.Equal(3, s.Length);
         Assert.Contains("ChipText text \"50\"", s[0]);
         Assert.Equal(5, Regex.Matches(s[0], "PhaseIcon loader icon_0").Count);
@@ -127,7 +120,7 @@ public class UpgradeTests
         string second = HostRun.Run($"wait 5; click LogonPanel ARBtn; wait 1; show; "
             + $"click AircraftPanel ItemList/{row}/UpGradeBtn; wait 2; show; click AircraftPanel ItemList/0/UseBtn; wait 2; show",
             prefs);
-        s = Shows(second);
+        s = HostRun.Shows(second);
         Assert.Equal(3, s.Length);
         long price = (long)TableManager.Instance.FunnelTable.GetFunnelData(int.Parse(id)).BasicNumber;
         Assert.Contains($"ItemList/{row}/PhaseIcon loader icon_1", s[0]);
@@ -149,7 +142,7 @@ public class UpgradeTests
             + "click ModifiedShopPanel UnlockWindow/BuyBtn; wait 2; show; click ModifiedShopPanel OkBtn; wait 1; "
             + "click LogonPanel startBtn; wait 3; scene",
             prefs);
-        string[] s = Shows(first);
+        string[] s = HostRun.Shows(first);
         Assert.Equal(2, s.Length);
         Assert.Contains("Player Car01(Clone) (0, 0, 5.26)", first);
         Assert.Contains("CarNameText text \"Ranger\"", s[0]);
@@ -171,7 +164,7 @@ public class UpgradeTests
     [Fact]
     public void CarPartPricesGrowByTheirOwnRateEachLevelAndTheShownNextPriceStopsAtLevel16()
     {
-        FreshPlayer(HostRun.NewPrefsDir());
+        FreshPlayer();
         PlayerCarTable cars = TableManager.Instance.PlayerCarTable;
         Assert.Equal(100, cars.GetUpgradeDemand("301000", CarAttribute.Armor));
         Assert.Equal(100, cars.GetUpgradeDemand("301000", CarAttribute.MainGun));
@@ -207,7 +200,7 @@ public class UpgradeTests
     [Fact]
     public void WorkshopPriceGrowsByLevelAndPropsUnlockAtTheirLevel()
     {
-        FreshPlayer(HostRun.NewPrefsDir());
+        FreshPlayer();
         PropTable props = TableManager.Instance.PropTable;
         Assert.Equal(300, props.CountLevelUpGold("303101", 1));
         Assert.Equal(468, props.CountLevelUpGold("303101", 3));
@@ -229,7 +222,7 @@ public class UpgradeTests
     [Fact]
     public void AFunnelsDrawRaisesItsPhaseGoldRaisesItsLevelAndItsPriceFollowsTheLevel()
     {
-        FreshPlayer(HostRun.NewPrefsDir());
+        FreshPlayer();
         FunnelTable funnels = TableManager.Instance.FunnelTable;
         Assert.False(RoleDataManager.Instance.IsHaveFunnel("302000"));
         // Not owned: phase 0, and a level raise is not kept.
