@@ -1,23 +1,16 @@
-/// <summary>
-/// The start: the loading panel gives way to the menu, and a second start loads the saved values.
-/// </summary>
+// The start: the loading panel gives way to the menu (a later start loading the save: OptionTests' fuel test).
 public class HostTests
 {
     [Fact]
-    public void NewPlayerSeesMenuAndSecondStartLoadsSave()
+    public void NewPlayerSeesTheMenuAfterTheLoadingPanel()
     {
-        string prefs = HostRun.NewPrefsDir();
-        string first = HostRun.Run("show; wait 5; show", prefs);
-        Assert.Contains("[LoadPanel]", first);
-        string menu = first.Substring(first.LastIndexOf("[LogonPanel]"));
+        string output = HostRun.Run("show; wait 5; show");
+        Assert.Contains("[LoadPanel]", output);
+        string menu = HostRun.Last(output, "LogonPanel");
         Assert.DoesNotContain("[LoadPanel]", menu);
         Assert.Contains("GLText text \"5/5\"", menu);
         Assert.Contains("CPText text \"0\"", menu);
         Assert.Contains("ZSText text \"10\"", menu);
-
-        HostRun.Run("wait 5; click LogonPanel startBtn; wait 1", prefs);
-        string second = HostRun.Run("wait 5; show", prefs);
-        Assert.Contains("GLText text \"4/5\"", second);
     }
 
     [Fact]

@@ -62,7 +62,10 @@ public class OptionTests
         string runs = "";
         for (int i = 0; i < 5; i++)
         {
-            runs += HostRun.Run("wait 3; click LogonPanel startBtn; wait 1", prefs);
+            // Each start loads the fuel the one before saved.
+            string run = HostRun.Run("wait 3; show; click LogonPanel startBtn; wait 1", prefs);
+            Assert.Contains($"GLText text \"{5 - i}/5\"", run);
+            runs += run;
         }
         // Each start moves the "tank full" notification on by 30 minutes.
         int[] delays = Regex.Matches(runs, @"\[push\] scheduled 1 in (\d+) s").Select(m => int.Parse(m.Groups[1].Value)).ToArray();

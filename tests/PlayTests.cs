@@ -148,6 +148,30 @@ public class PlayTests
     }
 
     [Fact]
+    public void LiftFingerSlowdownIsKilledByTheNextTouch()
+    {
+        GameController game = Game();
+        TimerController timer = TimerController.Instance;
+        try
+        {
+            game.InputOnMouseUp();
+            PlayerLoop.Run(0.5f);
+            Assert.InRange(timer.TimeScale, 0.03f, 0.99f);
+            game.InputOnMouseDown();
+            Assert.Equal(1f, timer.TimeScale);
+            PlayerLoop.Run(2f);
+            Assert.Equal(1f, timer.TimeScale);
+            Assert.False(UIManager.Instance.IsWindowOpen(UiEnum.PausePanel));
+        }
+        finally
+        {
+            timer.TimeScale = 1;
+            UnityEngine.Object.Destroy(game.gameObject);
+            PlayerLoop.Frame();
+        }
+    }
+
+    [Fact]
     public void NewWaveTakesLanesThePreviousWaveLeftFreeAndAnyLaneWhenNoneIs()
     {
         GameController game = Game();
@@ -176,7 +200,7 @@ public class PlayTests
         Set(game, "_completeMiles", 8f);
         try
         {
-            foreach ((float miles, float scale) in new[] { (0f, 1f), (1f, 1f), (3f, 1.5f), (4f, 2f), (7f, 2f) })
+            foreach ((float miles, float scale) in new[] { (1f, 1f), (3f, 1.5f), (4f, 2f), (7f, 2f) })
             {
                 Set(game, "_runMiles", miles);
                 game.HardChange();

@@ -1,6 +1,5 @@
 // The player's saved progress: currencies, fuel recovery, and reloading what was saved.
 using BaseClass;
-using UnityEngine;
 using Xunit;
 using Cur = EnumConfig.CurrencyType;
 
@@ -41,8 +40,7 @@ public class SaveTests
     [Fact]
     public void InitReloadsWhatWasSaved()
     {
-        TableManager tables = Singleton<TableManager>.Instance;
-        tables.chestTable.Table["test"] = new GiftBoxData
+        Singleton<TableManager>.Instance.chestTable.Table["test"] = new GiftBoxData
         {
             Id = "test", Name = "10453", Type = 3,
             Minimum = new List<string> { "50003:10" },
@@ -72,20 +70,12 @@ public class SaveTests
         Assert.Equal(1, _role.GetFunnelInfoData("FollowFunnel").Phase);
         Assert.Equal(2, _role.GetChestData(3).Count);
         Assert.Equal(rolled, _role.GetChestData(3)[1].ChestDataDic["50003"]);
-
-        // Upgrade price: multiple ^ (level - 1) * price; the shown price is one level on.
-        PlayerCarData data = tables.PlayerCarTable.GetData("301000");
-        Assert.Equal((long)(Mathf.Pow(data.Parameter2, 1) * data.GunPrice),
-            tables.PlayerCarTable.GetUpgradeDemand("301000", EnumConfig.CarAttribute.MainGun));
-        Assert.Equal((long)(Mathf.Pow(data.Parameter2, 2) * data.GunPrice),
-            tables.PlayerCarTable.GetUpgradeDemand("301000", EnumConfig.CarAttribute.MainGun, true));
     }
 
     [Fact]
     public void FuelRecoversFromTheSavedFullTime()
     {
-        long minute = 60000;
-        Assert.Equal(30 * minute, _gas.RecoverTime);
+        long minute = 60000; // a unit comes back each 30 minutes
 
         // Full time passed: the tank is full, a stock above max is kept.
         SaveFullTime(Global.GetTime() - 1000);

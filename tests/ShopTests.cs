@@ -75,6 +75,7 @@ public class ShopTests
     {
         string prefs = Game.Value;
         RoleDataManager role = RoleDataManager.Instance;
+        Assert.False(Purchasing.Instance.BuyProduct("999999")); // not in the store's catalogue
         Assert.Null(GRoot.inst.Tap("TopPanel", "ZSAddBtn"));
         PlayerLoop.Run(1);
         Assert.Equal((0, 10, 0), (role.Gold, role.Diamond, role.Chip));

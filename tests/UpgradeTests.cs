@@ -175,6 +175,9 @@ public class UpgradeTests
         Assert.Equal(156, cars.GetUpgradeDemand("301000", CarAttribute.Armor));
         Assert.Equal(195, cars.GetUpgradeDemand("301000", CarAttribute.Armor, true));
         Assert.Equal(100, cars.GetUpgradeDemand("301000", CarAttribute.MainGun));
+        RoleDataManager.Instance.LevelUpCar("301000", CarAttribute.MainGun);
+        Assert.Equal(125, cars.GetUpgradeDemand("301000", CarAttribute.MainGun));
+        Assert.Equal(156, cars.GetUpgradeDemand("301000", CarAttribute.MainGun, true));
 
         // The sub gun's first raise only unlocks it: its price stays at level 1's.
         RoleDataManager.Instance.LevelUpCar("301000", CarAttribute.SubGun);
