@@ -2,7 +2,6 @@
 // start conditions in-process.
 using System.Text.RegularExpressions;
 using BaseClass;
-using UnityEngine;
 
 public class OptionTests
 {
@@ -31,7 +30,7 @@ public class OptionTests
             + "wait 1; show; click OptionPanel OptionWindow/BtnList/0; wait 1; click RatePanel RateNowBtn; wait 1; show", prefs);
         Assert.Single(Regex.Matches(first, @"\[signin\]"));
         Assert.Contains("ZSText text \"30\"", first);
-        Assert.Contains("OptionWindow/BtnList/0 button \"OK\"", first.Substring(first.LastIndexOf("[OptionPanel]")));
+        Assert.Contains("OptionWindow/BtnList/0 button \"OK\"", HostRun.Last(first, "OptionPanel"));
 
         string second = HostRun.Run("wait 3; click TopPanel OptionBth; wait 1; show", prefs);
         Assert.Contains("ZSText text \"30\"", second);
@@ -63,7 +62,10 @@ public class OptionTests
         string runs = "";
         for (int i = 0; i < 5; i++)
         {
-            runs += HostRun.Run("wait 3; click LogonPanel startBtn; wait 1", prefs);
+            // Each start loads the fuel the one before saved.
+            string run = HostRun.Run("wait 3; show; click LogonPanel startBtn; wait 1", prefs);
+            Assert.Contains($"GLText text \"{5 - i}/5\"", run);
+            runs += run;
         }
         // Each start moves the "tank full" notification on by 30 minutes.
         int[] delays = Regex.Matches(runs, @"\[push\] scheduled 1 in (\d+) s").Select(m => int.Parse(m.Groups[1].Value)).ToArray();
@@ -82,19 +84,12 @@ public class OptionTests
     [Fact]
     public void GuidesStartAtTheirLevelOnceAndOnlyOneAtATime()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "lanedrive-tests", Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(dir);
-        Environment.SetEnvironmentVariable("PLAYERPREFS_DIR", dir);
-        PlayerPrefs.DeleteAll();
-        TableManager.Instance.Init();
-        RoleDataManager.Instance.Init();
-        MissionManager.Instance.Init();
-        UIManager.Instance.PreloadUi();
+        Fixture.FreshSave();
+        Fixture.GameData();
         GuideManager guide = Singleton<GuideManager>.Instance;
         guide.Init();
         guide.EndGuide();
         RoleDataManager role = RoleDataManager.Instance;
-        role.ChestDataDic.Clear(); // a new player's (Init keeps what other tests left in memory)
         MissionManager missions = MissionManager.Instance;
 
         // Level guides start at exactly their level, at step 0 only.
