@@ -114,7 +114,6 @@ public class BaseUi : Window
     {
         _isHiding = false;
         HideImmediately();
-        Singleton<UIManager>.Instance.RemoveOpenWindow(this);
     }
 
     protected override void DoShowAnimation()

@@ -93,21 +93,6 @@ public class UIManager : Singleton<UIManager>
     }
 
     /// <summary>
-    /// Called by BaseUi.HideComplete: a hidden window is no longer open, however it was hidden.
-    /// </summary>
-    public void RemoveOpenWindow(BaseUi window)
-    {
-        foreach (KeyValuePair<UiEnum, BaseUi> pair in _openWindows)
-        {
-            if (pair.Value == window)
-            {
-                _openWindows.Remove(pair.Key);
-                return;
-            }
-        }
-    }
-
-    /// <summary>
     /// Null when the window is not open.
     /// </summary>
     public T GetOpenedWindow<T>(UiEnum ui) where T : BaseUi
