@@ -18,7 +18,6 @@ public class BaseUi : Window
     private const float WaitTime = 0.25f;
 
     private bool _isOpen;
-    private bool _isHiding;
 
     /// <summary>
     /// Shows the window (OnInit on the first time), then GetAllComponent, AddEvent, SetText and
@@ -26,16 +25,17 @@ public class BaseUi : Window
     /// </summary>
     public virtual void OpenPanel()
     {
+        // Closed but still on the screen: its hide is playing.
+        bool isHiding = !_isOpen && isShowing;
         // Opened again while open: the events are taken off first, so they stay added once.
         if (_isOpen)
         {
             DelEvent();
         }
         _isOpen = true;
-        if (_isHiding)
+        if (isHiding)
         {
             // Opened again while hiding: the hide is dropped and the show plays again.
-            _isHiding = false;
             StopAnimation();
             DoShowAnimation();
         }
@@ -112,7 +112,6 @@ public class BaseUi : Window
     /// </summary>
     protected virtual void HideComplete()
     {
-        _isHiding = false;
         HideImmediately();
     }
 
@@ -138,7 +137,6 @@ public class BaseUi : Window
     /// </summary>
     protected override void DoHideAnimation()
     {
-        _isHiding = true;
         StopAnimation();
         Transition trans = contentPane.GetTransition("UiInTrans");
         if (trans != null)
