@@ -150,10 +150,6 @@ public class LogonPanel : BaseUi
         ChestItemDic.Clear();
         foreach (KeyValuePair<string, List<ChestData>> chests in Singleton<RoleDataManager>.Instance.ChestDataDic)
         {
-            if (chests.Value.Count == 0)
-            {
-                continue;
-            }
             int type = int.Parse(chests.Key);
             GButton item = _chestList.AddItemFromPool().asButton;
             item.data = type;

@@ -51,7 +51,7 @@ public class PreviewPanel : BaseUi
         previewWindow.visible = true;
         List<ChestData> chests = Singleton<RoleDataManager>.Instance.GetChestData(_chestType);
         // GoShopPanel may ask for a type that is not held; there is nothing to show then.
-        if (chests == null || chests.Count == 0)
+        if (chests == null)
         {
             return;
         }
@@ -114,7 +114,7 @@ public class PreviewPanel : BaseUi
     private void OpenChest(int type)
     {
         List<ChestData> chests = Singleton<RoleDataManager>.Instance.GetChestData(type);
-        if (chests == null || chests.Count == 0)
+        if (chests == null)
         {
             return;
         }
@@ -126,6 +126,7 @@ public class PreviewPanel : BaseUi
             rewards.Add((int)reward[0], reward[1]);
         }
         chests.RemoveAt(0);
+        // An emptied type is dropped: every list left in ChestDataDic has a chest.
         if (chests.Count == 0)
         {
             Singleton<RoleDataManager>.Instance.ChestDataDic.Remove(type.ToString());
