@@ -31,7 +31,7 @@ public static class Program
         while ((line = Console.ReadLine()) != null)
         {
             string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0 || words[0].StartsWith("#"))
+            if (words.Length == 0)
             {
                 continue;
             }
@@ -96,6 +96,7 @@ public static class Program
         }
     }
 
+    // Two decimals; adding 0.0 turns -0 into 0.
     private static double Round(float value)
     {
         return Math.Round(value, 2) + 0.0;
