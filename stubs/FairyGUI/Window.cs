@@ -31,9 +31,11 @@ namespace FairyGUI
             GRoot.inst.AddChild(this);
         }
 
+        public bool isShowing => parent != null;
+
         public void Hide()
         {
-            if (parent != null)
+            if (isShowing)
             {
                 DoHideAnimation();
             }
