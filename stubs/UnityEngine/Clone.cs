@@ -119,7 +119,7 @@ namespace UnityEngine
                 bool engine = t.Assembly == EngineAssembly;
                 foreach (FieldInfo f in t.GetFields(flags))
                 {
-                    if (f.IsNotSerialized || f.IsLiteral || (f.IsInitOnly && !engine))
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsLiteral || (f.IsInitOnly && !engine))
                     {
                         continue;
                     }
@@ -164,7 +164,7 @@ namespace UnityEngine
             {
                 return IsSerializable(t.GetGenericArguments()[0]);
             }
-            return t.IsClass && !t.IsAbstract && (t.Attributes & TypeAttributes.Serializable) != 0
+            return t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false)
                 && !(t.Namespace ?? "").StartsWith("System") && !typeof(Delegate).IsAssignableFrom(t);
         }
 
@@ -208,7 +208,7 @@ namespace UnityEngine
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             foreach (FieldInfo f in v.GetType().GetFields(flags))
             {
-                if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)))
+                if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)))
                 {
                     continue;
                 }
