@@ -14,20 +14,12 @@ namespace UnityEngine
 
         public static Object Clone(Object original, Transform parent)
         {
-            if (original is null || original._destroyed)
+            // The game instantiates only game objects.
+            if (!(original is GameObject srcGo) || srcGo._destroyed)
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
-            if (srcGo is null)
-            {
-                Object copy = (Object)New(original.GetType());
-                map[original] = copy;
-                CopyFields(original, copy, map);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
             GameObject root;
             World.TemplateDepth++;
             try
@@ -38,7 +30,7 @@ namespace UnityEngine
             {
                 World.TemplateDepth--;
             }
-            foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
+            foreach (KeyValuePair<object, object> pair in map)
             {
                 if (pair.Key is Component src && !(src is Transform))
                 {
@@ -63,7 +55,7 @@ namespace UnityEngine
             {
                 World.RegisterTree(root);
             }
-            return (Object)map[original];
+            return root;
         }
 
         private static GameObject CopyTree(GameObject src, Dictionary<object, object> map)
@@ -119,11 +111,7 @@ namespace UnityEngine
                 bool engine = t.Assembly == EngineAssembly;
                 foreach (FieldInfo f in t.GetFields(flags))
                 {
-                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsLiteral || (f.IsInitOnly && !engine))
-                    {
-                        continue;
-                    }
-                    if (!engine && !f.IsPublic && !f.IsDefined(typeof(SerializeField), true))
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsLiteral || (!engine && (f.IsInitOnly || !f.IsPublic)))
                     {
                         continue;
                     }
@@ -208,7 +196,7 @@ namespace UnityEngine
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             foreach (FieldInfo f in v.GetType().GetFields(flags))
             {
-                if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)))
+                if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || !f.IsPublic)
                 {
                     continue;
                 }

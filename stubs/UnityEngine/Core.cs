@@ -171,42 +171,23 @@ namespace UnityEngine
             return default;
         }
 
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
-
-        public T GetComponentInChildren<T>(bool includeInactive)
+        // The first in depth-first order; inactive objects are skipped, as by default in Unity.
+        public T GetComponentInChildren<T>()
         {
-            if (!includeInactive && !activeInHierarchy)
-            {
-                return default;
-            }
-            T found = GetComponent<T>();
-            if (found != null)
-            {
-                return found;
-            }
-            foreach (Transform child in _transform._children)
-            {
-                found = child.gameObject.GetComponentInChildren<T>(includeInactive);
-                if (found != null)
-                {
-                    return found;
-                }
-            }
-            return default;
+            T[] all = GetComponentsInChildren<T>();
+            return all.Length > 0 ? all[0] : default;
         }
 
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive)
+        public T[] GetComponentsInChildren<T>()
         {
             List<T> list = new List<T>();
-            Collect(list, includeInactive);
+            Collect(list);
             return list.ToArray();
         }
 
-        private void Collect<T>(List<T> list, bool includeInactive)
+        private void Collect<T>(List<T> list)
         {
-            if (!includeInactive && !activeInHierarchy)
+            if (!activeInHierarchy)
             {
                 return;
             }
@@ -219,33 +200,13 @@ namespace UnityEngine
             }
             foreach (Transform child in _transform._children)
             {
-                child.gameObject.Collect(list, includeInactive);
+                child.gameObject.Collect(list);
             }
         }
 
-        public static GameObject Find(string name)
-        {
-            string[] parts = name.Trim('/').Split('/');
-            foreach (GameObject go in World.Objects)
-            {
-                if (go._destroyed || go.name != parts[parts.Length - 1] || !go.activeInHierarchy)
-                {
-                    continue;
-                }
-                Transform t = go.transform;
-                bool ok = true;
-                for (int i = parts.Length - 2; i >= 0 && ok; i--)
-                {
-                    t = t._parent;
-                    ok = !(t is null) && t.gameObject.name == parts[i];
-                }
-                if (ok && (!name.StartsWith("/") || t._parent is null))
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
+        // By name only (the game passes no paths).
+        public static GameObject Find(string name) =>
+            World.Objects.Find(go => !go._destroyed && go.name == name && go.activeInHierarchy);
 
         public static GameObject[] FindGameObjectsWithTag(string tag)
         {
@@ -280,19 +241,14 @@ namespace UnityEngine
             set => _gameObject.tag = value;
         }
 
-        public bool CompareTag(string tag) => _gameObject.CompareTag(tag);
-        public Component GetComponent(Type type) => _gameObject.GetComponent(type);
         public T GetComponent<T>() => _gameObject.GetComponent<T>();
         public T GetComponentInChildren<T>() => _gameObject.GetComponentInChildren<T>();
-        public T GetComponentInChildren<T>(bool includeInactive) => _gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>() => _gameObject.GetComponentsInChildren<T>();
-        public T[] GetComponentsInChildren<T>(bool includeInactive) => _gameObject.GetComponentsInChildren<T>(includeInactive);
     }
 
     public class Behaviour : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isActiveAndEnabled => enabled && _gameObject != null && _gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -307,33 +263,24 @@ namespace UnityEngine
         {
             if (routine != null)
             {
-                routine._stopped = true;
+                routine._done = true;
             }
         }
-
-        public void StopAllCoroutines() => World.StopCoroutines(this);
     }
 
     public class ScriptableObject : Object
     {
-        public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour _owner;
-        internal readonly Stack<IEnumerator> _stack = new Stack<IEnumerator>();
-        internal object _waitFor;
-        internal bool _stopped;
+        internal IEnumerator _routine;
+        internal double _resumeAt;
         internal bool _done;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float _seconds;
 
@@ -352,21 +299,13 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class TooltipAttribute : Attribute
     {
-        public readonly string tooltip;
-
         public TooltipAttribute(string tooltip)
         {
-            this.tooltip = tooltip;
         }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class HideInInspector : Attribute
-    {
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute
     {
     }
 

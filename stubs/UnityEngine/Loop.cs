@@ -74,9 +74,7 @@ namespace UnityEngine
         public static float time => (float)_time;
         public static float deltaTime => fixedDeltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float unscaledTime => (float)_time;
-        public static float realtimeSinceStartup => (float)_time;
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
 
         internal static void Advance()
         {
@@ -222,11 +220,7 @@ namespace UnityEngine
             }
             try
             {
-                object r = m.Invoke(mb, args.Length == 0 ? null : args);
-                if (r is IEnumerator routine)
-                {
-                    mb.StartCoroutine(routine);
-                }
+                m.Invoke(mb, args.Length == 0 ? null : args);
             }
             catch (TargetInvocationException e)
             {
@@ -277,8 +271,7 @@ namespace UnityEngine
                 Debug.LogWarning("Coroutine couldn't be started because the game object is inactive.");
                 return null;
             }
-            Coroutine co = new Coroutine { _owner = owner };
-            co._stack.Push(routine);
+            Coroutine co = new Coroutine { _owner = owner, _routine = routine };
             Step(co);
             if (!co._done)
             {
@@ -287,80 +280,37 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            foreach (Coroutine co in _coroutines)
-            {
-                if (co._owner == owner)
-                {
-                    co._stopped = true;
-                }
-            }
-        }
-
-        // Runs the coroutine up to its next yield.
+        // Runs the coroutine up to its next yield. The game yields only WaitForSeconds.
         private static void Step(Coroutine co)
         {
-            while (co._stack.Count > 0)
+            try
             {
-                IEnumerator top = co._stack.Peek();
-                bool more;
-                try
-                {
-                    more = top.MoveNext();
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                    co._done = true;
-                    return;
-                }
-                if (!more)
-                {
-                    co._stack.Pop();
-                    continue;
-                }
-                object y = top.Current;
-                if (y is IEnumerator nested)
-                {
-                    co._stack.Push(nested);
-                    continue;
-                }
-                if (y is WaitForSeconds w)
-                {
-                    co._waitFor = (double)Time.time + w._seconds;
-                }
-                else if (y is Coroutine other)
-                {
-                    co._waitFor = other;
-                }
-                else
-                {
-                    co._waitFor = Time.frameCount;
-                }
-                return;
+                co._done = !co._routine.MoveNext();
             }
-            co._done = true;
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+                co._done = true;
+            }
+            if (!co._done)
+            {
+                co._resumeAt = (double)Time.time + ((co._routine.Current as WaitForSeconds)?._seconds ?? 0f);
+            }
         }
 
         internal static void RunCoroutines()
         {
             foreach (Coroutine co in _coroutines.ToArray())
             {
-                if (co._stopped || co._done || co._owner._destroyed || !co._owner.gameObject.activeInHierarchy)
+                if (co._done || co._owner._destroyed || !co._owner.gameObject.activeInHierarchy)
                 {
                     co._done = true;
                     _coroutines.Remove(co);
                     continue;
                 }
-                switch (co._waitFor)
+                if (Time.time < co._resumeAt - 1e-4)
                 {
-                    case double at when Time.time < at - 1e-4:
-                        continue;
-                    case int frame when Time.frameCount <= frame:
-                        continue;
-                    case Coroutine other when !other._done && !other._stopped:
-                        continue;
+                    continue;
                 }
                 Step(co);
                 if (co._done)
@@ -492,7 +442,7 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         private static readonly Dictionary<string, Action> _builders = new Dictionary<string, Action>();
-        private static (string name, AsyncOperation op)? _pending;
+        private static string _pending;
 
         // Stand-in's own: the host registers how to build each scene.
         public static void RegisterScene(string name, Action build)
@@ -502,13 +452,12 @@ namespace UnityEngine.SceneManagement
 
         public static AsyncOperation LoadSceneAsync(string sceneName)
         {
-            AsyncOperation op = new AsyncOperation();
-            _pending = (sceneName, op);
+            _pending = sceneName;
             if (!PlayerLoop.InFrame)
             {
                 LoadPending();
             }
-            return op;
+            return new AsyncOperation();
         }
 
         public static void LoadScene(string sceneName)
@@ -522,7 +471,7 @@ namespace UnityEngine.SceneManagement
             {
                 return;
             }
-            (string name, AsyncOperation op) = _pending.Value;
+            string name = _pending;
             _pending = null;
             if (!_builders.TryGetValue(name, out Action build))
             {
@@ -531,18 +480,13 @@ namespace UnityEngine.SceneManagement
             }
             World.UnloadScene();
             build();
-            op.progress = 1;
-            op.isDone = true;
         }
     }
 }
 
 namespace UnityEngine
 {
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
-        public bool isDone { get; internal set; }
-        public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for Unity's camera, lights, renderers, materials, textures, particles, animators and audio: state only, nothing is drawn or heard.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -47,116 +46,53 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public int width { get; set; }
-        public int height { get; set; }
     }
 
     public class RenderTexture : Texture
     {
-        public RenderTexture()
-        {
-        }
-
-        public RenderTexture(int width, int height, int depth)
-        {
-            this.width = width;
-            this.height = height;
-        }
     }
 
+    // Nothing is drawn: materials and property blocks take their values and keep none.
     public class Material : Object
     {
-        [NonSerialized] private readonly Dictionary<string, object> _props = new Dictionary<string, object>();
-
-        public Material()
+        public void SetTexture(string name, Texture value)
         {
         }
 
-        public Material(Material source)
+        public void SetTextureOffset(string name, Vector2 value)
         {
-            name = source.name;
-            foreach (KeyValuePair<string, object> kv in source._props)
-            {
-                _props[kv.Key] = kv.Value;
-            }
         }
 
-        public Texture mainTexture
+        public void SetVector(string name, Vector4 value)
         {
-            get => GetTexture("_MainTex");
-            set => SetTexture("_MainTex", value);
         }
 
-        public void SetTexture(string name, Texture value) => _props[name] = value;
-        public Texture GetTexture(string name) => _props.TryGetValue(name, out object v) ? v as Texture : null;
-        public void SetTextureOffset(string name, Vector2 value) => _props[name + "_ST"] = value;
-        public Vector2 GetTextureOffset(string name) => _props.TryGetValue(name + "_ST", out object v) ? (Vector2)v : Vector2.zero;
-        public void SetVector(string name, Vector4 value) => _props[name] = value;
-        public Vector4 GetVector(string name) => _props.TryGetValue(name, out object v) ? (Vector4)v : Vector4.zero;
-        public void SetFloat(string name, float value) => _props[name] = value;
-        public float GetFloat(string name) => _props.TryGetValue(name, out object v) ? (float)v : 0f;
+        public void SetFloat(string name, float value)
+        {
+        }
     }
 
     public sealed class MaterialPropertyBlock
     {
-        internal readonly Dictionary<string, object> _props = new Dictionary<string, object>();
+        public void SetFloat(string name, float value)
+        {
+        }
 
-        public void SetFloat(string name, float value) => _props[name] = value;
-        public float GetFloat(string name) => _props.TryGetValue(name, out object v) ? (float)v : 0f;
-        public void SetTexture(string name, Texture value) => _props[name] = value;
-        public Texture GetTexture(string name) => _props.TryGetValue(name, out object v) ? v as Texture : null;
-        public void Clear() => _props.Clear();
+        public void SetTexture(string name, Texture value)
+        {
+        }
     }
 
     public class Renderer : Component
     {
-        private Material _shared;
-        private bool _instanced;
-        private Dictionary<string, object> _block = new Dictionary<string, object>();
-
-        public bool enabled { get; set; } = true;
-
-        public Material sharedMaterial
-        {
-            get => _shared;
-            set
-            {
-                _shared = value;
-                _instanced = false;
-            }
-        }
-
-        // Like Unity: the first read makes this renderer's own copy of the shared material.
-        public Material material
-        {
-            get
-            {
-                if (!_instanced)
-                {
-                    _shared = _shared == null ? new Material() : new Material(_shared) { name = _shared.name + " (Instance)" };
-                    _instanced = true;
-                }
-                return _shared;
-            }
-            set
-            {
-                _shared = value;
-                _instanced = true;
-            }
-        }
+        public Material material { get; } = new Material();
 
         public void GetPropertyBlock(MaterialPropertyBlock dest)
         {
-            dest._props.Clear();
-            foreach (KeyValuePair<string, object> kv in _block)
-            {
-                dest._props[kv.Key] = kv.Value;
-            }
         }
 
         public void SetPropertyBlock(MaterialPropertyBlock properties)
         {
-            _block = new Dictionary<string, object>(properties._props);
         }
     }
 
@@ -168,14 +104,12 @@ namespace UnityEngine
     {
     }
 
+    // Nothing is simulated: only the duration is kept (the game reads it).
     public class ParticleSystem : Component
     {
         private float _duration = 5f;
-        private float _simulationSpeed = 1f;
-        private bool _loop = true;
-        [NonSerialized] private bool _playing;
-        [NonSerialized] private float _playStart;
 
+        // Writes through to its system, as in Unity, so a copy is enough to set it.
         public struct MainModule
         {
             private readonly ParticleSystem _ps;
@@ -193,30 +127,23 @@ namespace UnityEngine
 
             public float simulationSpeed
             {
-                get => _ps._simulationSpeed;
-                set => _ps._simulationSpeed = value;
+                set { }
             }
 
             public bool loop
             {
-                get => _ps._loop;
-                set => _ps._loop = value;
+                set { }
             }
         }
 
         public MainModule main => new MainModule(this);
 
-        public bool isPlaying => _playing && (_loop || Time.time < _playStart + _duration / Math.Max(_simulationSpeed, 1e-4f));
-
         public void Play()
         {
-            _playing = true;
-            _playStart = Time.time;
         }
 
         public void Stop()
         {
-            _playing = false;
         }
     }
 
@@ -224,12 +151,9 @@ namespace UnityEngine
     {
         public float speed { get; set; } = 1f;
 
-        // The state last asked for by Play (nothing is animated).
-        internal string _state;
-
+        // Nothing is animated.
         public void Play(string stateName)
         {
-            _state = stateName;
         }
     }
 
@@ -305,8 +229,6 @@ namespace UnityEngine
                 _start += Time.time - _pausedAt;
             }
         }
-
-        public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
 
         public void PlayOneShot(AudioClip clip, float volumeScale)
         {

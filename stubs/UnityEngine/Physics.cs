@@ -6,7 +6,7 @@ namespace UnityEngine
 {
     public class Collider : Component
     {
-        public bool enabled { get; set; } = true;
+        // Set by the data (every box is a trigger); overlaps are checked for all boxes.
         public bool isTrigger { get; set; }
 
         internal virtual bool GetBounds(out Vector3 min, out Vector3 max)
@@ -47,7 +47,6 @@ namespace UnityEngine
         public Vector3 point { get; internal set; }
         public float distance { get; internal set; }
         public Collider collider { get; internal set; }
-        public Transform transform => collider?.transform;
     }
 
     public static class Physics
@@ -55,7 +54,7 @@ namespace UnityEngine
         private static readonly HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
 
         private static bool Live(Collider c) =>
-            !c._destroyed && c.enabled && c.gameObject._inScene && c.gameObject.activeInHierarchy;
+            !c._destroyed && c.gameObject._inScene && c.gameObject.activeInHierarchy;
 
         // One fixed step: OnTriggerEnter / OnTriggerExit for pairs that start / stop overlapping.
         internal static void Step()
@@ -143,11 +142,8 @@ namespace UnityEngine
             }
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo) =>
-            Raycast(origin, direction, out hitInfo, float.PositiveInfinity);
-
         // Nearest box the ray enters; boxes holding the origin are not hit (as in Unity).
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo)
         {
             hitInfo = default;
             Vector3 d = direction.normalized;
@@ -158,7 +154,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                if (RayBox(origin, d, min, max, out float t) && t <= maxDistance && t < best)
+                if (RayBox(origin, d, min, max, out float t) && t < best)
                 {
                     best = t;
                     hitInfo = new RaycastHit { point = origin + d * t, distance = t, collider = c };

@@ -19,11 +19,8 @@ namespace UnityEngine
 
     public enum KeyCode
     {
-        None = 0,
-        Space = 32,
         A = 97,
-        S = 115,
-        Escape = 27
+        S = 115
     }
 
     public static class Input
@@ -57,8 +54,7 @@ namespace UnityEngine
         Chinese = 6,
         English = 10,
         ChineseSimplified = 40,
-        ChineseTraditional = 41,
-        Unknown = 42
+        ChineseTraditional = 41
     }
 
     public static class Application
@@ -116,14 +112,11 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => Values[key] = value;
         public static void SetFloat(string key, float value) => Values[key] = value;
         public static void SetString(string key, string value) => Values[key] = value ?? "";
-        public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => Values.TryGetValue(key, out object v) && v is int i ? i : defaultValue;
         public static float GetFloat(string key) => GetFloat(key, 0f);
         public static float GetFloat(string key, float defaultValue) => Values.TryGetValue(key, out object v) && v is float f ? f : defaultValue;
-        public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
         public static void DeleteAll() => Values.Clear();
 
         public static void Save()

@@ -1,10 +1,9 @@
 // Stand-in for UnityEngine.Transform: hierarchy, local/world position, rotation, scale.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         private Vector3 _localPosition;
         private Quaternion _localRotation = Quaternion.identity;
@@ -34,8 +33,6 @@ namespace UnityEngine
         public int childCount => _children.Count;
 
         public Transform GetChild(int index) => _children[index];
-
-        public IEnumerator GetEnumerator() => new List<Transform>(_children).GetEnumerator();
 
         public void SetParent(Transform p) => SetParent(p, true);
 
@@ -136,8 +133,6 @@ namespace UnityEngine
         public Vector3 lossyScale => _parent is null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
 
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public void SetPositionAndRotation(Vector3 pos, Quaternion rot)
         {
