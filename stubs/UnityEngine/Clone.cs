@@ -20,16 +20,7 @@ namespace UnityEngine
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            GameObject root;
-            World.TemplateDepth++;
-            try
-            {
-                root = CopyTree(srcGo, map);
-            }
-            finally
-            {
-                World.TemplateDepth--;
-            }
+            GameObject root = World.Unlisted(() => CopyTree(srcGo, map));
             foreach (KeyValuePair<object, object> pair in map)
             {
                 if (pair.Key is Component src && !(src is Transform))
@@ -90,7 +81,8 @@ namespace UnityEngine
             return go;
         }
 
-        private static object New(Type t)
+        // Also for assets read by Resources.
+        internal static object New(Type t)
         {
             try
             {

@@ -79,10 +79,7 @@ namespace UnityEngine
             _transform = new Transform();
             _transform._gameObject = this;
             _components.Add(_transform);
-            if (World.TemplateDepth == 0)
-            {
-                World.Register(this);
-            }
+            World.Register(this);
         }
 
         public Transform transform => _transform;

@@ -128,16 +128,30 @@ namespace UnityEngine
     // Scene bookkeeping: objects in the scene, their behaviours and colliders, Destroy queue, coroutines.
     internal static class World
     {
-        internal static int TemplateDepth;
+        private static int _templateDepth;
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
         internal static readonly List<Collider> Colliders = new List<Collider>();
         private static readonly List<(Object obj, double at)> _destroyQueue = new List<(Object, double)>();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
 
+        // Game objects made inside (prefabs read, copies being built) stay out of the scene.
+        internal static GameObject Unlisted(Func<GameObject> make)
+        {
+            _templateDepth++;
+            try
+            {
+                return make();
+            }
+            finally
+            {
+                _templateDepth--;
+            }
+        }
+
         internal static void Register(GameObject go)
         {
-            if (go._inScene)
+            if (go._inScene || _templateDepth > 0)
             {
                 return;
             }

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Text.Json;
 
 namespace UnityEngine
@@ -52,8 +51,7 @@ namespace UnityEngine
             Type type = TypeOf(el);
             if (type == typeof(GameObject))
             {
-                World.TemplateDepth++;
-                try
+                return World.Unlisted(() =>
                 {
                     List<(object target, JsonElement json)> pending = new List<(object, JsonElement)>();
                     GameObject root = BuildTree(el, fileName, pending);
@@ -62,13 +60,9 @@ namespace UnityEngine
                         Populate(target, json, root);
                     }
                     return root;
-                }
-                finally
-                {
-                    World.TemplateDepth--;
-                }
+                });
             }
-            Object asset = (Object)Create(type);
+            Object asset = (Object)Cloner.New(type);
             asset.name = fileName;
             Populate(asset, el, null);
             return asset;
@@ -169,18 +163,6 @@ namespace UnityEngine
             return go;
         }
 
-        private static object Create(Type t)
-        {
-            try
-            {
-                return Activator.CreateInstance(t, true);
-            }
-            catch (MissingMethodException)
-            {
-                return RuntimeHelpers.GetUninitializedObject(t);
-            }
-        }
-
         // Sets each key (but $class) as a field, or else a settable property, of the target.
         private static void Populate(object target, JsonElement el, GameObject root)
         {
@@ -233,11 +215,6 @@ namespace UnityEngine
             {
                 return t.IsValueType ? Activator.CreateInstance(t) : null;
             }
-            Type nullable = Nullable.GetUnderlyingType(t);
-            if (nullable != null)
-            {
-                t = nullable;
-            }
             if (v.ValueKind == JsonValueKind.Object)
             {
                 if (v.TryGetProperty("$ref", out JsonElement r))
@@ -253,7 +230,7 @@ namespace UnityEngine
             }
             if (t == typeof(string))
             {
-                return v.ValueKind == JsonValueKind.String ? v.GetString() : v.GetRawText();
+                return v.GetString();
             }
             if (t.IsEnum)
             {
@@ -261,28 +238,13 @@ namespace UnityEngine
             }
             if (t == typeof(bool))
             {
-                return v.ValueKind == JsonValueKind.Number ? v.GetDouble() != 0 : v.GetBoolean();
+                return v.GetBoolean();
             }
-            if (t.IsPrimitive || t == typeof(decimal))
+            if (t.IsPrimitive)
             {
-                if (v.ValueKind == JsonValueKind.String)
-                {
-                    return System.Convert.ChangeType(v.GetString(), t, System.Globalization.CultureInfo.InvariantCulture);
-                }
-                if (t == typeof(long) || t == typeof(ulong))
-                {
-                    return v.TryGetInt64(out long l) ? System.Convert.ChangeType(l, t) : System.Convert.ChangeType(v.GetDouble(), t);
-                }
-                if (t == typeof(decimal))
-                {
-                    return v.GetDecimal();
-                }
+                // Whole numbers for integer fields.
                 double d = v.GetDouble();
-                if (t != typeof(float) && t != typeof(double))
-                {
-                    d = Math.Round(d);
-                }
-                return System.Convert.ChangeType(d, t);
+                return System.Convert.ChangeType(t == typeof(float) || t == typeof(double) ? d : Math.Round(d), t);
             }
             if (t == typeof(Vector2) || t == typeof(Vector3) || t == typeof(Vector4))
             {
@@ -332,27 +294,9 @@ namespace UnityEngine
                 }
                 return dict;
             }
-            if (t == typeof(object))
-            {
-                switch (v.ValueKind)
-                {
-                    case JsonValueKind.String:
-                        return v.GetString();
-                    case JsonValueKind.True:
-                    case JsonValueKind.False:
-                        return v.GetBoolean();
-                    case JsonValueKind.Number:
-                        return v.TryGetInt32(out int i) ? i : v.TryGetInt64(out long l) ? l : (object)v.GetDouble();
-                }
-            }
             if (v.ValueKind == JsonValueKind.Object)
             {
-                Type actual = TypeOf(v) ?? t;
-                if (actual == typeof(GameObject) || typeof(Object).IsAssignableFrom(actual) && !typeof(Component).IsAssignableFrom(actual))
-                {
-                    return ReadAsset(v, actual.Name);
-                }
-                object inst = Create(actual);
+                object inst = Cloner.New(t);
                 Populate(inst, v, root);
                 return inst;
             }
