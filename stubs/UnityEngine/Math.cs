@@ -39,13 +39,13 @@ namespace UnityEngine
         }
 
         public static Vector3 zero => new Vector3(0, 0, 0);
-        public static Vector3 one => new Vector3(1, 1, 1);
-        public static Vector3 up => new Vector3(0, 1, 0);
-        public static Vector3 right => new Vector3(1, 0, 0);
-        public static Vector3 forward => new Vector3(0, 0, 1);
+        internal static Vector3 one => new Vector3(1, 1, 1);
+        internal static Vector3 up => new Vector3(0, 1, 0);
+        internal static Vector3 right => new Vector3(1, 0, 0);
+        internal static Vector3 forward => new Vector3(0, 0, 1);
 
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
-        public float sqrMagnitude => x * x + y * y + z * z;
+        internal float sqrMagnitude => x * x + y * y + z * z;
 
         public Vector3 normalized
         {
@@ -56,9 +56,9 @@ namespace UnityEngine
             }
         }
 
-        public static Vector3 Cross(Vector3 a, Vector3 b) =>
+        internal static Vector3 Cross(Vector3 a, Vector3 b) =>
             new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
-        public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
+        internal static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
         {
@@ -66,7 +66,7 @@ namespace UnityEngine
             return LerpUnclamped(a, b, t);
         }
 
-        public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
+        internal static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
@@ -129,7 +129,7 @@ namespace UnityEngine
 
         public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
 
-        public static Quaternion AngleAxis(float angle, Vector3 axis)
+        internal static Quaternion AngleAxis(float angle, Vector3 axis)
         {
             axis = axis.normalized;
             float h = angle * Mathf.Deg2Rad * 0.5f;
@@ -185,7 +185,7 @@ namespace UnityEngine
             return q.Normalized();
         }
 
-        public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+        internal static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
         public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
         {
@@ -195,7 +195,7 @@ namespace UnityEngine
                 a.z + (b.z * sign - a.z) * t, a.w + (b.w * sign - a.w) * t).Normalized();
         }
 
-        public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
+        internal static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
 
         private Quaternion Normalized()
         {
@@ -258,12 +258,12 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float Deg2Rad = MathF.PI / 180f;
-        public const float Rad2Deg = 180f / MathF.PI;
+        internal const float Deg2Rad = MathF.PI / 180f;
+        internal const float Rad2Deg = 180f / MathF.PI;
 
         public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-        public static float Clamp01(float v) => Clamp(v, 0f, 1f);
+        internal static float Clamp01(float v) => Clamp(v, 0f, 1f);
         public static int Abs(int v) => Math.Abs(v);
         public static float Abs(float v) => MathF.Abs(v);
         public static float Floor(float v) => MathF.Floor(v);

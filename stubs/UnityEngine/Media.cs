@@ -1,4 +1,4 @@
-// Stand-in for Unity's camera, lights, renderers, materials, textures, particles, animators and audio: state only, nothing is drawn or heard.
+// Stand-in for Unity's camera, lights, renderers, materials, textures, particles, animators and audio: nothing is drawn, animated or heard.
 using System;
 
 namespace UnityEngine

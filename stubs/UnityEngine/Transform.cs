@@ -17,7 +17,7 @@ namespace UnityEngine
             set => SetParent(value, true);
         }
 
-        public Transform root
+        internal Transform root
         {
             get
             {
@@ -124,13 +124,13 @@ namespace UnityEngine
             set => rotation = Quaternion.Euler(value);
         }
 
-        public Vector3 localEulerAngles
+        internal Vector3 localEulerAngles
         {
             get => _localRotation.eulerAngles;
             set => _localRotation = Quaternion.Euler(value);
         }
 
-        public Vector3 lossyScale => _parent is null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
+        internal Vector3 lossyScale => _parent is null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
 
         public Vector3 forward => rotation * Vector3.forward;
 
@@ -155,9 +155,9 @@ namespace UnityEngine
             }
         }
 
-        public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
+        internal Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 local = Quaternion.Inverse(rotation) * (p - position);
             Vector3 s = lossyScale;
