@@ -73,7 +73,7 @@ namespace UnityEngine
 
         public static float time => (float)_time;
         public static float deltaTime => fixedDeltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime => 0.02f;
         internal static int frameCount { get; private set; }
 
         internal static void Advance()
