@@ -14,31 +14,14 @@ namespace UnityEngine
 
         public static Object Clone(Object original, Transform parent)
         {
-            if (original is null || original._destroyed)
+            // The game instantiates only game objects.
+            if (!(original is GameObject srcGo) || srcGo._destroyed)
             {
                 throw new ArgumentException("The Object you want to instantiate is null.");
             }
             Dictionary<object, object> map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            GameObject srcGo = original as GameObject ?? (original as Component)?.gameObject;
-            if (srcGo is null)
-            {
-                Object copy = (Object)New(original.GetType());
-                map[original] = copy;
-                CopyFields(original, copy, map);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
-            GameObject root;
-            World.TemplateDepth++;
-            try
-            {
-                root = CopyTree(srcGo, map);
-            }
-            finally
-            {
-                World.TemplateDepth--;
-            }
-            foreach (KeyValuePair<object, object> pair in new List<KeyValuePair<object, object>>(map))
+            GameObject root = World.Unlisted(() => CopyTree(srcGo, map));
+            foreach (KeyValuePair<object, object> pair in map)
             {
                 if (pair.Key is Component src && !(src is Transform))
                 {
@@ -63,7 +46,7 @@ namespace UnityEngine
             {
                 World.RegisterTree(root);
             }
-            return (Object)map[original];
+            return root;
         }
 
         private static GameObject CopyTree(GameObject src, Dictionary<object, object> map)
@@ -98,7 +81,8 @@ namespace UnityEngine
             return go;
         }
 
-        private static object New(Type t)
+        // Also for assets read by Resources.
+        internal static object New(Type t)
         {
             try
             {
@@ -119,11 +103,7 @@ namespace UnityEngine
                 bool engine = t.Assembly == EngineAssembly;
                 foreach (FieldInfo f in t.GetFields(flags))
                 {
-                    if (f.IsNotSerialized || f.IsLiteral || (f.IsInitOnly && !engine))
-                    {
-                        continue;
-                    }
-                    if (!engine && !f.IsPublic && !f.IsDefined(typeof(SerializeField), true))
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsLiteral || (!engine && (f.IsInitOnly || !f.IsPublic)))
                     {
                         continue;
                     }
@@ -164,7 +144,7 @@ namespace UnityEngine
             {
                 return IsSerializable(t.GetGenericArguments()[0]);
             }
-            return t.IsClass && !t.IsAbstract && (t.Attributes & TypeAttributes.Serializable) != 0
+            return t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false)
                 && !(t.Namespace ?? "").StartsWith("System") && !typeof(Delegate).IsAssignableFrom(t);
         }
 
@@ -208,7 +188,7 @@ namespace UnityEngine
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
             foreach (FieldInfo f in v.GetType().GetFields(flags))
             {
-                if (f.IsNotSerialized || f.IsInitOnly || (!f.IsPublic && !f.IsDefined(typeof(SerializeField), true)))
+                if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || !f.IsPublic)
                 {
                     continue;
                 }
