@@ -42,7 +42,7 @@ public class UpgradeTests
     public void WorkshopConfirmOrRowTapSpendsGoldAndRaisesLevelOnceATapShortGoldOpensGoShop()
     {
         string output = HostRun.Run("wait 5; click LogonPanel WSBtn; wait 1; click WorkShopPanel ItemList/0/HelpBtn; wait 0.5; show; "
-            + "sleep 2; click WorkShopPanel ItemList/0/ConfirmBtn; wait 0.1; click WorkShopPanel ItemList/0/ConfirmBtn; wait 2; show; sleep 1; "
+            + "sleep 2; click WorkShopPanel ItemList/0/ConfirmBtn; wait 0.1; click WorkShopPanel ItemList/0/ConfirmBtn; wait 2.4; show; sleep 1; "
             + "click WorkShopPanel ItemList/0; wait 2; show; sleep 1; "
             + "click WorkShopPanel ItemList/3/ConfirmBtn; wait 2; show",
             SavedPlayer(2, 1000, 10, 0));
@@ -58,6 +58,8 @@ public class UpgradeTests
         // The second tap comes within the guard's 500 ms: one purchase.
         Assert.Contains("ItemList/0/LevelProgressBar progress 1/10\n  ItemList/0/ConfirmBtn button \"375\"", s[1]);
         Assert.Contains("CPText text \"700\"", s[1]);
+        // The help tip's 3 s transition has ended.
+        Assert.DoesNotContain("HelpTip", s[1]);
         Assert.Contains("ItemList/0/LevelProgressBar progress 2/10\n  ItemList/0/ConfirmBtn button \"468\"", s[2]);
         Assert.Contains("CPText text \"325\"", s[2]);
         // Nitro costs 500: nothing is spent and the not-enough screen opens.
@@ -72,7 +74,7 @@ public class UpgradeTests
     {
         string output = HostRun.Run("wait 5; click LogonPanel MSBtn; wait 1; show; "
             + "sleep 2; click ModifiedShopPanel BigList/0/UPBtn; wait 2; show; "
-            + "click ModifiedShopPanel BigList/2/UnlockWindow/UnlockBtn; wait 2; show; sleep 1; "
+            + "sleep 1; click ModifiedShopPanel BigList/2/UPBtn; wait 1; click ModifiedShopPanel BigList/2/UnlockWindow/UnlockBtn; wait 2; show; sleep 1; "
             + "click ModifiedShopPanel NextBtn; wait 2; show; scene",
             SavedPlayer(2, 1000, 60, 0));
         string[] s = HostRun.Shows(output);
@@ -85,6 +87,9 @@ public class UpgradeTests
         // The button then shows what the next tap costs.
         Assert.Contains("BigList/0/UpProgressBar progress 1/15\n  BigList/0/UPBtn button \"125\"", s[1]);
         Assert.Contains("CPText text \"900\"", s[1]);
+        // The side gun's lock covers its upgrade button: that tap spends nothing, the lock's button spends gems.
+        Assert.Contains("error: ModifiedShopPanel/BigList/2/UPBtn is covered by UnlockWindow", output);
+        Assert.Contains("CPText text \"900\"", s[2]);
         Assert.DoesNotContain("BigList/2/UnlockWindow", s[2]);
         Assert.Contains("BigList/2/UpProgressBar progress 0/15\n  BigList/2/UPBtn button \"150\"", s[2]);
         Assert.Contains("ZSText text \"10\"", s[2]);

@@ -135,6 +135,7 @@ namespace FairyGUI
         // Visibility keys: each target is shown or hidden when the play reaches its time.
         private readonly List<(float time, GObject target, bool visible)> _keys = new List<(float, GObject, bool)>();
         private float _played;
+        private float _applied;
 
         internal Transition(string name, float duration)
         {
@@ -147,15 +148,17 @@ namespace FairyGUI
             _keys.Add((time, target, visible));
         }
 
-        private void ApplyKeys(float from, float to)
+        // Applies the keys after the last applied time up to "to", each once.
+        private void ApplyKeys(float to)
         {
             foreach (var key in _keys)
             {
-                if (key.time >= from && key.time <= to)
+                if (key.time > _applied && key.time <= to)
                 {
                     key.target.visible = key.visible;
                 }
             }
+            _applied = Math.Max(_applied, to);
         }
 
         public void Play()
@@ -184,7 +187,8 @@ namespace FairyGUI
             _left = delay + once;
             _played = startTime - delay;
             _playing = true;
-            ApplyKeys(startTime, _played);
+            _applied = MathF.BitDecrement(startTime);
+            ApplyKeys(_played);
             int id = ++_playId;
             Ticker.Add(() =>
             {
@@ -193,7 +197,7 @@ namespace FairyGUI
                     return false;
                 }
                 _left -= Time.deltaTime;
-                ApplyKeys(_played + 1e-4f, _played += Time.deltaTime);
+                ApplyKeys(_played += Time.deltaTime);
                 if (_left > 1e-4f)
                 {
                     return true;
@@ -228,7 +232,7 @@ namespace FairyGUI
             _playId++;
             if (setToComplete)
             {
-                ApplyKeys(_played + 1e-4f, _duration);
+                ApplyKeys(_duration);
             }
             PlayCompleteCallback callback = _onComplete;
             _onComplete = null;

@@ -153,6 +153,22 @@ namespace FairyGUI
             {
                 return walked + " is hidden";
             }
+            // The finger lands on the topmost object at the target's centre: a later-drawn, shown, touchable
+            // sibling holding it, checked up to the content pane; a list lays out its own items.
+            float cx = target.width / 2, cy = target.height / 2;
+            for (GObject o = target; o != (win.contentPane ?? win) && !(o.parent is GList); o = o.owner)
+            {
+                cx += o.x;
+                cy += o.y;
+                GObject[] siblings = o.parent?.GetChildren() ?? new GObject[0];
+                foreach (GObject s in siblings.Skip(System.Array.IndexOf(siblings, o) + 1))
+                {
+                    if (s.shownHere && s.touchable && !(s is GGroup) && cx > s.x && cx < s.x + s.width && cy > s.y && cy < s.y + s.height)
+                    {
+                        return walked + " is covered by " + s.name;
+                    }
+                }
+            }
             EventContext context = new EventContext();
             for (GObject o = target; o != null; o = o.owner)
             {
