@@ -239,10 +239,14 @@ public class TimerController : MonoBehaviour //计时器控制器
     //新建计时器
     private int CreateTimer(object obj, float tempTime, int repeatTimes, System.Action repeatAction, bool isTimeScale, System.Action completeAction = null, float delayTime = 0, bool isDeleteSame = true)
     {
-        // The old matching timer is only queued for removal, so it can coexist with the new one
-        // until the queue is applied.
+        // The same timer has this owner and both of these actions. The old one is only queued for
+        // removal, so it can coexist with the new one until the queue is applied.
         if (isDeleteSame)
-            Remove(obj, repeatAction);
+            _actions.ForEach(delegate (TimerHandler handler)
+            {
+                if (handler.RepeatAction == repeatAction && handler.CompleteAction == completeAction && handler.Obj == obj)
+                    _removeList.Add(handler);
+            });
 
         int id = GetId();
         TimerHandler handler = new TimerHandler(id, obj, repeatTimes, tempTime, repeatAction, isTimeScale, completeAction);

@@ -179,6 +179,15 @@ public class RulesTests
         timer.AddTimer(new object(), 0f, -1, () => late++, false);
         PlayerLoop.Run(0.1f);
         Assert.Equal((4, 0), (ra2, late));
+
+        // Two delayed actions of one owner both run; the same one again replaces it.
+        int d1 = 0, d2 = 0;
+        Action fd = () => d1++;
+        timer.AddDelayTimer(b, 0.05f, fd);
+        timer.AddDelayTimer(b, 0.05f, fd);
+        timer.AddDelayTimer(b, 0.05f, () => d2++);
+        PlayerLoop.Run(0.1f);
+        Assert.Equal((1, 1), (d1, d2));
     }
 
     [Fact]
