@@ -167,10 +167,10 @@ public class AssetController : MonoBehaviour
 
     public Texture GetPlayerCarTexture(string carId, string texIndex = "0")
     {
-        var texId = Singleton<TableManager>.Instance.PlayerCarTable.GetModelId(carId);
+        var texId = Singleton<TableManager>.Instance.PlayerCarTable.GetModelId(carId) + "_" + texIndex;
         if (!_textureDictionary.TryGetValue(texId, out var tex))
         {
-            tex = Resources.Load<Texture>(PlayerCarTextureResourcePath + texId + "_" + texIndex);
+            tex = Resources.Load<Texture>(PlayerCarTextureResourcePath + texId);
             _textureDictionary.Add(texId, tex);
         }
 

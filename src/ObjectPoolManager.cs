@@ -53,9 +53,8 @@ public class ObjectPoolManager
                 }
                 else if (prefab != null)
                 {
-                    // Registered under prefab.name rather than name, so later lookups by name find
-                    // it only when the two are equal.
-                    ObjectDictionary.Add(prefab.name, prefab);
+                    // Registered under name, so later lookups by name find it.
+                    ObjectDictionary.Add(name, prefab);
                     return Object.Instantiate(prefab);
                 }
                 else
@@ -74,7 +73,7 @@ public class ObjectPoolManager
             }
             else if (prefab != null)
             {
-                ObjectDictionary.Add(prefab.name, prefab);
+                ObjectDictionary.Add(name, prefab);
                 PoolDictionary.Add(name, new Stack<GameObject>());
                 return Object.Instantiate(prefab);
             }

@@ -1,4 +1,4 @@
-// Rules of the engine-side classes: speed scaling, parsing, number formats, timers, tweens, events.
+// Rules of the engine-side classes: speed scaling, parsing, number formats, timers, asset caches, tweens, events.
 using BaseClass;
 using FairyGUI;
 using UnityEngine;
@@ -188,6 +188,23 @@ public class RulesTests
         timer.AddDelayTimer(b, 0.05f, () => d2++);
         PlayerLoop.Run(0.1f);
         Assert.Equal((1, 1), (d1, d2));
+    }
+
+    [Fact]
+    public void CarTexturesAreCachedPerSkinAndAPoolRefillsUnderTheNameAskedFor()
+    {
+        TableManager.Instance.Init();
+        GameObject holder = new GameObject("Assets");
+        holder.SetActive(false); // only its caches are used, not its Awake
+        AssetController assets = holder.AddComponent<AssetController>();
+        Texture skin0 = assets.GetPlayerCarTexture("301000", "0");
+        Assert.NotNull(skin0);
+        Assert.NotSame(skin0, assets.GetPlayerCarTexture("301000", "1"));
+        Assert.Same(skin0, assets.GetPlayerCarTexture("301000"));
+
+        GameObject prefab = new GameObject("PoolPrefab");
+        Assert.NotNull(ObjectPoolManager.Instance.SafePop("PoolOfAnotherName", prefab));
+        Assert.NotNull(ObjectPoolManager.Instance.SafePop("PoolOfAnotherName", prefab));
     }
 
     [Fact]
