@@ -157,7 +157,8 @@ public class MissionManager : Singleton<MissionManager>
 
     public NormalMission RefreshNMission(string id)
     {
-        // If id is not found, index stays 0 and the first mission is returned unchanged.
+        // If id is not found, index stays 0 and the first mission is returned unchanged. So is
+        // the mission when the table has no other to offer.
         int index = 0;
         for (int i = 0; i < NormalMissions.Count; i++)
         {
@@ -165,7 +166,11 @@ public class MissionManager : Singleton<MissionManager>
             if (missionData.Id == id)
             {
                 index = i;
-                NormalMissions[i] = CreateNMission(TableManager.Instance.JobTable.GetRNMission());
+                JobData data = TableManager.Instance.JobTable.GetRNMission();
+                if (data != null)
+                {
+                    NormalMissions[i] = CreateNMission(data);
+                }
                 break;
             }
         }

@@ -180,6 +180,11 @@ public class MissionTests
         Assert.Equal(0, _missions.CurSpecialMission.Pro);
         Assert.True(_missions.CurSpecialMission.RefreshTime > Global.GetTime());
         Assert.True(_missions.IsNewSpecial);
+
+        // With no other mission in the table, a refresh keeps the one it has.
+        NormalMission kept = _missions.NormalMissions[0];
+        _jobs.Table = _missions.NormalMissions.ToDictionary(m => m.Id, m => _jobs.GetMission(m.Id));
+        Assert.Same(kept, _missions.RefreshNMission(kept.Id));
     }
 
     [Fact]
