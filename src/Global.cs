@@ -167,8 +167,8 @@ public class Global
     /// </summary>
     public static long GetTime()
     {
-        TimeSpan span = DateTime.Now - _date;
-        return Convert.ToInt64(span.TotalMilliseconds - 28800 * 1000);
+        TimeSpan span = DateTime.UtcNow - _date;
+        return Convert.ToInt64(span.TotalMilliseconds);
     }
 
     /// <summary>
@@ -176,8 +176,8 @@ public class Global
     /// </summary>
     public static long GetTodayTime()
     {
-        TimeSpan span = DateTime.Now.Date - _date;
-        return Convert.ToInt64(span.TotalMilliseconds - 28800 * 1000);
+        TimeSpan span = DateTime.Now.Date.ToUniversalTime() - _date;
+        return Convert.ToInt64(span.TotalMilliseconds);
     }
 
     /// <summary>

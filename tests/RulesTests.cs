@@ -1,6 +1,7 @@
 // Rules of the engine-side classes: speed scaling, parsing, number formats, timers, asset caches, tweens, events.
 using BaseClass;
 using FairyGUI;
+using Tool;
 using UnityEngine;
 using Xunit;
 using EventType = BaseClass.EventType;
@@ -205,6 +206,29 @@ public class RulesTests
         GameObject prefab = new GameObject("PoolPrefab");
         Assert.NotNull(ObjectPoolManager.Instance.SafePop("PoolOfAnotherName", prefab));
         Assert.NotNull(ObjectPoolManager.Instance.SafePop("PoolOfAnotherName", prefab));
+    }
+
+    [Fact]
+    public void ClockGivesUnixTimeAndACountLeavesOutItsPauses()
+    {
+        long now = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+        Assert.InRange(Global.GetTime(), now - 1000, now + 1000);
+        Assert.Equal(new DateTimeOffset(DateTime.Today).ToUnixTimeMilliseconds(), Global.GetTodayTime());
+
+        Fixture.Timer();
+        TimeCountTool.StartCount("run");
+        PlayerLoop.Run(0.2f);
+        TimeCountTool.PauseCount("run");
+        PlayerLoop.Run(0.5f);
+        TimeCountTool.PauseCount("run"); // already paused
+        TimeCountTool.ResumeCount("run");
+        PlayerLoop.Run(0.3f);
+        TimeCountTool.ResumeCount("run"); // not paused
+        PlayerLoop.Run(0.1f);
+        TimeCountTool.EndCount("run");
+        TimeCountTool.ResumeCount("run"); // ended
+        PlayerLoop.Run(0.4f);
+        Assert.Equal(0.6f, TimeCountTool.GetCountTime("run"), 3);
     }
 
     [Fact]

@@ -32,7 +32,7 @@ namespace Tool
             {
                 TimeCount temp = timeCountList.Pop();
 
-                if (temp.Type == 2)
+                if (temp.Type != 0)
                 {
                     timeCountList.Push(temp);
                     return;
@@ -58,7 +58,8 @@ namespace Tool
             {
                 TimeCount temp = new TimeCount();
                 
-                if (temp.Type == 2)
+                // Only a paused count resumes.
+                if (timeCountList.Peek().Type != 1)
                 {
                     return;
                 } 
@@ -111,11 +112,6 @@ namespace Tool
                     TimeCount temp = timeCountList.Pop();
 
                     realTime += temp.EndTime - temp.StartTime;
-                    
-                    if (temp.Type == 2)
-                    { 
-                        break;
-                    }
                 }
                 
                 _timeDictionary.Remove(id);
