@@ -1,8 +1,9 @@
-// Rules of the engine-side classes: speed scaling, parsing, number formats, timers, asset caches, tweens, events.
+// Rules of the engine-side classes: speed scaling, parsing, number formats, timers, asset caches, sound, tweens, events.
 using BaseClass;
 using FairyGUI;
 using Tool;
 using UnityEngine;
+using XChange;
 using Xunit;
 using EventType = BaseClass.EventType;
 
@@ -229,6 +230,26 @@ public class RulesTests
         TimeCountTool.ResumeCount("run"); // ended
         PlayerLoop.Run(0.4f);
         Assert.Equal(0.6f, TimeCountTool.GetCountTime("run"), 3);
+    }
+
+    [Fact]
+    public void SoundCallsBackOnceWhenItsLatestPlayEndsAfterItsDelay()
+    {
+        SoundData music = GameObject.Instantiate(Resources.Load<GameObject>("Sound/MainBGM")).GetComponent<SoundData>(); // 60 s
+        int first = 0, second = 0, effect = 0;
+        music.delay = 2;
+        music.ResumeData(() => first++);
+        PlayerLoop.Run(30f);
+        music.ResumeData(() => second++);
+        PlayerLoop.Run(61f);
+        Assert.True(music.IsPlaying);
+        Assert.Equal((0, 0), (first, second));
+        PlayerLoop.Run(2f);
+        Assert.Equal((0, 1), (first, second));
+
+        SoundService.sharedInstance.PlayClip("MainBGM", () => effect++);
+        PlayerLoop.Run(61f);
+        Assert.Equal(1, effect);
     }
 
     [Fact]

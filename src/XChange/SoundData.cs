@@ -77,12 +77,13 @@ namespace XChange
         /// </summary>
         public void PlayClipData(AudioCallBack callback = null)
         {
+            StopCallBackIEnumerator();
             _audio.Play(delay);
             AudioCallback = callback;
-            // The callback fires clip.length seconds after this call; delay is not added.
+            // The callback fires when the clip ends: its delay in samples, then clip.length seconds.
             if (callback != null)
             {
-                func = StartCoroutine(DelayedCallBack(_audio.clip.length));
+                func = StartCoroutine(DelayedCallBack(delay / 44100f + _audio.clip.length));
             }
         }
 
@@ -91,8 +92,8 @@ namespace XChange
         /// </summary>
         public void ResumeData(AudioCallBack callback = null)
         {
+            StopCallBackIEnumerator();
             _audio.PlayDelayed((float)delay);
-            _audio.PlayScheduled(0);
             AudioCallback = callback;
             if (callback != null)
             {
@@ -100,13 +101,12 @@ namespace XChange
                 // starts, and with no callback it ends doing nothing.
                 RChangeBGM();
             }
-            func = StartCoroutine(DelayedCallBack(_audio.clip.length));
+            func = StartCoroutine(DelayedCallBack(delay + _audio.clip.length));
         }
 
         public async void RChangeBGM()
         {
             _audio.PlayDelayed((float)delay);
-            _audio.PlayScheduled(0);
             // The clip is swapped only when isChange is set. Being async void, the caller cannot
             // await this or observe its exceptions.
             if (isChange)
@@ -114,8 +114,8 @@ namespace XChange
                 AudioSource audioSource = _audio;
                 audioSource.clip = await SoundService.sharedInstance.ChangeBGM();
             }
-            // Restarts playback after a possible clip swap.
-            _audio.Play();
+            // Restarts playback, after its delay, after a possible clip swap.
+            _audio.PlayDelayed((float)delay);
         }
 
         /// <summary>

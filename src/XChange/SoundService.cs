@@ -408,8 +408,8 @@ namespace XChange
                 if (asource.Sound == SounLenthdType.Sound)
                 {
                     // AudioSource.Play(ulong) takes its delay in samples at 44100 Hz, e.g. delay
-                    // 44100 is about one second.
-                    source.Play(asource.delay);
+                    // 44100 is about one second. The action runs when the clip ends.
+                    asource.PlayClipData(action == null ? null : new SoundData.AudioCallBack(action));
                 }
                 else
                 {

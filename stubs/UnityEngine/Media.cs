@@ -204,8 +204,6 @@ namespace UnityEngine
             _start = Time.time + delay;
         }
 
-        public void PlayScheduled(double time) => PlayDelayed(0f);
-
         public void Stop()
         {
             _playing = false;
