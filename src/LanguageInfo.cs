@@ -51,11 +51,11 @@ public class LanguageData : IDataTemplete
 	public void DeSerialize(object[] content)
 	{
 		// Columns are fixed: id, then Simplified Chinese, Traditional Chinese, English. A row
-		// needs four cells.
-		id = content[0].ToString();
-		ChineseSimplified = content[1].ToString();
-		ChineseTraditional = content[2].ToString();
-		English = content[3].ToString();
+		// needs four cells; an empty (null) cell stays null.
+		id = content[0]?.ToString();
+		ChineseSimplified = content[1]?.ToString();
+		ChineseTraditional = content[2]?.ToString();
+		English = content[3]?.ToString();
 		// Any non-null cell clears IsEmpty.
 		for (int i = 0; i < content.Length; i++)
 		{

@@ -60,13 +60,13 @@ public class RpgData : IDataTemplete
     public void DeSerialize(object[] content)
     {
         // Cells 1 to 5 each hold one line, split on ';' into its parts, so the row needs at least
-        // 6 cells.
-        this.Id = content[0].ToString();
-        this.LineOne = ConvertUtils.GetStringListByString(content[1].ToString(), ';');
-        this.LineTwo = ConvertUtils.GetStringListByString(content[2].ToString(), ';');
-        this.LineThree = ConvertUtils.GetStringListByString(content[3].ToString(), ';');
-        this.LineFour = ConvertUtils.GetStringListByString(content[4].ToString(), ';');
-        this.LineFive = ConvertUtils.GetStringListByString(content[5].ToString(), ';');
+        // 6 cells. An empty (null) cell is a line of one empty slot, "—".
+        this.Id = content[0]?.ToString();
+        this.LineOne = ConvertUtils.GetStringListByString(content[1]?.ToString() ?? "—", ';');
+        this.LineTwo = ConvertUtils.GetStringListByString(content[2]?.ToString() ?? "—", ';');
+        this.LineThree = ConvertUtils.GetStringListByString(content[3]?.ToString() ?? "—", ';');
+        this.LineFour = ConvertUtils.GetStringListByString(content[4]?.ToString() ?? "—", ';');
+        this.LineFive = ConvertUtils.GetStringListByString(content[5]?.ToString() ?? "—", ';');
 
         // One non-null cell is enough to mark the row as real data.
         for (int i = 0; i < content.Length; i++)

@@ -95,22 +95,23 @@ public class ShopData : IDataTemplete
     public void DeSerialize(object[] content)
     {
         // Cells are read by position, so the 13 columns must stay in this order and the row needs
-        // at least 13 cells. Name, Des and Icon keep empty text as an empty string.
-        this.Id = content[0].ToString();
-        this.Name = content[1].ToString();
-        this.Des = content[2].ToString();
-        this.Icon = content[3].ToString();
+        // at least 13 cells. Name, Des and Icon keep empty text as an empty string, and an empty
+        // (null) cell as null.
+        this.Id = content[0]?.ToString();
+        this.Name = content[1]?.ToString();
+        this.Des = content[2]?.ToString();
+        this.Icon = content[3]?.ToString();
         // An empty numeric cell becomes 0. Non-numeric text throws. Cost is the only fractional
         // column, so a decimal in any other column fails int.Parse.
-        this.Type = string.IsNullOrEmpty(content[4].ToString()) ? 0 : int.Parse(content[4].ToString());
-        this.CostType = string.IsNullOrEmpty(content[5].ToString()) ? 0 : int.Parse(content[5].ToString());
-        this.Cost = string.IsNullOrEmpty(content[6].ToString()) ? 0 : float.Parse(content[6].ToString());
-        this.Income = string.IsNullOrEmpty(content[7].ToString()) ? 0 : int.Parse(content[7].ToString());
-        this.Coins = string.IsNullOrEmpty(content[8].ToString()) ? 0 : int.Parse(content[8].ToString());
-        this.Gems = string.IsNullOrEmpty(content[9].ToString()) ? 0 : int.Parse(content[9].ToString());
-        this.Chips = string.IsNullOrEmpty(content[10].ToString()) ? 0 : int.Parse(content[10].ToString());
-        this.Live = string.IsNullOrEmpty(content[11].ToString()) ? 0 : int.Parse(content[11].ToString());
-        this.LiveMax = string.IsNullOrEmpty(content[12].ToString()) ? 0 : int.Parse(content[12].ToString());
+        this.Type = string.IsNullOrEmpty(content[4]?.ToString()) ? 0 : int.Parse(content[4].ToString());
+        this.CostType = string.IsNullOrEmpty(content[5]?.ToString()) ? 0 : int.Parse(content[5].ToString());
+        this.Cost = string.IsNullOrEmpty(content[6]?.ToString()) ? 0 : float.Parse(content[6].ToString());
+        this.Income = string.IsNullOrEmpty(content[7]?.ToString()) ? 0 : int.Parse(content[7].ToString());
+        this.Coins = string.IsNullOrEmpty(content[8]?.ToString()) ? 0 : int.Parse(content[8].ToString());
+        this.Gems = string.IsNullOrEmpty(content[9]?.ToString()) ? 0 : int.Parse(content[9].ToString());
+        this.Chips = string.IsNullOrEmpty(content[10]?.ToString()) ? 0 : int.Parse(content[10].ToString());
+        this.Live = string.IsNullOrEmpty(content[11]?.ToString()) ? 0 : int.Parse(content[11].ToString());
+        this.LiveMax = string.IsNullOrEmpty(content[12]?.ToString()) ? 0 : int.Parse(content[12].ToString());
 
         // One non-null cell is enough to mark the row as real data.
         for (int i = 0; i < content.Length; i++)

@@ -1,4 +1,4 @@
-// The tables: loading every table, chest picks and rolls, level and chapter maths.
+// The tables: loading every table, reading rows, chest picks and rolls, level and chapter maths.
 using BaseClass;
 using UnityEngine;
 using Xunit;
@@ -173,6 +173,27 @@ public class DataTests
         int[][] extra = { first[1], second[1] };
         Assert.Single(extra, r => r[0] == 50002 && r[1] == 3);
         Assert.Single(extra, r => r[0] == 50003 && r[1] >= 1 && r[1] <= 2);
+    }
+
+    [Fact]
+    public void TableRowsWithEmptyCellsAreReadAndOnlyAllEmptyRowsStayEmpty()
+    {
+        LanguageData language = new LanguageData();
+        language.DeSerialize(new object[] { "10000", null, "ok", "Go" });
+        Assert.Equal((false, null, "Go"), (language.IsEmpty, language.ChineseSimplified, language.English));
+
+        ShopData shop = new ShopData();
+        shop.DeSerialize(new object[] { "0", "10100", null, "", "1", "2", null, "0", "100", "", "", "", "" });
+        Assert.Equal(("0", null, 0f, 100), (shop.Id, shop.Des, shop.Cost, shop.Coins));
+
+        RpgData rpg = new RpgData();
+        rpg.DeSerialize(new object[] { "t", "1:2", null, null, null, null });
+        _tables.RpgTable.Table["t"] = rpg;
+        Assert.Equal(new List<float> { 1f, 2f, -2f }, Assert.Single(_tables.RpgTable.GetAllRpg("t")));
+
+        RpgData none = new RpgData();
+        none.DeSerialize(new object[6]);
+        Assert.True(none.IsEmpty);
     }
 
     [Fact]
