@@ -36,12 +36,16 @@ public class GasolineCountManager : Singleton<GasolineCountManager>
         }
 
         // The notification is rescheduled and the time saved only when the full time actually
-        // changes. The notification delay is in seconds.
+        // changes, and none is scheduled for a tank already full. The notification delay is in
+        // seconds.
         if (countTime != RoleDataManager.Instance.GasolineFullTime)
         {
             JPushTool.RemoveLocalNotification(NotiId.Gasoline);
             RoleDataManager.Instance.GasolineFullTime = countTime;
-            JPushTool.AddLocalNotification("10298", "10299", NotiId.Gasoline, (int)(RoleDataManager.Instance.GasolineFullTime - curTime) / 1000, 0, null);
+            if (countTime > curTime)
+            {
+                JPushTool.AddLocalNotification("10298", "10299", NotiId.Gasoline, (int)(RoleDataManager.Instance.GasolineFullTime - curTime) / 1000, 0, null);
+            }
             LocalDataTool.SetSecretString("GasolineFullTime", RoleDataManager.Instance.GasolineFullTime.ToString());
         }
         
