@@ -105,7 +105,7 @@ public class ShopData : IDataTemplete
         // column, so a decimal in any other column fails int.Parse.
         this.Type = string.IsNullOrEmpty(content[4]?.ToString()) ? 0 : int.Parse(content[4].ToString());
         this.CostType = string.IsNullOrEmpty(content[5]?.ToString()) ? 0 : int.Parse(content[5].ToString());
-        this.Cost = string.IsNullOrEmpty(content[6]?.ToString()) ? 0 : float.Parse(content[6].ToString());
+        this.Cost = string.IsNullOrEmpty(content[6]?.ToString()) ? 0 : float.Parse(content[6].ToString(), System.Globalization.CultureInfo.InvariantCulture);
         this.Income = string.IsNullOrEmpty(content[7]?.ToString()) ? 0 : int.Parse(content[7].ToString());
         this.Coins = string.IsNullOrEmpty(content[8]?.ToString()) ? 0 : int.Parse(content[8].ToString());
         this.Gems = string.IsNullOrEmpty(content[9]?.ToString()) ? 0 : int.Parse(content[9].ToString());

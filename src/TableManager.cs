@@ -489,8 +489,8 @@ public class ConvertUtils
     }
 
     /// <summary>
-    /// Convert.ChangeType parses with the current culture, so decimal separators in the table must
-    /// match it. Any element that does not parse throws.
+    /// Convert.ChangeType parses with the invariant culture, so the table's '.' decimals read the
+    /// same on every device. Any element that does not parse throws.
     /// </summary>
     public static List<T> GetTListByString<T>(string content, char splitChar = ',')
     {
@@ -498,7 +498,7 @@ public class ConvertUtils
         List<T> returnList = new List<T>();
         for (int i = 0; i < strArr.Length; i++)
         {
-            returnList.Add((T) System.Convert.ChangeType(strArr[i], typeof(T)));
+            returnList.Add((T) System.Convert.ChangeType(strArr[i], typeof(T), System.Globalization.CultureInfo.InvariantCulture));
         }
         return returnList;
     }
