@@ -82,9 +82,8 @@ public class ChestTable
             switch(type)
             {
                 case RewardType.Money:
-                    // The money maximum uses the previous level, CurLevel - 1, while the minimum
-                    // uses CurLevel.
-                    dataList[i][1] = (long)(Singleton<TableManager>.Instance.PlayerCarTable.GetCarLevel10(Singleton<RoleDataManager>.Instance.CurLevel - 1) * (dataList[i][1] / 1000f));
+                    // The money maximum uses CurLevel, as the minimum does.
+                    dataList[i][1] = (long)(Singleton<TableManager>.Instance.PlayerCarTable.GetCarLevel10(Singleton<RoleDataManager>.Instance.CurLevel) * (dataList[i][1] / 1000f));
                 break;
                 case RewardType.Diamond:
                      // Chapter is an integer, so chapter 5 adds 2 diamonds.
