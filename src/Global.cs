@@ -89,6 +89,7 @@ public class Global
     public static List<T> RandomSortList<T>(List<T> ListT)
     {
         List<T> newList = new List<T>();
+        ListT = new List<T>(ListT); // the caller's list stays as it was
 
         while (ListT.Count > 0)
         {
