@@ -68,7 +68,7 @@ public class TimeBuff : Buff //时间类Buff，继承自Buff基类
     public void SetTime(float duration)
     {
         Duration = duration;
-        // EndTime is absolute on BuffManager.CurTime, so a clock reset shifts it.
+        // EndTime is absolute on BuffManager.CurTime.
         EndTime = BuffManager.CurTime + Duration;
     }//时间类Buff设置endTime的方法
 

@@ -8,8 +8,8 @@ using UnityEngine;
 public class BuffManager
 {
     /// <summary>
-    /// Static and shared by every manager. Each new manager resets it to 0, which shifts every live
-    /// TimeBuff's clock.
+    /// Static and shared by every manager: TimerController's scaled run time, which no manager
+    /// resets or advances on its own.
     /// </summary>
     public static float CurTime;
     
@@ -18,13 +18,13 @@ public class BuffManager
 
     public BuffManager(GameObject gameObject)
     {
-        CurTime = 0f;
+        CurTime = TimerController.Instance.RunScaleTime;
         TimerController.Instance.AddTimer(gameObject, 0.02f, -1, BuffTick, true);
     }
     
     public void BuffTick() //利用公共静态变量CurTime，将所有Buff的时间串联起来，供每个Buff自身检测自己的TimeBuff是否到期切断
     {
-        CurTime += Time.fixedDeltaTime;
+        CurTime = TimerController.Instance.RunScaleTime;
 
         foreach (Buff buff in _buffDictionary.Values)  //检测所有TimeBuff是否到期
         {

@@ -172,6 +172,29 @@ public class PlayTests
     }
 
     [Fact]
+    public void TimedBuffsKeepTheirTimeWhateverOtherObjectsMakeBuffManagers()
+    {
+        Fixture.Timer();
+        GameObject owner = new GameObject("BuffOwner"), other = new GameObject("OtherOwner");
+        try
+        {
+            BuffManager buffs = new BuffManager(owner);
+            PlayerLoop.Run(0.5f);
+            buffs.AddBuff(BuffId.MagnetBuff, new TimeBuff(BuffId.MagnetBuff, null, 1));
+            new BuffManager(other);
+            PlayerLoop.Run(0.8f);
+            Assert.True(buffs.HasBuff(BuffId.MagnetBuff));
+            PlayerLoop.Run(0.3f);
+            Assert.False(buffs.HasBuff(BuffId.MagnetBuff));
+        }
+        finally
+        {
+            TimerController.Instance.Remove(owner);
+            TimerController.Instance.Remove(other);
+        }
+    }
+
+    [Fact]
     public void NewWaveTakesLanesThePreviousWaveLeftFreeAndAnyLaneWhenNoneIs()
     {
         GameController game = Game();
