@@ -1025,6 +1025,10 @@ public class Player : MoveableGameObject, InputInterface
         var buff = new TimeBuff(buffId, () =>
         {
             _goldPro -= value;
+            // The helicopter's special phase ends when the scene changes back; any other item's
+            // ends here.
+            if (proData.Id != "303003")
+                Singleton<GameConfigManager>.Instance.IsInSpecial = false;
         }, 7);
         buff.BuffExistType = BuffExistTypes.Refresh;
         buff.BuffNumType = BuffNumTypes.OnlyOne;

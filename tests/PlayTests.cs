@@ -195,6 +195,32 @@ public class PlayTests
     }
 
     [Fact]
+    public void MysteryItemOtherThanTheHelicopterEndsItsSpecialPhaseAfterSevenSeconds()
+    {
+        Game();
+        GameObject go = new GameObject("Player");
+        Player player = go.AddComponent<Player>();
+        go.SetActive(false); // Awake's buffs only, no Start
+        RoleDataManager.Instance.CurLevel = 30;
+        UnityEngine.Random.InitState(2); // picks 303004
+        try
+        {
+            player.SpecialProp();
+            Assert.True(GameConfigManager.Instance.IsInSpecial);
+            PlayerLoop.Run(6.9f);
+            Assert.True(GameConfigManager.Instance.IsInSpecial);
+            PlayerLoop.Run(0.2f);
+            Assert.False(GameConfigManager.Instance.IsInSpecial);
+        }
+        finally
+        {
+            GameConfigManager.Instance.IsInSpecial = false;
+            TimerController.Instance.Remove(go);
+            UnityEngine.Object.Destroy(go);
+        }
+    }
+
+    [Fact]
     public void NewWaveTakesLanesThePreviousWaveLeftFreeAndAnyLaneWhenNoneIs()
     {
         GameController game = Game();
