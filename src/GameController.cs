@@ -603,7 +603,7 @@ public class GameController : MonoBehaviour, InputInterface
             int minEnemyNum = 1;
             int maxEnemyNum = 2;
             float pro = _runMiles / _completeMiles;
-            maxEnemyNum += (int)pro * 100 / 30;
+            maxEnemyNum += (int)(pro * 100) / 30;
             // A special phase spawns 3 or 4 cars, since the upper bound is exclusive.
             int createCarNum = Singleton<GameConfigManager>.Instance.IsInSpecial ? UnityEngine.Random.Range(3, 5) : UnityEngine.Random.Range(minEnemyNum, maxEnemyNum + 1);
             var canUseLine = Singleton<RoadManager>.Instance.GetCanUseLine();

@@ -22,7 +22,7 @@ public class MissionTests
     public void MissionsReachedInARunAreClaimedIntoTheBalancesAndTheRedDotGoes()
     {
         string prefs = HostRun.NewPrefsDir();
-        string run = HostRun.Run("wait 5; click LogonPanel startBtn; wait 3; touch down; wait 70; " +
+        string run = HostRun.Run("wait 5; click LogonPanel startBtn; wait 3; touch down; touch move 190; wait 70; " +
             "click ClearingPanel OnClick; wait 5; click CompletePanel CompletedWindow/OkBtn; wait 3; show", prefs);
         Assert.Contains("[analytics] FinishLevel 1", run);
         Assert.Contains("JRedImg image", HostRun.Last(run, "LogonPanel"));

@@ -1,5 +1,6 @@
 // Playing a level and losing a run, typed into the host; the run's rules in-process.
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -21,7 +22,7 @@ public class PlayTests
     [Fact]
     public void LevelOnePlayedToTheEndLeadsToTheMenuAtLevelTwoWithGoldAndRewards()
     {
-        string output = HostRun.Run("wait 5; click GuideClickPanel SquareClick; wait 1; show; touch down; wait 10; show; scene; wait 10; show; wait 60; show; "
+        string output = HostRun.Run("wait 5; click GuideClickPanel SquareClick; wait 1; show; touch down; wait 10; show; scene; wait 10; show; wait 35; scene; wait 25; show; "
             + "click ClearingPanel OnClick; wait 0.5; show; wait 2.5; show; click CompletePanel CompletedWindow/OkBtn; wait 1; show");
         string[] shows = output.Split("[PlayingPanel]");
         Assert.Contains("[PreparePanel]", shows[0]);
@@ -31,16 +32,18 @@ public class PlayTests
         Assert.Contains("PlayerBullet PlayerBullet(Clone) (0, 0.29,", shows[1]);
         Assert.Contains("ScoreText text \"322\"", shows[1]);
         Assert.Contains("ScoreText text \"644\"", shows[2]);
+        // Traffic thickens with progress: up to two cars a wave before 30 %, up to five from 90 %.
+        Assert.True(Regex.Matches(shows[2], "EnemyCar ").Count >= 15);
         Assert.Contains("[analytics] FinishLevel 1", output);
         Assert.Contains("[ClearingPanel]", shows[3]);
-        Assert.Contains("DataWindow/GoldText text \"22\"", shows[3]);
+        Assert.Contains("DataWindow/GoldText text \"53\"", shows[3]);
         Assert.Contains("TipText text \"Tap to continue\"", shows[3]);
         Assert.Contains("[LoadPanel]", shows[4]);
         Assert.Contains("CompletedWindow/RewardList/0/ValueText text \"100\"", output);
         string menu = HostRun.Last(output, "LogonPanel");
         Assert.Contains("LevelText text \"Level 2\"", menu);
         Assert.Contains("GLText text \"5/5\"", menu);
-        Assert.Contains("CPText text \"122\"", menu);
+        Assert.Contains("CPText text \"153\"", menu);
         Assert.DoesNotContain("[CompletePanel]", menu);
     }
 
@@ -93,14 +96,15 @@ public class PlayTests
         Assert.DoesNotContain("FailLevel", output);
         string menu = HostRun.Last(output, "LogonPanel");
         Assert.Contains("LevelText text \"Level 2\"", menu);
-        // 10 gems for the revive, 3 from the level's rewards.
-        Assert.Contains("ZSText text \"3\"", menu);
+        // 10 gems for the revive; the level's rewards (100 gold, chips, fuel) are banked.
+        Assert.Contains("ZSText text \"0\"", menu);
+        Assert.Contains("CPText text \"319\"", menu);
     }
 
     [Fact]
     public void WithoutGemsTheShopHoldsTheCountdownAndGivingUpKeepsTheLevelAndBanksTheGold()
     {
-        string output = HostRun.Run(ToRun + Swerve(20) + "; wait 2; click ResurgencePanel ResurgenceBtn; wait 1; touch up; touch down" + Swerve(8)
+        string output = HostRun.Run(ToRun + Swerve(20) + "; wait 2; click ResurgencePanel ResurgenceBtn; wait 1; touch up; touch down" + Swerve(7)
             + "; wait 2; click ResurgencePanel ResurgenceBtn; wait 0.5; show; wait 3; show; click GoShopPanel BG; wait 1.5; show; "
             + "click ResurgencePanel GiveUpBtn; wait 2; show; click ClearingPanel OnClick; wait 3; show; scene");
         string[] shows = output.Split("[PlayingPanel]");
@@ -112,10 +116,10 @@ public class PlayTests
         Assert.Contains("[ResurgencePanel]", shows[3]);
         Assert.DoesNotContain("CountDownText text \"3\"", shows[3]);
         Assert.Contains("[analytics] FailLevel 1", output);
-        Assert.Contains("DataWindow/GoldText text \"180\"", shows[4]);
+        Assert.Contains("DataWindow/GoldText text \"149\"", shows[4]);
         string menu = HostRun.Last(output, "LogonPanel");
         Assert.Contains("LevelText text \"Level 1\"", menu);
-        Assert.Contains("CPText text \"180\"", menu);
+        Assert.Contains("CPText text \"149\"", menu);
         Assert.Contains("ZSText text \"0\"", menu);
         // The car is back at the start line, ready for the next run.
         Assert.Contains("Player PlayerCar (0, 0, 4.69)", menu);
