@@ -138,11 +138,12 @@ public class FireEnemy : EnemyCarBase
             }
         }
 
-        if (_useLine != -1)
+        if (_useLine != -3)
         {
             if (transform.position.z <= 20)
             {
                 RoadManager.Instance.RemoveUseLine(_useLine);
+                _useLine = -3;
             }
         }
 

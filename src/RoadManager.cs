@@ -27,7 +27,7 @@ public class RoadManager : BaseClass.Singleton<RoadManager>
 
     /// <summary>
     /// Empty ids mean nothing to spawn. The call that picks a new pattern returns no obstacle id;
-    /// its queued ids come out one per later call.
+    /// its queued ids come out one per later call, each with the rpg id in the same slot.
     /// </summary>
     public void GetObstacle(out string obstacleId, out string rpgId)
     {
@@ -65,7 +65,7 @@ public class RoadManager : BaseClass.Singleton<RoadManager>
             _obstacles.RemoveAt(0);
         }
 
-        if (_rpgList.Count != 0)
+        if (obstacleId != string.Empty && _rpgList.Count != 0)
         {
             // "0" in the table marks a slot without an rpg.
             rpgId = _rpgList[0] != "0" ? _rpgList[0] : string.Empty;

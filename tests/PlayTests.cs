@@ -225,6 +225,65 @@ public class PlayTests
     }
 
     [Fact]
+    public void PatternsHandOutEachRpgWithItsObstacleAndAFireEnemyFreesItsLaneOnce()
+    {
+        GameController game = Game(), before = GameController.Instance;
+        GameController.Instance = game;
+        game.PlayerCar = new GameObject("PlayerCar");
+        EnumConfig.GameState state = GameConfigManager.Instance.CurGameState;
+        GameConfigManager.Instance.CurGameState = EnumConfig.GameState.InGame;
+        RoadManager roads = RoadManager.Instance;
+        GameObject car = new GameObject("FireEnemy");
+        car.SetActive(false);
+        try
+        {
+            // Pattern 203004: obstacles Obstacle_M, 0, 0 with rpgs 0, 204000, 0.
+            Set(game, "_runMiles", 5f);
+            Set(game, "_completeMiles", 10f);
+            game.ObstacleIdList = new List<string> { "203004" };
+            RoleDataManager.Instance.CurLevel = 10;
+            roads.Init();
+            roads.ClearUseLine();
+            string obstacle, rpg;
+            for (int i = 0; i < 100 && roads.GetCanUseLine().Count == 5; i++)
+            {
+                roads.GetObstacle(out obstacle, out rpg); // the call that loads the pattern hands out neither
+                Assert.Equal(("", ""), (obstacle, rpg));
+            }
+            List<string> got = new List<string>();
+            for (int i = 0; i < 3; i++)
+            {
+                roads.GetObstacle(out obstacle, out rpg);
+                got.Add(obstacle + "/" + rpg);
+            }
+            Assert.Equal(new[] { "Obstacle_M/", "0/204000", "0/" }, got);
+
+            // A fire enemy holding lane -1 lets it go once within 20 of the road's start, not again.
+            FireEnemy fire = car.AddComponent<FireEnemy>();
+            fire.Connon = new GameObject("Connon");
+            fire.MoveSpeed = new Speed(0, 0, 0);
+            car.transform.position = new Vector3(-1, 0, 15);
+            roads.ClearUseLine();
+            roads.AddUseLine(-1);
+            fire.SetUseLine(-1);
+            MethodInfo step = typeof(FireEnemy).GetMethod("FixedUpdate", BindingFlags.NonPublic | BindingFlags.Instance);
+            step.Invoke(fire, null);
+            step.Invoke(fire, null);
+            Assert.Contains(-1, roads.GetCanUseLine());
+            roads.AddUseLine(-1); // another fire enemy's
+            step.Invoke(fire, null);
+            Assert.DoesNotContain(-1, roads.GetCanUseLine());
+        }
+        finally
+        {
+            TimerController.Instance.Remove(car);
+            roads.ClearUseLine();
+            GameConfigManager.Instance.CurGameState = state;
+            GameController.Instance = before;
+        }
+    }
+
+    [Fact]
     public void NewWaveTakesLanesThePreviousWaveLeftFreeAndAnyLaneWhenNoneIs()
     {
         GameController game = Game();
