@@ -99,6 +99,13 @@ public class Currency : PropBase
         return Value >= 8 ? "Item_1001" : "Item_1000";
     }
 
+    public override void Destroy()
+    {
+        // Init added ClearDestroy, not Destroy, so the base removal alone would leave it behind.
+        EventCenter.RemoveListener(EventType.Clear, ClearDestroy);
+        base.Destroy();
+    }
+
     private void ClearDestroy()
     {
         // A Clear event does not remove currency during special mode.

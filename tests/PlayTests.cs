@@ -284,6 +284,34 @@ public class PlayTests
     }
 
     [Fact]
+    public void CoinTakenBackToThePoolNoLongerListensForTheClear()
+    {
+        Game();
+        AssetController before = AssetController.Instance;
+        GameObject assets = new GameObject("AssetController");
+        assets.SetActive(false);
+        AssetController.Instance = assets.AddComponent<AssetController>();
+        Currency coin = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/Scene/CurrencyPrefab")).GetComponent<Currency>();
+        var events = (Dictionary<BaseClass.EventType, Action>)typeof(BaseClass.EventCenter)
+            .GetField("_events", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        try
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                coin.Init(5, EnumConfig.CurrencyType.Gold);
+                coin.Destroy();
+            }
+            Delegate[] listeners = events[BaseClass.EventType.Clear]?.GetInvocationList() ?? new Delegate[0];
+            Assert.DoesNotContain(coin, listeners.Select(d => d.Target));
+        }
+        finally
+        {
+            TimerController.Instance.Remove(coin.gameObject);
+            AssetController.Instance = before;
+        }
+    }
+
+    [Fact]
     public void NewWaveTakesLanesThePreviousWaveLeftFreeAndAnyLaneWhenNoneIs()
     {
         GameController game = Game();
