@@ -58,8 +58,10 @@ public class BuffManager
         }
         else //字典中没有这个键值说明没有就添加
         {
-            // Dictionary.Add throws on a duplicate key. Two Numbers buffs keyed in the same
-            // millisecond would collide.
+            // Two Numbers buffs keyed in the same millisecond share a time key; the later one
+            // takes the next free key, as Dictionary.Add throws on a duplicate.
+            while (_buffDictionary.ContainsKey(buff.DictionaryKey))
+                buff.DictionaryKey++;
             _buffDictionary.Add(buff.DictionaryKey, buff);
         }
     } //直接将Buff加入Buff字典(最常用)
@@ -139,7 +141,9 @@ public class BuffManager
             if (newBuff.BuffNumType == BuffNumTypes.Numbers) 
             {
                 // A Numbers buff is stored as an extra entry under its own time key instead of
-                // merging.
+                // merging, or the next free key when one added in the same millisecond has it.
+                while (_buffDictionary.ContainsKey(newBuff.DictionaryKey))
+                    newBuff.DictionaryKey++;
                 _buffDictionary.Add(newBuff.DictionaryKey, newBuff);
                 return;
             }

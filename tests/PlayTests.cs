@@ -176,7 +176,7 @@ public class PlayTests
     }
 
     [Fact]
-    public void TimedBuffsKeepTheirTimeWhateverOtherObjectsMakeBuffManagers()
+    public void TimedBuffsKeepTheirTimeWhateverOtherObjectsMakeBuffManagersAndStackingOnesEachKeepAnEntry()
     {
         Fixture.Timer();
         GameObject owner = new GameObject("BuffOwner"), other = new GameObject("OtherOwner");
@@ -190,6 +190,15 @@ public class PlayTests
             Assert.True(buffs.HasBuff(BuffId.MagnetBuff));
             PlayerLoop.Run(0.3f);
             Assert.False(buffs.HasBuff(BuffId.MagnetBuff));
+
+            // Two stacking buffs of one id in the same tick each keep an entry.
+            for (int i = 0; i < 2; i++)
+            {
+                TimeBuff atk = new TimeBuff(BuffId.AtkBuff, null, 1) { BuffNumType = BuffNumTypes.Numbers };
+                atk.ChangeBuffId(BuffId.AtkBuff);
+                buffs.AddBuff(BuffId.AtkBuff, atk);
+            }
+            Assert.Equal(2, buffs.GetCurBuffs(BuffTagTypes.All).Count);
         }
         finally
         {
