@@ -153,6 +153,8 @@ public class Road : MoveableGameObject
         if (findTrans == null)
         {
             cur = Instantiate(AssetController.Instance.Roads[GameController.Instance.CurSceneId]);
+            // Named without the "(Clone)" suffix, so the next Find for this scene reuses it.
+            cur.name = roadName;
             cur.transform.SetParent(transform);
             cur.transform.localPosition = Vector3.zero;
         }

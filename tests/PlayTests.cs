@@ -321,6 +321,38 @@ public class PlayTests
     }
 
     [Fact]
+    public void RoadKeepsOneModelOfEachSceneHoweverOftenTheSceneChanges()
+    {
+        GameController game = Game(), before = GameController.Instance;
+        AssetController assetsBefore = AssetController.Instance;
+        GameController.Instance = game;
+        GameObject assets = new GameObject("AssetController");
+        assets.SetActive(false);
+        AssetController.Instance = assets.AddComponent<AssetController>();
+        AssetController.Instance.Roads = new[] { "Scene0Road", "Scene1Road" }.Select(n => Resources.Load<GameObject>("Prefab/Scene/" + n)).ToArray();
+        GameObject go = new GameObject("Road");
+        go.SetActive(false);
+        Road road = go.AddComponent<Road>();
+        road.CurModel = new GameObject("Scene0Road");
+        road.CurModel.transform.SetParent(go.transform);
+        try
+        {
+            foreach (int scene in new[] { 1, 0, 1, 0, 1 })
+            {
+                game.CurSceneId = scene;
+                road.ResetScene();
+            }
+            Assert.Equal(1, Enumerable.Range(0, go.transform.childCount).Count(i => go.transform.GetChild(i).name.StartsWith("Scene1Road")));
+            Assert.Equal("Scene1Road", road.CurModel.name);
+        }
+        finally
+        {
+            GameController.Instance = before;
+            AssetController.Instance = assetsBefore;
+        }
+    }
+
+    [Fact]
     public void NewWaveTakesLanesThePreviousWaveLeftFreeAndAnyLaneWhenNoneIs()
     {
         GameController game = Game();
