@@ -494,8 +494,10 @@ public class Player : MoveableGameObject, InputInterface
             // those 30 back, so a positive shield keeps its stored amount and only its visual
             // returns.
             if (_curShield > 0)
+            {
                 AddShield();
-            _curShield -= 30;
+                _curShield -= 30;
+            }
             
             foreach (var skill in Skills)
             {
