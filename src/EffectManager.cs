@@ -122,7 +122,7 @@ public class EffectManager : Singleton<EffectManager>
         }
         if (_fastRun != null)
         {
-            _fastRun.SetActive(false);
+            _fastRun.SetActive(true);
             ParticleSystem particle = _fastRun.GetComponent<ParticleSystem>();
             ChangeMixEffectSpeed(_fastRun, TimerController.Instance.TimeScale);
             particle.Play();
