@@ -134,7 +134,7 @@ public class EffectManager : Singleton<EffectManager>
     {
         if (_fastRun != null) 
         {
-            RecycleSingleEffect(_fastRun, 1);
+            RecycleSingleEffect(_fastRun, 2);
         }
     }
     public GameObject PlayMagnet()
@@ -171,7 +171,7 @@ public class EffectManager : Singleton<EffectManager>
     {
         if (_shield != null)
         {
-            RecycleSingleEffect(_shield, 1);
+            RecycleSingleEffect(_shield, 2);
         }
     }
 
