@@ -693,7 +693,7 @@ public class GameController : MonoBehaviour, InputInterface
             {
                 if (selectEnemyIdList.Count <= 0)
                 {
-                    return;
+                    break;
                 }
                 for (int k = 0; k < item.Value; k++)
                 {

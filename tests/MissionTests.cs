@@ -64,7 +64,7 @@ public class MissionTests
 
         // The rating asked at level 5 is put off; the car breaks down now and then on the way and
         // is revived for gems (a tap with no revive offered does nothing).
-        string revives = string.Concat(Enumerable.Repeat("; wait 2; click ResurgencePanel ResurgenceBtn", 75));
+        string revives = string.Concat(Enumerable.Repeat("; wait 2; click ResurgencePanel ResurgenceBtn", 90));
         string run = HostRun.Run("wait 5; click RatePanel CloseBtn; click LogonPanel startBtn; wait 1; touch down" + revives +
             "; click ClearingPanel OnClick; wait 5; click CompletePanel CompletedWindow/OkBtn; wait 3; show; " +
             "click LogonPanel ChestList/0; wait 1; show; click PreviewPanel PreviewWindow/OpenBtn; wait 0.5; show; wait 3; show", prefs);
