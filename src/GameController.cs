@@ -105,6 +105,8 @@ public class GameController : MonoBehaviour, InputInterface
         Singleton<RoleDataManager>.Instance.CurEnemyId = Singleton<TableManager>.Instance.PlayerCarTable.GetEnemyId(Singleton<RoleDataManager>.Instance.CurCarId);
         PlayerCar.GetComponent<Player>().StartGame();
         _enemyCreatePro = 100;
+        _lastFireEnemyMile = 0;
+        _nextOutGunCar = false;
         CurGold = 0;
         CurDiamond = 0;
         SpecialNum = 0;
@@ -121,8 +123,8 @@ public class GameController : MonoBehaviour, InputInterface
 
     /// <summary>
     /// Only the first failure while in game acts; later calls return early. The lift-finger tween
-    /// is completed before the time scale is set to 0.1, so that tween cannot overwrite the
-    /// slow-motion value.
+    /// is killed before the time scale is set to 0.1, so that tween can neither overwrite the
+    /// slow-motion value nor open the pause panel.
     /// </summary>
     public void FailedGame()
     {
@@ -130,7 +132,7 @@ public class GameController : MonoBehaviour, InputInterface
         {
             return;
         }
-        DOTween.Complete(DoTweenId.MouseUp);
+        DOTween.Kill(DoTweenId.MouseUp);
         TimerController.Instance.TimeScale = .1f;
         Singleton<GameConfigManager>.Instance.ChangeGameState(GameState.GameEnd);
     }
@@ -299,7 +301,7 @@ public class GameController : MonoBehaviour, InputInterface
         {
             // Each row holds a delay, a mode and an x. Mode 1 uses the fixed x; any other mode
             // aims at the player's x at fire time.
-            time = floats[0] > time ? floats[0] : time;
+            time = System.Math.Max(time, TimerController.Instance.RunTime + floats[0]);
             TimerController.Instance.AddDelayTimer(gameObject, floats[0], () =>
             {
                 // The state can change during the delay, so the same conditions are checked again
@@ -311,8 +313,8 @@ public class GameController : MonoBehaviour, InputInterface
                 rpg.GetComponent<RPG>().Init((int)floats[1]);
             }, true);
         });
-        // RoadManager's RPG window ends 4 seconds after the larger of the current run time and the
-        // longest delay.
+        // RoadManager's RPG window ends 4 seconds after the last rocket is due: the current run time
+        // plus the longest delay.
         Singleton<RoadManager>.Instance.RpgEndTime = time + 4;
     }
 
