@@ -523,8 +523,7 @@ public class Player : MoveableGameObject, InputInterface
                 // collider, camera height, speed scale and big car are reset.
                 BuffManager.RemoveBuff(BuffId.FastRunBuff);
                 BuffManager.RemoveBuff(BuffId.StartFastRunBuff);
-                // This size differs from the colliderSize that FastRunEffect restores.
-                GetComponent<BoxCollider>().size = new Vector3(0.8f, 0.6f, 1.4f);
+                GetComponent<BoxCollider>().size = colliderSize;
                 Singleton<EffectManager>.Instance.RecycleFastRun();
                 
                 var pos = Camera.main.transform.position;
