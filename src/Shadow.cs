@@ -40,6 +40,12 @@ public class Shadow : MonoBehaviour
         }
     }
 
+    void OnDestroy()
+    {
+        // The per-renderer copies that Renderer.material made go with this object.
+        mMatList.ForEach(Destroy);
+    }
+
     void UpdateShader()
     {
         // The projection origin sits 0.5 units below the pivot.
