@@ -83,9 +83,10 @@ public class LaserBullet : BulletBase {
 			}
             if (!hit.collider.gameObject.CompareTag(EnumConfig.TagConfig.EnemyCar))
 			{
-				// On a non-enemy object the ray restarts from that object's position and adds the
-				// distance covered so far.
-				return Raycast(hit.distance+dis, hit.collider.gameObject.transform.position, out hit);
+				// On a non-enemy object the ray goes on along the beam from just inside the hit
+				// point (a ray does not hit the collider it starts in) and adds the distance covered
+				// so far.
+				return Raycast(hit.distance+dis, hit.point + transform.forward * 0.01f, out hit);
 			}
 			else
 			{
