@@ -267,7 +267,7 @@ public class PlayTests
             }
             Assert.Equal(new[] { "Obstacle_M/", "0/204000", "0/" }, got);
 
-            // A fire enemy holding lane -1 lets it go once within 20 of the road's start, not again.
+            // A fire enemy holding lane -1 lets it go once it is at z 20 or nearer, and not again.
             FireEnemy fire = car.AddComponent<FireEnemy>();
             fire.Connon = new GameObject("Connon");
             fire.MoveSpeed = new Speed(0, 0, 0);
