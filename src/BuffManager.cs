@@ -8,8 +8,8 @@ using UnityEngine;
 public class BuffManager
 {
     /// <summary>
-    /// Static and shared by every manager. Each new manager resets it to 0, which shifts every live
-    /// TimeBuff's clock.
+    /// Static and shared by every manager: TimerController's scaled run time, which no manager
+    /// resets or advances on its own.
     /// </summary>
     public static float CurTime;
     
@@ -18,13 +18,13 @@ public class BuffManager
 
     public BuffManager(GameObject gameObject)
     {
-        CurTime = 0f;
+        CurTime = TimerController.Instance.RunScaleTime;
         TimerController.Instance.AddTimer(gameObject, 0.02f, -1, BuffTick, true);
     }
     
     public void BuffTick() //利用公共静态变量CurTime，将所有Buff的时间串联起来，供每个Buff自身检测自己的TimeBuff是否到期切断
     {
-        CurTime += Time.fixedDeltaTime;
+        CurTime = TimerController.Instance.RunScaleTime;
 
         foreach (Buff buff in _buffDictionary.Values)  //检测所有TimeBuff是否到期
         {
@@ -58,8 +58,10 @@ public class BuffManager
         }
         else //字典中没有这个键值说明没有就添加
         {
-            // Dictionary.Add throws on a duplicate key. Two Numbers buffs keyed in the same
-            // millisecond would collide.
+            // Two Numbers buffs keyed in the same millisecond share a time key; the later one
+            // takes the next free key, as Dictionary.Add throws on a duplicate.
+            while (_buffDictionary.ContainsKey(buff.DictionaryKey))
+                buff.DictionaryKey++;
             _buffDictionary.Add(buff.DictionaryKey, buff);
         }
     } //直接将Buff加入Buff字典(最常用)
@@ -139,7 +141,9 @@ public class BuffManager
             if (newBuff.BuffNumType == BuffNumTypes.Numbers) 
             {
                 // A Numbers buff is stored as an extra entry under its own time key instead of
-                // merging.
+                // merging, or the next free key when one added in the same millisecond has it.
+                while (_buffDictionary.ContainsKey(newBuff.DictionaryKey))
+                    newBuff.DictionaryKey++;
                 _buffDictionary.Add(newBuff.DictionaryKey, newBuff);
                 return;
             }

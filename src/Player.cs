@@ -494,8 +494,10 @@ public class Player : MoveableGameObject, InputInterface
             // those 30 back, so a positive shield keeps its stored amount and only its visual
             // returns.
             if (_curShield > 0)
+            {
                 AddShield();
-            _curShield -= 30;
+                _curShield -= 30;
+            }
             
             foreach (var skill in Skills)
             {
@@ -521,8 +523,7 @@ public class Player : MoveableGameObject, InputInterface
                 // collider, camera height, speed scale and big car are reset.
                 BuffManager.RemoveBuff(BuffId.FastRunBuff);
                 BuffManager.RemoveBuff(BuffId.StartFastRunBuff);
-                // This size differs from the colliderSize that FastRunEffect restores.
-                GetComponent<BoxCollider>().size = new Vector3(0.8f, 0.6f, 1.4f);
+                GetComponent<BoxCollider>().size = colliderSize;
                 Singleton<EffectManager>.Instance.RecycleFastRun();
                 
                 var pos = Camera.main.transform.position;
@@ -1025,6 +1026,10 @@ public class Player : MoveableGameObject, InputInterface
         var buff = new TimeBuff(buffId, () =>
         {
             _goldPro -= value;
+            // The helicopter's special phase ends when the scene changes back; any other item's
+            // ends here.
+            if (proData.Id != "303003")
+                Singleton<GameConfigManager>.Instance.IsInSpecial = false;
         }, 7);
         buff.BuffExistType = BuffExistTypes.Refresh;
         buff.BuffNumType = BuffNumTypes.OnlyOne;

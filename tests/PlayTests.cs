@@ -1,5 +1,6 @@
 // Playing a level and losing a run, typed into the host; the run's rules in-process.
 using System.Reflection;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -21,7 +22,7 @@ public class PlayTests
     [Fact]
     public void LevelOnePlayedToTheEndLeadsToTheMenuAtLevelTwoWithGoldAndRewards()
     {
-        string output = HostRun.Run("wait 5; click GuideClickPanel SquareClick; wait 1; show; touch down; wait 10; show; scene; wait 10; show; wait 60; show; "
+        string output = HostRun.Run("wait 5; click GuideClickPanel SquareClick; wait 1; show; touch down; wait 10; show; scene; wait 10; show; wait 35; scene; wait 25; show; "
             + "click ClearingPanel OnClick; wait 0.5; show; wait 2.5; show; click CompletePanel CompletedWindow/OkBtn; wait 1; show");
         string[] shows = output.Split("[PlayingPanel]");
         Assert.Contains("[PreparePanel]", shows[0]);
@@ -31,16 +32,18 @@ public class PlayTests
         Assert.Contains("PlayerBullet PlayerBullet(Clone) (0, 0.29,", shows[1]);
         Assert.Contains("ScoreText text \"322\"", shows[1]);
         Assert.Contains("ScoreText text \"644\"", shows[2]);
+        // Traffic thickens with progress: up to two cars a wave before 30 %, up to five from 90 %.
+        Assert.True(Regex.Matches(shows[2], "EnemyCar ").Count >= 15);
         Assert.Contains("[analytics] FinishLevel 1", output);
         Assert.Contains("[ClearingPanel]", shows[3]);
-        Assert.Contains("DataWindow/GoldText text \"22\"", shows[3]);
+        Assert.Contains("DataWindow/GoldText text \"53\"", shows[3]);
         Assert.Contains("TipText text \"Tap to continue\"", shows[3]);
         Assert.Contains("[LoadPanel]", shows[4]);
         Assert.Contains("CompletedWindow/RewardList/0/ValueText text \"100\"", output);
         string menu = HostRun.Last(output, "LogonPanel");
         Assert.Contains("LevelText text \"Level 2\"", menu);
         Assert.Contains("GLText text \"5/5\"", menu);
-        Assert.Contains("CPText text \"122\"", menu);
+        Assert.Contains("CPText text \"153\"", menu);
         Assert.DoesNotContain("[CompletePanel]", menu);
     }
 
@@ -93,14 +96,15 @@ public class PlayTests
         Assert.DoesNotContain("FailLevel", output);
         string menu = HostRun.Last(output, "LogonPanel");
         Assert.Contains("LevelText text \"Level 2\"", menu);
-        // 10 gems for the revive, 3 from the level's rewards.
-        Assert.Contains("ZSText text \"3\"", menu);
+        // 10 gems for the revive; the level's rewards (100 gold, chips, fuel) are banked.
+        Assert.Contains("ZSText text \"0\"", menu);
+        Assert.Contains("CPText text \"319\"", menu);
     }
 
     [Fact]
     public void WithoutGemsTheShopHoldsTheCountdownAndGivingUpKeepsTheLevelAndBanksTheGold()
     {
-        string output = HostRun.Run(ToRun + Swerve(20) + "; wait 2; click ResurgencePanel ResurgenceBtn; wait 1; touch up; touch down" + Swerve(8)
+        string output = HostRun.Run(ToRun + Swerve(20) + "; wait 2; click ResurgencePanel ResurgenceBtn; wait 1; touch up; touch down" + Swerve(7)
             + "; wait 2; click ResurgencePanel ResurgenceBtn; wait 0.5; show; wait 3; show; click GoShopPanel BG; wait 1.5; show; "
             + "click ResurgencePanel GiveUpBtn; wait 2; show; click ClearingPanel OnClick; wait 3; show; scene");
         string[] shows = output.Split("[PlayingPanel]");
@@ -112,10 +116,10 @@ public class PlayTests
         Assert.Contains("[ResurgencePanel]", shows[3]);
         Assert.DoesNotContain("CountDownText text \"3\"", shows[3]);
         Assert.Contains("[analytics] FailLevel 1", output);
-        Assert.Contains("DataWindow/GoldText text \"180\"", shows[4]);
+        Assert.Contains("DataWindow/GoldText text \"149\"", shows[4]);
         string menu = HostRun.Last(output, "LogonPanel");
         Assert.Contains("LevelText text \"Level 1\"", menu);
-        Assert.Contains("CPText text \"180\"", menu);
+        Assert.Contains("CPText text \"149\"", menu);
         Assert.Contains("ZSText text \"0\"", menu);
         // The car is back at the start line, ready for the next run.
         Assert.Contains("Player PlayerCar (0, 0, 4.69)", menu);
@@ -168,6 +172,183 @@ public class PlayTests
             timer.TimeScale = 1;
             UnityEngine.Object.Destroy(game.gameObject);
             PlayerLoop.Frame();
+        }
+    }
+
+    [Fact]
+    public void TimedBuffsKeepTheirTimeWhateverOtherObjectsMakeBuffManagersAndStackingOnesEachKeepAnEntry()
+    {
+        Fixture.Timer();
+        GameObject owner = new GameObject("BuffOwner"), other = new GameObject("OtherOwner");
+        try
+        {
+            BuffManager buffs = new BuffManager(owner);
+            PlayerLoop.Run(0.5f);
+            buffs.AddBuff(BuffId.MagnetBuff, new TimeBuff(BuffId.MagnetBuff, null, 1));
+            new BuffManager(other);
+            PlayerLoop.Run(0.8f);
+            Assert.True(buffs.HasBuff(BuffId.MagnetBuff));
+            PlayerLoop.Run(0.3f);
+            Assert.False(buffs.HasBuff(BuffId.MagnetBuff));
+
+            // Two stacking buffs of one id in the same tick each keep an entry.
+            for (int i = 0; i < 2; i++)
+            {
+                TimeBuff atk = new TimeBuff(BuffId.AtkBuff, null, 1) { BuffNumType = BuffNumTypes.Numbers };
+                atk.ChangeBuffId(BuffId.AtkBuff);
+                buffs.AddBuff(BuffId.AtkBuff, atk);
+            }
+            Assert.Equal(2, buffs.GetCurBuffs(BuffTagTypes.All).Count);
+        }
+        finally
+        {
+            TimerController.Instance.Remove(owner);
+            TimerController.Instance.Remove(other);
+        }
+    }
+
+    [Fact]
+    public void MysteryItemOtherThanTheHelicopterEndsItsSpecialPhaseAfterSevenSeconds()
+    {
+        Game();
+        GameObject go = new GameObject("Player");
+        Player player = go.AddComponent<Player>();
+        go.SetActive(false); // Awake's buffs only, no Start
+        RoleDataManager.Instance.CurLevel = 30;
+        UnityEngine.Random.InitState(2); // picks 303004
+        try
+        {
+            player.SpecialProp();
+            Assert.True(GameConfigManager.Instance.IsInSpecial);
+            PlayerLoop.Run(6.9f);
+            Assert.True(GameConfigManager.Instance.IsInSpecial);
+            PlayerLoop.Run(0.2f);
+            Assert.False(GameConfigManager.Instance.IsInSpecial);
+        }
+        finally
+        {
+            GameConfigManager.Instance.IsInSpecial = false;
+            TimerController.Instance.Remove(go);
+            UnityEngine.Object.Destroy(go);
+        }
+    }
+
+    [Fact]
+    public void PatternsHandOutEachRpgWithItsObstacleAndAFireEnemyFreesItsLaneOnce()
+    {
+        GameController game = Game(), before = GameController.Instance;
+        GameController.Instance = game;
+        game.PlayerCar = new GameObject("PlayerCar");
+        EnumConfig.GameState state = GameConfigManager.Instance.CurGameState;
+        GameConfigManager.Instance.CurGameState = EnumConfig.GameState.InGame;
+        RoadManager roads = RoadManager.Instance;
+        GameObject car = new GameObject("FireEnemy");
+        car.SetActive(false);
+        try
+        {
+            // Pattern 203004: obstacles Obstacle_M, 0, 0 with rpgs 0, 204000, 0.
+            Set(game, "_runMiles", 5f);
+            Set(game, "_completeMiles", 10f);
+            game.ObstacleIdList = new List<string> { "203004" };
+            RoleDataManager.Instance.CurLevel = 10;
+            roads.Init();
+            roads.ClearUseLine();
+            string obstacle, rpg;
+            for (int i = 0; i < 100 && roads.GetCanUseLine().Count == 5; i++)
+            {
+                roads.GetObstacle(out obstacle, out rpg); // the call that loads the pattern hands out neither
+                Assert.Equal(("", ""), (obstacle, rpg));
+            }
+            List<string> got = new List<string>();
+            for (int i = 0; i < 3; i++)
+            {
+                roads.GetObstacle(out obstacle, out rpg);
+                got.Add(obstacle + "/" + rpg);
+            }
+            Assert.Equal(new[] { "Obstacle_M/", "0/204000", "0/" }, got);
+
+            // A fire enemy holding lane -1 lets it go once it is at z 20 or nearer, and not again.
+            FireEnemy fire = car.AddComponent<FireEnemy>();
+            fire.Connon = new GameObject("Connon");
+            fire.MoveSpeed = new Speed(0, 0, 0);
+            car.transform.position = new Vector3(-1, 0, 15);
+            roads.ClearUseLine();
+            roads.AddUseLine(-1);
+            fire.SetUseLine(-1);
+            MethodInfo step = typeof(FireEnemy).GetMethod("FixedUpdate", BindingFlags.NonPublic | BindingFlags.Instance);
+            step.Invoke(fire, null);
+            step.Invoke(fire, null);
+            Assert.Contains(-1, roads.GetCanUseLine());
+            roads.AddUseLine(-1); // another fire enemy's
+            step.Invoke(fire, null);
+            Assert.DoesNotContain(-1, roads.GetCanUseLine());
+        }
+        finally
+        {
+            TimerController.Instance.Remove(car);
+            roads.ClearUseLine();
+            GameConfigManager.Instance.CurGameState = state;
+            GameController.Instance = before;
+        }
+    }
+
+    [Fact]
+    public void CoinTakenBackToThePoolNoLongerListensForTheClear()
+    {
+        Game();
+        AssetController before = AssetController.Instance;
+        GameObject assets = new GameObject("AssetController");
+        assets.SetActive(false);
+        AssetController.Instance = assets.AddComponent<AssetController>();
+        Currency coin = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Prefab/Scene/CurrencyPrefab")).GetComponent<Currency>();
+        var events = (Dictionary<BaseClass.EventType, Action>)typeof(BaseClass.EventCenter)
+            .GetField("_events", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+        try
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                coin.Init(5, EnumConfig.CurrencyType.Gold);
+                coin.Destroy();
+            }
+            Delegate[] listeners = events[BaseClass.EventType.Clear]?.GetInvocationList() ?? new Delegate[0];
+            Assert.DoesNotContain(coin, listeners.Select(d => d.Target));
+        }
+        finally
+        {
+            TimerController.Instance.Remove(coin.gameObject);
+            AssetController.Instance = before;
+        }
+    }
+
+    [Fact]
+    public void RoadKeepsOneModelOfEachSceneHoweverOftenTheSceneChanges()
+    {
+        GameController game = Game(), before = GameController.Instance;
+        AssetController assetsBefore = AssetController.Instance;
+        GameController.Instance = game;
+        GameObject assets = new GameObject("AssetController");
+        assets.SetActive(false);
+        AssetController.Instance = assets.AddComponent<AssetController>();
+        AssetController.Instance.Roads = new[] { "Scene0Road", "Scene1Road" }.Select(n => Resources.Load<GameObject>("Prefab/Scene/" + n)).ToArray();
+        GameObject go = new GameObject("Road");
+        go.SetActive(false);
+        Road road = go.AddComponent<Road>();
+        road.CurModel = new GameObject("Scene0Road");
+        road.CurModel.transform.SetParent(go.transform);
+        try
+        {
+            foreach (int scene in new[] { 1, 0, 1, 0, 1 })
+            {
+                game.CurSceneId = scene;
+                road.ResetScene();
+            }
+            Assert.Equal(1, Enumerable.Range(0, go.transform.childCount).Count(i => go.transform.GetChild(i).name.StartsWith("Scene1Road")));
+            Assert.Equal("Scene1Road", road.CurModel.name);
+        }
+        finally
+        {
+            GameController.Instance = before;
+            AssetController.Instance = assetsBefore;
         }
     }
 
