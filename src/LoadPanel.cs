@@ -39,9 +39,9 @@ public class LoadPanel : BaseUi {
             SoundService.sharedInstance.PlayBGM("MainBGM");
         }
 
-        // After closing, the type is no longer 0, so OnUpdate stops requesting the close and the
-        // BGM is not started again.
-        _openType = 1;
+        // After closing, the load no longer counts as complete, so OnUpdate stops requesting the
+        // close and the BGM is not started again; the type stays for HideComplete.
+        _loadSceneComplete = false;
         base.ClosePanel();
     }
 

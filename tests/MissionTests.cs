@@ -62,13 +62,14 @@ public class MissionTests
         GuideManager.Instance.SetGuideState(GuideId.MissionComplete, true);
         LocalDataTool.SaveData();
 
-        // The rating asked at level 5 is put off; the car breaks down now and then on the way and
-        // is revived for gems (a tap with no revive offered does nothing).
+        // The start opens the menu alone (the rating comes as level 4 ends); the car breaks down
+        // now and then on the way and is revived for gems (a tap with no revive offered does nothing).
         string revives = string.Concat(Enumerable.Repeat("; wait 2; click ResurgencePanel ResurgenceBtn", 75));
-        string run = HostRun.Run("wait 5; click RatePanel CloseBtn; click LogonPanel startBtn; wait 1; touch down" + revives +
+        string run = HostRun.Run("wait 5; click LogonPanel startBtn; wait 1; touch down" + revives +
             "; click ClearingPanel OnClick; wait 5; click CompletePanel CompletedWindow/OkBtn; wait 3; show; " +
             "click LogonPanel ChestList/0; wait 1; show; click PreviewPanel PreviewWindow/OpenBtn; wait 0.5; show; wait 3; show", prefs);
         Assert.Contains("[analytics] FinishLevel 5", run);
+        Assert.DoesNotContain("[RatePanel]", run);
         string before = run.Substring(0, run.IndexOf("[PreviewPanel]"));
         Assert.Contains("LevelText text \"Level 6\"", before);
         Assert.Contains("ChestList/0 button \"x1\"", before);
