@@ -31,6 +31,8 @@ public class ShowModel : MonoBehaviour
     /// <param name="carid"></param>
     public void GetCarModel(string carid)
     {
+        // A turn still playing ends first, so its models are back in three slots.
+        DOTween.Kill(transform, true);
         // Cancels a pending timer that would turn rotation back on.
         TimerController.Instance.Remove(this);
         transform.localRotation = Quaternion.Euler(new Vector3(0, 0, 0));
@@ -71,11 +73,12 @@ public class ShowModel : MonoBehaviour
     /// </summary>
     public void LastOne(string carid)
     {
+        DOTween.Kill(transform, true);
         Destroy(modellist[2]);
         modellist.RemoveAt(2);
         TimerController.Instance.Remove(this);
         // Models move only after the 0.2 s turn back to zero finishes, but the removal happens
-        // right away.
+        // right away; a later call ends the turn first (above).
         transform.DOLocalRotate(new Vector3(0, 0, 0), 0.2f).OnComplete(() =>
         {
             int id;
@@ -109,6 +112,7 @@ public class ShowModel : MonoBehaviour
     /// </summary>
     public void NextOne(string carid)
     {
+        DOTween.Kill(transform, true);
         Destroy(modellist[0]);
         modellist.RemoveAt(0);
         TimerController.Instance.Remove(this);
