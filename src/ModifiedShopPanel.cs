@@ -168,7 +168,12 @@ public class ModifiedShopPanel : BaseUi
             CurrentCarID = Singleton<RoleDataManager>.Instance.CurCarId;
         }
         currentCarData = Singleton<RoleDataManager>.Instance.GetCarData(CurrentCarID);
+        // base.OpenPanel named the car of the last opening; this one is named now.
+        SetText();
 
+        // Both show again, as an earlier opening may have hidden one at the first or last car.
+        lastBtn.visible = true;
+        nextBtn.visible = true;
         if (CurrentCarID == Singleton<TableManager>.Instance.PlayerCarTable.fristCarid.ToString())
         {
             lastBtn.visible = false;

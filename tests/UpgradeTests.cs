@@ -166,7 +166,7 @@ public class UpgradeTests
         Assert.DoesNotContain("Player Car03(Clone) (0, 0, 5.26)", second);
 
         // Closed on the last car within its 0.2 s turn and opened again at once: the owned car is
-        // shown with its three models.
+        // shown by name, with both arrows and its three models.
         string far = SavedPlayer(270, 0, 0, 0);
         RoleDataManager.Instance.BuyCar("301013");
         RoleDataManager.Instance.CurCarId = "301013";
@@ -174,6 +174,7 @@ public class UpgradeTests
         PlayerPrefs.Save();
         string third = HostRun.Run("wait 5; click LogonPanel MSBtn; wait 1; click ModifiedShopPanel NextBtn; "
             + "click ModifiedShopPanel OkBtn; click LogonPanel MSBtn; wait 1; show; scene", far);
+        Assert.Contains("CarNameText text \"Warlord\"\n  LasrBtn button \"<\"\n  NextBtn button \">\"", HostRun.Last(third, "ModifiedShopPanel"));
         Assert.Contains("Player Car13(Clone) (97, 0, 0)\nPlayer Car14(Clone) (100, 0, 0)\nPlayer Car15(Clone) (103, 0, 0)", third);
     }
 
