@@ -205,10 +205,10 @@ public class JopPanel : BaseUi {
         // Clicks are ignored until the clock passes fulltime. Delay is called even when progress
         // is not met, so every accepted click starts a new 500 window.
         if (Global.GetTime() > fulltime) {
-            gc.GetChild("TaskHui").visible = true;
-            gc.touchable = false;
             var data = MissionManager.Instance.NormalMissions[index];
             if (data.Pro >= data.Quest) {
+                gc.GetChild("TaskHui").visible = true;
+                gc.touchable = false;
                 SoundService.sharedInstance.PlayCilp(SoundType.Button_click,0.8f);
                 var rewardData = TableManager.Instance.JobTable.GetMissionReward(data.Id);
                 MissionManager.Instance.CompleteNMission(data.Id);
@@ -263,6 +263,8 @@ public class JopPanel : BaseUi {
                 // with a new one.
                 var rewardData = TableManager.Instance.JobTable.GetMissionReward(specialMission.Id);
                 MissionManager.Instance.CompleteSMission(); //完成后刷新新任务。
+                // A tap before the window refreshes checks the new mission, not the claimed one.
+                specialMission = MissionManager.Instance.CurSpecialMission;
                 Dictionary<int, long> acquireData = new Dictionary<int, long>();
                 for (int j = 0; j < rewardData.Count; j++) {
                     switch ((EnumConfig.CurrencyType) rewardData[j][0]) {

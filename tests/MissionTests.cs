@@ -47,6 +47,17 @@ public class MissionTests
         // Both claimed rows now count down to their refresh, and nothing is left to claim.
         Assert.Equal(2, Regex.Matches(HostRun.Last(second, "JopPanel"), @"TimeDataText text ""59m \d+s""").Count);
         Assert.DoesNotContain("JRedImg", after);
+
+        // A special mission reached: a second tap before its window refreshes claims nothing, and
+        // a tap on a row not reached leaves it as it was.
+        _missions.CurSpecialMission.Pro = _missions.CurSpecialMission.Quest;
+        _missions.SaveMission();
+        LocalDataTool.SaveData();
+        string special = HostRun.Run("wait 5; click LogonPanel JBtn; wait 2; sleep 3; click JopPanel ItemsList/1; sleep 0.6; "
+            + "click JopPanel ItemsList/0; wait 1; sleep 0.6; click JopPanel ItemsList/0; wait 3; show",
+            Environment.GetEnvironmentVariable("PLAYERPREFS_DIR"));
+        Assert.Single(Regex.Matches(special, "Event SpecialMissionComplete"));
+        Assert.DoesNotContain("TaskHui", special);
     }
 
     [Fact]
