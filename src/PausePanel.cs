@@ -62,7 +62,8 @@ public class PausePanel : BaseUi
         }
         UpdateSpecialMission();
         // The window is pushed 750 right, then ItemMove slides it 750 back over 0.5 s, which nets
-        // zero once the tween ends.
+        // zero once the tween ends; a slide still running from the last open ends first.
+        DOTween.Kill(SpecialtaskWindow, true);
         SpecialtaskWindow.position += new Vector3(750,0,0);
         ItemMove(SpecialtaskWindow);
         int index = 1;
@@ -79,8 +80,8 @@ public class PausePanel : BaseUi
             {
                // The delay counts incomplete rows only, so the slides start at 0.2 s, 0.4 s and
                // 0.6 s with no gaps. gc is a per-iteration local, so each callback moves its own
-               // row.
-               TimerController.Instance.AddDelayTimer(contentPane, 0.2f * index, () => ItemMove(gc));
+               // row; the timers share an owner, so none may replace another.
+               TimerController.Instance.AddDelayTimer(contentPane, 0.2f * index, () => ItemMove(gc), true, false);
                 index++;
             }
         }
@@ -158,7 +159,8 @@ public class PausePanel : BaseUi
     {
         Vector3 start = gc.position;
         Vector3 end = gc.position - new Vector3(750, 0, 0);
-        DOTween.To(() => start, (x) => gc.position = x, end, 0.5f);
+        // The moved component is the tween's id, so OpenPanel's Kill finds it.
+        DOTween.To(() => start, (x) => gc.position = x, end, 0.5f).SetId(gc);
     }
 
     public void Open()

@@ -1,5 +1,6 @@
-// Shared set-up: a fresh save folder, the scene's timer object.
+// Shared set-up: a fresh save folder, the game started in-process, the scene's timer object.
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 internal static class Fixture
 {
@@ -24,6 +25,19 @@ internal static class Fixture
         RoleDataManager.Instance.ChestDataDic.Clear(); // a new player's: Init keeps what earlier tests left in memory
         MissionManager.Instance.Init();
         UIManager.Instance.PreloadUi();
+    }
+
+    /// <summary>
+    /// The game started in this process as the host starts it, on a save folder of its own (given back).
+    /// </summary>
+    public static string StartGame()
+    {
+        string prefs = FreshSave();
+        Scenes.Register();
+        SceneManager.LoadScene("LoadScene");
+        PlayerLoop.Frame();
+        PlayerLoop.Run(5);
+        return prefs;
     }
 
     /// <summary>

@@ -62,6 +62,23 @@ public class PlayTests
     }
 
     [Fact]
+    public void PauseRowsAndSpecialWindowSlideHomeAlsoWhenOpenedAgainMidSlide()
+    {
+        Fixture.StartGame();
+        MissionManager.Instance.NormalMissions.ForEach(m => m.IsCompleted = false); // earlier tests' claims kept in memory
+        UIManager.Instance.OpenWindow(UiEnum.PausePanel, UiLayer.Middle, UiPackageEnum.PausePackage);
+        PausePanel pause = UIManager.Instance.GetOpenedWindow<PausePanel>(UiEnum.PausePanel);
+        PlayerLoop.Run(0.3f);
+        UIManager.Instance.CloseWindow(UiEnum.PausePanel);
+        UIManager.Instance.OpenWindow(UiEnum.PausePanel, UiLayer.Middle, UiPackageEnum.PausePackage);
+        PlayerLoop.Run(2);
+        // The special window (first in the list) and each of the three rows end where they belong.
+        FairyGUI.GList list = pause.contentPane.GetChild("TaskList").asList;
+        Assert.Equal(new float[] { 0, 0, 0, 0 }, new[] { list.GetChildAt(0) }.Concat(pause.Items).Select(row => row.x));
+        UIManager.Instance.CloseWindow(UiEnum.PausePanel);
+    }
+
+    [Fact]
     public void SpecialPropFlightEndsAndTheRunGoesOnAsDoesTheNitrogenBoost()
     {
         string output = HostRun.Run(ToRun + "; wait 5; key A; wait 0.3; show; wait 10; show; key S; wait 1; scene; wait 10; show; scene");

@@ -2,7 +2,6 @@
 using FairyGUI;
 using UnityEngine;
 using UnityEngine.Purchasing;
-using UnityEngine.SceneManagement;
 
 public class ShopTests
 {
@@ -57,18 +56,7 @@ public class ShopTests
         Assert.Contains("[ShopPanel]", shows[2]);
     }
 
-    /// <summary>
-    /// The game started in this process as the host starts it, on a save folder of its own (given back).
-    /// </summary>
-    private static readonly Lazy<string> Game = new Lazy<string>(() =>
-    {
-        string prefs = Fixture.FreshSave();
-        Scenes.Register();
-        SceneManager.LoadScene("LoadScene");
-        PlayerLoop.Frame();
-        PlayerLoop.Run(5);
-        return prefs;
-    });
+    private static readonly Lazy<string> Game = new Lazy<string>(Fixture.StartGame);
 
     [Fact]
     public void PaidBundlesGrantAndTheIncomeBundleDoublesGoldAlsoAfterARestart()
