@@ -388,13 +388,13 @@ public class ModifiedShopPanel : BaseUi
                     currentDemand = playerCarTable.GetUpgradeDemand(CurrentCarID, CarAttribute.Armor, false);
                     carAttribut = CarAttribute.Armor;
                     currentLevel = Singleton<RoleDataManager>.Instance.GetCarData(CurrentCarID).ArmorLevel;
-                    SoundService.sharedInstance.PlayCilp(SoundType.Car_mgun_upgrade);
+                    SoundService.sharedInstance.PlayCilp(SoundType.Car_hp_upgrade);
                     break;
                 case 1:
                     currentDemand = playerCarTable.GetUpgradeDemand(CurrentCarID, CarAttribute.MainGun, false);
                     carAttribut = CarAttribute.MainGun;
                     currentLevel = Singleton<RoleDataManager>.Instance.GetCarData(CurrentCarID).MainGunLevel;
-                    SoundService.sharedInstance.PlayCilp(SoundType.Car_hp_upgrade);
+                    SoundService.sharedInstance.PlayCilp(SoundType.Car_mgun_upgrade);
                     break;
                 case 2:
                     currentDemand = playerCarTable.GetUpgradeDemand(CurrentCarID, CarAttribute.SubGun, false);
