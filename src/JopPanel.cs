@@ -80,7 +80,7 @@ public class JopPanel : BaseUi {
             item.GetChild("Tip").text = TableManager.Instance.LanguageTable.GetString(data.DecId).Replace("%d", data.Quest.ToString());
         }
         specialMission = MissionManager.Instance.CurSpecialMission;
-        SpecialtaskWindow.GetChild("TaskNameText").text = "[" + specialMission.TotalPro + "/" + specialMission.TotalNum + "]" + TableManager.Instance.LanguageTable.GetString(specialMission.NameId);
+        SpecialtaskWindow.GetChild("TaskNameText").text = "[" + (specialMission.TotalPro+1) + "/" + specialMission.TotalNum + "]" + TableManager.Instance.LanguageTable.GetString(specialMission.NameId);
         SpecialtaskWindow.GetChild("DescribeText").text = TableManager.Instance.LanguageTable.GetString(specialMission.DecId);
     }
 
