@@ -95,7 +95,8 @@ public class AcquirePanel: BaseUi
 
         gc.TweenMove(topPanel.currencyDic[currencyType].position + new Vector3(0, UIManager.Instance.UiMoveDis, 0), 0.8f).OnComplete(() =>
         {
-            UpdateCurrency(currencies);
+            // Only this item's currency counts up; the others wait for their own items.
+            topPanel.ShowUpdateCurrency(currencyType, currencies.GetValueOrDefault((int)currencyType));
 
             gc.visible = false;
 
