@@ -372,8 +372,9 @@ public class AircraftPanel : BaseUi
                 Items[index].GetChild("UpGradeBtn").asButton.touchable = false;
             }
 
-            // From level 50 the cost is replaced by Text10272.
-            if (funnelData.Level >= 50)
+            // Past level 50 (all 10 × 5 units filled) the cost is replaced by Text10272, as UpGrade
+            // does after the 50th unit.
+            if (funnelData.Level > 50)
             {
                 Items[index].GetChild("UpGradeBtn").asButton.GetChild("ValueText").text =
                     Singleton<TableManager>.Instance.LanguageTable.GetString(LanguageID.Text10272);
@@ -524,7 +525,8 @@ public class AircraftPanel : BaseUi
     {
         GoWrapper NewHolderPos = new GoWrapper();
 
-        itemList.ScrollToView(unlockIndex, true, true);
+        // The drone box is child 0, so the aircraft's row is one further on.
+        itemList.ScrollToView(unlockIndex + 1, true, true);
 
 
         // No wait for 302000; every other aircraft waits 0.5 s before the animation.
