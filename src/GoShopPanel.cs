@@ -214,8 +214,10 @@ public class GoShopPanel : BaseUi
         if (addType == AddType.Gold && logonPanel.ChestItemDic.ContainsKey(2) && !logonPanel.ChestItemDic.ContainsKey(1))
         {
             // Gold fallback: when chest key 1 is absent but key 2 exists, chest 2's rewards are
-            // listed. The icon, group position and second group's visibility are left as they
-            // were.
+            // listed, in the preview shown as the first branch shows it.
+            ItemGroup02.visible = true;
+            ItemGroup.SetXY(0, contentPane.height / 5);
+            ChestIcon.url = UIPackage.GetItemURL(UiPackageEnum.LogonPackge.ToString(), s);
             ChestData chestData1 = Singleton<RoleDataManager>.Instance.GetChestData(2)[0];
 
             chestData1 = Singleton<RoleDataManager>.Instance.UpdateChestData(chestData1.ID);
