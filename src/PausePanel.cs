@@ -80,8 +80,8 @@ public class PausePanel : BaseUi
             {
                // The delay counts incomplete rows only, so the slides start at 0.2 s, 0.4 s and
                // 0.6 s with no gaps. gc is a per-iteration local, so each callback moves its own
-               // row; the timers share an owner, so none may replace another.
-               TimerController.Instance.AddDelayTimer(contentPane, 0.2f * index, () => ItemMove(gc), true, false);
+               // row.
+               TimerController.Instance.AddDelayTimer(contentPane, 0.2f * index, () => ItemMove(gc));
                 index++;
             }
         }
