@@ -1,4 +1,4 @@
-// Step 11, upgrades: the workshop, the garage (car shop) and the aircraft panel typed into the host,
+// Upgrades: the workshop, the garage (car shop) and the aircraft panel typed into the host,
 // a bought car in the next run, and the price, phase and level rules under them.
 using System.Text.RegularExpressions;
 using EnumConfig;

@@ -6,7 +6,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    // The stand-in's own frame driver (see the shared contract).
+    // The stand-in's own frame driver.
     public static class PlayerLoop
     {
         private static readonly List<Action> _updates = new List<Action>();

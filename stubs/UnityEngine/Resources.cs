@@ -40,7 +40,7 @@ namespace UnityEngine
         public static T Load<T>(string path) where T : Object => Load(path) as T;
     }
 
-    // Turns the JSON forms of the shared contract into objects.
+    // Turns the JSON forms into objects.
     internal static class AssetReader
     {
         private const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
