@@ -480,8 +480,7 @@ public class AircraftPanel : BaseUi
         chest.transform.localScale = new Vector3(180f, 180f, 180f);
         chest.SetActive(false);
         GGraph holder = lotteryWindow.GetChild("holder").asGraph;
-        GoWrapper holderTemp = new GoWrapper(chest);
-        holder.SetNativeObject(holderTemp);
+        holder.SetNativeObject(new GoWrapper(chest));
         lotteryOkBtn.onClick.Add(CloseLotterWindow);
     }
 

@@ -433,9 +433,8 @@ public class AssetController : MonoBehaviour
         });
     }
 
-    public async Task<GameObject> AsyncLoad(string end)
+    public async Task<GameObject> AsyncLoad(string path)
     {
-        var r = Resources.Load<GameObject>(end);
-        return r;
+        return Resources.Load<GameObject>(path);
     }
 }

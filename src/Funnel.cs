@@ -262,8 +262,7 @@ public class Funnel : MonoBehaviour,ShootInterface
             // The old model goes back to the pool before the replacement is taken.
             ObjectPoolManager.Instance.Push(CurModel);
         }
-        GameObject newModel =  ObjectPoolManager.Instance.SafePopWithPath(modelId, AssetController.FunnelModelPath + modelId);
-        CurModel = newModel;
+        CurModel = ObjectPoolManager.Instance.SafePopWithPath(modelId, AssetController.FunnelModelPath + modelId);
         CurModel.transform.SetParent(transform);
         CurModel.transform.localRotation = Quaternion.identity;
         CurModel.transform.localPosition = Vector3.zero;

@@ -224,8 +224,7 @@ public class GameController : MonoBehaviour, InputInterface
         {
             return false;
         }
-        var random = Random.Range(0, 100.0f);
-        if (random < _diamondDropPro)
+        if (Random.Range(0, 100.0f) < _diamondDropPro)
         {
             _diamondDropPro -= .2f;
             _diamondDropPro = _diamondDropPro <= .1f ? .1f : _diamondDropPro;
@@ -343,8 +342,7 @@ public class GameController : MonoBehaviour, InputInterface
         Singleton<RoadManager>.Instance.ClearUseLine();
         _roadList.ForEach((road) =>
         {
-            var oneRoad = road.GetComponent<Road>();
-            oneRoad.ResetScene();
+            road.GetComponent<Road>().ResetScene();
             // Only segments at least 5 units ahead of the player get new traffic.
             if (road.transform.position.z - PlayerCar.transform.position.z >= 5)
             {

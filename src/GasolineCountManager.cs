@@ -61,8 +61,7 @@ public class GasolineCountManager : Singleton<GasolineCountManager>
         long fullTime = RoleDataManager.Instance.GasolineFullTime;
         // The time left modulo one interval is the wait for the next unit. For example, 70 minutes
         // left gives 10 minutes.
-        long lastTime = (fullTime - Global.GetTime()) % RecoverTime;
-        return lastTime;
+        return (fullTime - Global.GetTime()) % RecoverTime;
     }
 
     public bool GetIsRecover() 

@@ -139,9 +139,7 @@ public class Global
     /// </summary>
     public static string GetEnumValueString<T>(T enumType)
     {
-        object temp = Convert.ChangeType(enumType, typeof(int));
-
-        return temp.ToString();
+        return Convert.ChangeType(enumType, typeof(int)).ToString();
     }
 
     /// <summary>

@@ -56,8 +56,7 @@ public class MapLevelTable
     /// <returns></returns>
     public int GetHpPro(int level)
     {
-        string chapterId = GetCurChapterId(level);
-        return this.GetMapLevelData(chapterId).Hp_Gain;
+        return this.GetMapLevelData(GetCurChapterId(level)).Hp_Gain;
     }
 
     /// <summary>
@@ -89,8 +88,7 @@ public class MapLevelTable
     /// <returns></returns>
     public string GetCurCarId(int level)
     {
-        string chapterId = GetCurChapterId(level);
-        return this.GetMapLevelData(chapterId).UseCar;
+        return this.GetMapLevelData(GetCurChapterId(level)).UseCar;
     }
 
     public string GetUnlockCar(int level)
@@ -112,8 +110,7 @@ public class MapLevelTable
     /// <returns></returns>
     public List<string> GetObstacleId(int level)
     {
-        string chapterId = GetCurChapterId(level);
-        return this.GetMapLevelData(chapterId).Obstacle;
+        return this.GetMapLevelData(GetCurChapterId(level)).Obstacle;
     }
 
     /// <summary>

@@ -99,8 +99,7 @@ public class ObjectPoolManager
             if (o != null)
             {
                 ObjectDictionary.Add(name, o);
-                Stack<GameObject> stack = new Stack<GameObject>();
-                PoolDictionary.Add(name, stack);
+                PoolDictionary.Add(name, new Stack<GameObject>());
 
                 return Object.Instantiate(o);
             }

@@ -153,8 +153,7 @@ public class Player : MoveableGameObject, InputInterface
     public void SetModel(string carId)
     {
         Destroy(Model);
-        GameObject model = AssetController.Instance.GetPlayerCarModel(carId);
-        Model = model;
+        Model = AssetController.Instance.GetPlayerCarModel(carId);
         Model.transform.SetParent(RotateNode.transform);
         Model.transform.localPosition = _zeroPos;
         Model.transform.localRotation = Singleton<GameConfigManager>.Instance.BaseRotation;

@@ -49,8 +49,7 @@ public class PlayerCarShowModel : MonoBehaviour
         // The old model is destroyed before the lookup, so nothing stale remains even when the new
         // model is null.
         Destroy(CarModel);
-        var model = AssetController.Instance.GetPlayerCarModel(_carId);
-        CarModel = model;
+        CarModel = AssetController.Instance.GetPlayerCarModel(_carId);
         if (CarModel == null)
         {
             return;

@@ -296,8 +296,7 @@ public class RoleDataManager : BaseClass.Singleton<RoleDataManager>
         if (_carDataDictionary.ContainsKey(carId))
             return;
         // A new car starts with every level at 1 and no sub gun.
-        var carData = new CarData();
-        _carDataDictionary.Add(carId, carData);
+        _carDataDictionary.Add(carId, new CarData());
         LocalDataTool.SetSecretString("CarDataDictionary", JsonMapper.ToJson(_carDataDictionary));
     }
 

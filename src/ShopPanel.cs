@@ -104,9 +104,8 @@ public class ShopPanel : BaseUi
 
     void RenderListItem(int index, GObject item)
     {
-        GComponent gComponent = item.asCom;
         // Appends without clearing, so Items follows render order.
-        Items.Add(gComponent);
+        Items.Add(item.asCom);
     }
 
     public override void AddEvent()

@@ -190,8 +190,7 @@ public class PlayerCarTable
     public long GetCarLevel10(int level)
     {
         string carId = TableManager.Instance.MapLevelTable.GetCurCarId(level);
-        PlayerCarData data = GetData(carId);
-        return data.Reward_Level;
+        return GetData(carId).Reward_Level;
     }
 
     /// <summary>
@@ -508,7 +507,6 @@ public class ConvertUtils
     /// </summary>
     public static T[] GetTArrByString<T>(string content,char splitChar = ':')
     {
-        List<T> list = GetTListByString<T>(content, splitChar);
-        return list.ToArray();
+        return GetTListByString<T>(content, splitChar).ToArray();
     }
 }

@@ -111,8 +111,7 @@ namespace XChange
             // await this or observe its exceptions.
             if (isChange)
             {
-                AudioSource audioSource = _audio;
-                audioSource.clip = await SoundService.sharedInstance.ChangeBGM();
+                _audio.clip = await SoundService.sharedInstance.ChangeBGM();
             }
             // Restarts playback, after its delay, after a possible clip swap.
             _audio.PlayDelayed((float)delay);

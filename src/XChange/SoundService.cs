@@ -299,8 +299,7 @@ namespace XChange
         {
             var volume = volum;
             if (isPlay == false) return;
-            string v = soundType.ToString();
-            AudioClip audioClip = await LoadClip(v);
+            AudioClip audioClip = await LoadClip(soundType.ToString());
             // Throttle: calls 1 to 4 play at once. The 5th resets the count, is played 0.1 s
             // later, and every call made during that wait returns early at the isPlay check and is
             // dropped.
@@ -390,7 +389,7 @@ namespace XChange
         {
             if (null == asource) return;
             var forceReplay = asource.isForceReplay;
-            var source = (asource.GetComponent<AudioSource>() as AudioSource);
+            var source = asource.GetComponent<AudioSource>();
             source.volume = asource.volume;
             source.loop = asource.isLoop;
             // A forced replay always restarts through ResumeData and skips the playing and paused
@@ -477,7 +476,7 @@ namespace XChange
             if (null != sourceData)
             {
                 sourceData.IsPause = true;
-                var source = (sourceData.GetComponent<AudioSource>() as AudioSource);
+                var source = sourceData.GetComponent<AudioSource>();
                 source.Pause();
             }
         }
@@ -492,7 +491,7 @@ namespace XChange
             if (null != sourceData)
             {
                 sourceData.IsPause = false;
-                var source = (sourceData.GetComponent<AudioSource>() as AudioSource);
+                var source = sourceData.GetComponent<AudioSource>();
                 source.UnPause();
             }
         }

@@ -124,8 +124,7 @@ namespace UnityEngine
             }
             if (v is IList list && v.GetType().IsGenericType || v is IDictionary)
             {
-                object copy = Activator.CreateInstance(v.GetType(), v);
-                return copy;
+                return Activator.CreateInstance(v.GetType(), v);
             }
             return v;
         }

@@ -176,8 +176,7 @@ namespace UnityEngine
                 FieldInfo f = FindField(type, p.Name);
                 if (f != null)
                 {
-                    object v = Convert(p.Value, f.FieldType, root);
-                    f.SetValue(target, v);
+                    f.SetValue(target, Convert(p.Value, f.FieldType, root));
                     continue;
                 }
                 PropertyInfo prop = type.GetProperty(p.Name, Members);
