@@ -288,7 +288,7 @@ public class AssetController : MonoBehaviour
         // the same length and order.
         int[] types =
         {
-            50002, 50001, 50003, 50004, 303000, 303001, 303002
+            (int)EnumConfig.CurrencyType.Diamond, (int)EnumConfig.CurrencyType.Gold, (int)EnumConfig.CurrencyType.Chip, (int)EnumConfig.CurrencyType.Gasoline, 303000, 303001, 303002
         };
         var icons = new string[] { "Diamond1", "Money1", "Chip1", "Gasoline1", "Shop_icon_303000", "Shop_icon_303001", "Shop_icon_303002" };
         for (var i = 0; i < types.Length; i++)

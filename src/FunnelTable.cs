@@ -100,30 +100,30 @@ public class FunnelTable
         float num = 0;
         switch (funnelId)
         {
-            case 302000:
+            case (int)EnumConfig.FunnelType.FollowFunnel:
                 param = this.GetFunnelData(funnelId).Parameter;
                 lev = Singleton<RoleDataManager>.Instance.GetFunnelInfoData(funnelId.ToString()).Level - 1;
                 num = this.GetFunnelData(funnelId).BasicNumber;
                 break;
 
-            case 302001:
+            case (int)EnumConfig.FunnelType.LaserFunnel:
                 param = this.GetFunnelData(funnelId).Parameter;
                 lev = Singleton<RoleDataManager>.Instance.GetFunnelInfoData(funnelId.ToString()).Level - 1;
                 num = this.GetFunnelData(funnelId).BasicNumber;
                 break;
 
-            case 302002:
+            case (int)EnumConfig.FunnelType.CutLaserFunnel:
                 param = this.GetFunnelData(funnelId).Parameter;
                 lev = Singleton<RoleDataManager>.Instance.GetFunnelInfoData(funnelId.ToString()).Level - 1;
                 num = this.GetFunnelData(funnelId).BasicNumber;
                 break;
-            case 302003:
+            case (int)EnumConfig.FunnelType.ArmorFunnel:
                 param = this.GetFunnelData(funnelId).Parameter;
                 lev = Singleton<RoleDataManager>.Instance.GetFunnelInfoData(funnelId.ToString()).Level - 1;
                 num = this.GetFunnelData(funnelId).BasicNumber;
                 break;
 
-            case 302004:
+            case (int)EnumConfig.FunnelType.BoomFunnel:
                 param = this.GetFunnelData(funnelId).Parameter;
                 lev = Singleton<RoleDataManager>.Instance.GetFunnelInfoData(funnelId.ToString()).Level - 1;
                 num = this.GetFunnelData(funnelId).BasicNumber;

@@ -507,7 +507,7 @@ public class GameController : MonoBehaviour, InputInterface
     public void Helicopter(GameObject helicopter)
     {
         Singleton<UIManager>.Instance.OpenWindow(UiEnum.ChangeSceneMaskPanel, UiLayer.High, UiPackageEnum.PublicPackage, 1);
-        var bulletSource = Singleton<TableManager>.Instance.FunnelTable.GetBulletId(302000);
+        var bulletSource = Singleton<TableManager>.Instance.FunnelTable.GetBulletId((int)FunnelType.FollowFunnel);
 
         TimerController.Instance.AddTimer(helicopter, 0.2f, 35, () =>
         {

@@ -163,19 +163,19 @@ public class JobTable
                 {
                     // Money is per mille of the current level's car value. For example, 500 with
                     // 20000 gives 10000. Other types pass their amount through unchanged.
-                    rewardList.Add(new long[] { 50001, (long)(goldReward * (reward[1] / 1000f)) });
+                    rewardList.Add(new long[] { (long)EnumConfig.CurrencyType.Gold, (long)(goldReward * (reward[1] / 1000f)) });
                 }
                 else if (reward[0] == (int)RewardType.Diamond)
                 {
-                    rewardList.Add(new long[] { 50002, reward[1] });
+                    rewardList.Add(new long[] { (long)EnumConfig.CurrencyType.Diamond, reward[1] });
                 }
                 else if (reward[0] == (int)RewardType.Chip)
                 {
-                    rewardList.Add(new long[] { 50003, reward[1] });
+                    rewardList.Add(new long[] { (long)EnumConfig.CurrencyType.Chip, reward[1] });
                 }
                 else if (reward[0] == (int)RewardType.Truck)
                 {
-                    rewardList.Add(new long[] { 50004, reward[1] });
+                    rewardList.Add(new long[] { (long)EnumConfig.CurrencyType.Gasoline, reward[1] });
                 }
             });
         }

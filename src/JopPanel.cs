@@ -222,19 +222,19 @@ public class JopPanel : BaseUi {
                     switch ((EnumConfig.CurrencyType) rewardData[j][0]) {
                         case EnumConfig.CurrencyType.Gold:
                             RoleDataManager.Instance.AddCurrency(EnumConfig.CurrencyType.Gold, rewardData[j][1]);
-                            acquireData.Add(50001, rewardData[j][1]);
+                            acquireData.Add((int)EnumConfig.CurrencyType.Gold, rewardData[j][1]);
                             break;
                         case EnumConfig.CurrencyType.Diamond:
                             RoleDataManager.Instance.AddCurrency(EnumConfig.CurrencyType.Diamond, rewardData[j][1]);
-                            acquireData.Add(50002, rewardData[j][1]);
+                            acquireData.Add((int)EnumConfig.CurrencyType.Diamond, rewardData[j][1]);
                             break;
                         case EnumConfig.CurrencyType.Chip:
                             RoleDataManager.Instance.AddCurrency(EnumConfig.CurrencyType.Chip, rewardData[j][1]);
-                            acquireData.Add(50003, rewardData[j][1]);
+                            acquireData.Add((int)EnumConfig.CurrencyType.Chip, rewardData[j][1]);
                             break;
                         case EnumConfig.CurrencyType.Gasoline:
                             RoleDataManager.Instance.AddCurrency(EnumConfig.CurrencyType.Gasoline, rewardData[j][1]);
-                            acquireData.Add(50004, rewardData[j][1]);
+                            acquireData.Add((int)EnumConfig.CurrencyType.Gasoline, rewardData[j][1]);
                             break;
                         case EnumConfig.CurrencyType.Null:
                             break;
@@ -270,19 +270,19 @@ public class JopPanel : BaseUi {
                     switch ((EnumConfig.CurrencyType) rewardData[j][0]) {
                         case EnumConfig.CurrencyType.Gold:
                             RoleDataManager.Instance.AddCurrency(EnumConfig.CurrencyType.Gold, rewardData[j][1]);
-                            acquireData.Add(50001, rewardData[j][1]);
+                            acquireData.Add((int)EnumConfig.CurrencyType.Gold, rewardData[j][1]);
                             break;
                         case EnumConfig.CurrencyType.Diamond:
                             RoleDataManager.Instance.AddCurrency(EnumConfig.CurrencyType.Diamond, rewardData[j][1]);
-                            acquireData.Add(50002, rewardData[j][1]);
+                            acquireData.Add((int)EnumConfig.CurrencyType.Diamond, rewardData[j][1]);
                             break;
                         case EnumConfig.CurrencyType.Chip:
                             RoleDataManager.Instance.AddCurrency(EnumConfig.CurrencyType.Chip, rewardData[j][1]);
-                            acquireData.Add(50003, rewardData[j][1]);
+                            acquireData.Add((int)EnumConfig.CurrencyType.Chip, rewardData[j][1]);
                             break;
                         case EnumConfig.CurrencyType.Gasoline:
                             RoleDataManager.Instance.AddCurrency(EnumConfig.CurrencyType.Gasoline, rewardData[j][1]);
-                            acquireData.Add(50004, rewardData[j][1]);
+                            acquireData.Add((int)EnumConfig.CurrencyType.Gasoline, rewardData[j][1]);
                             break;
                         case EnumConfig.CurrencyType.Null:
                             break;

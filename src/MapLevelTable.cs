@@ -131,11 +131,11 @@ public class MapLevelTable
                 int[] reward = ConvertUtils.GetTArrByString<int>(rewardStr, ':');
                 if (reward[0] == (int)RewardType.Money)
                 {
-                    list.Add(new[] { 50001, (int)(goldReward * (reward[1] / 1000f)) });
+                    list.Add(new[] { (int)RewardType.Money, (int)(goldReward * (reward[1] / 1000f)) });
                 }
                 else if (reward[0] == (int)RewardType.Diamond)
                 {
-                    list.Add(new[] { 50002, Mathf.RoundToInt(reward[1] * (reward[2] / 1000f)) });
+                    list.Add(new[] { (int)RewardType.Diamond, Mathf.RoundToInt(reward[1] * (reward[2] / 1000f)) });
                 }
             });
         }
@@ -193,7 +193,7 @@ public class MapLevelTable
         int chapterId = (level - 1) / LevelNum + this._startChapterId;
         
         // Levels past the last chapter reuse the last chapter's data.
-        chapterId = chapterId > this.Table.Count + 202000-1 ? this.Table.Count + 202000-1 : chapterId;
+        chapterId = chapterId > this.Table.Count + this._startChapterId-1 ? this.Table.Count + this._startChapterId-1 : chapterId;
 
         return chapterId.ToString();
     }

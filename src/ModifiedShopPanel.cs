@@ -111,7 +111,7 @@ public class ModifiedShopPanel : BaseUi
         if (CurrentCarID != null)
         {
             PlayerCarData playerCarData = Singleton<TableManager>.Instance.PlayerCarTable.GetData(CurrentCarID);
-            unlockWindow.GetChild("LevelText").text = Singleton<TableManager>.Instance.LanguageTable.GetString("10231").Replace("%d", playerCarData.UnlockLevel.ToString());
+            unlockWindow.GetChild("LevelText").text = Singleton<TableManager>.Instance.LanguageTable.GetString(LanguageID.Text10231).Replace("%d", playerCarData.UnlockLevel.ToString());
             carNameText.text = Singleton<TableManager>.Instance.LanguageTable.GetString(playerCarData.Name);
         }
         else
@@ -428,7 +428,7 @@ public class ModifiedShopPanel : BaseUi
                 // above 15.
                 if (currentLevel == 15)
                 {
-                    list.GetChildAt(index).asCom.GetChild("UPBtn").asButton.title = Singleton<TableManager>.Instance.LanguageTable.GetString("10272");
+                    list.GetChildAt(index).asCom.GetChild("UPBtn").asButton.title = Singleton<TableManager>.Instance.LanguageTable.GetString(LanguageID.Text10272);
                     list.GetChildAt(index).asCom.GetChild("UPBtn").asButton.touchable = false;
                 }
             }
@@ -566,7 +566,7 @@ public class ModifiedShopPanel : BaseUi
                 Part.GetChild("UpProgressBar").asProgress.value = currentCarData.ArmorLevel - 1;
                 if (Singleton<RoleDataManager>.Instance.GetCarData(CurrentCarID).ArmorLevel > 15)
                 {
-                    list.GetChildAt(index).asCom.GetChild("UPBtn").asButton.title = Singleton<TableManager>.Instance.LanguageTable.GetString("10272");
+                    list.GetChildAt(index).asCom.GetChild("UPBtn").asButton.title = Singleton<TableManager>.Instance.LanguageTable.GetString(LanguageID.Text10272);
                     list.GetChildAt(index).asCom.GetChild("UPBtn").asButton.touchable = false;
                 }
                 else
@@ -580,7 +580,7 @@ public class ModifiedShopPanel : BaseUi
                 Part.GetChild("UpProgressBar").asProgress.value =  currentCarData.MainGunLevel - 1;
                 if (Singleton<RoleDataManager>.Instance.GetCarData(CurrentCarID).MainGunLevel > 15)
                 {
-                    list.GetChildAt(index).asCom.GetChild("UPBtn").asButton.title = Singleton<TableManager>.Instance.LanguageTable.GetString("10272");
+                    list.GetChildAt(index).asCom.GetChild("UPBtn").asButton.title = Singleton<TableManager>.Instance.LanguageTable.GetString(LanguageID.Text10272);
                     list.GetChildAt(index).asCom.GetChild("UPBtn").asButton.touchable = false;
                 }
                 else
@@ -598,7 +598,7 @@ public class ModifiedShopPanel : BaseUi
                     Part.GetChild("UpProgressBar").asProgress.value = currentCarData.SubGunLevel - 1;
                     if (Singleton<RoleDataManager>.Instance.GetCarData(CurrentCarID).SubGunLevel > 15)
                     {
-                        list.GetChildAt(index).asCom.GetChild("UPBtn").asButton.title = Singleton<TableManager>.Instance.LanguageTable.GetString("10272");
+                        list.GetChildAt(index).asCom.GetChild("UPBtn").asButton.title = Singleton<TableManager>.Instance.LanguageTable.GetString(LanguageID.Text10272);
                         list.GetChildAt(index).asCom.GetChild("UPBtn").asButton.touchable = false;
                     }
                     else
@@ -624,7 +624,7 @@ public class ModifiedShopPanel : BaseUi
     public void UnlockCarLevel()
     {
         PlayerCarData playerCarData = Singleton<TableManager>.Instance.PlayerCarTable.GetData(CurrentCarID);
-        unlockWindow.GetChild("LevelText").text = Singleton<TableManager>.Instance.LanguageTable.GetString("10231").Replace("%d", playerCarData.UnlockLevel.ToString());
+        unlockWindow.GetChild("LevelText").text = Singleton<TableManager>.Instance.LanguageTable.GetString(LanguageID.Text10231).Replace("%d", playerCarData.UnlockLevel.ToString());
         unlockWindow.GetChild("ZSText").text = playerCarData.BuyPrice.ToString();
         // The buy button appears only when UnlockLevel is strictly below CurLevel. At an equal
         // level the locked text still shows.

@@ -929,7 +929,7 @@ public class Player : MoveableGameObject, InputInterface
             
             _bigCarModel.SetActive(true);
             _bigCarModel.transform.SetParent(RotateNode.transform);
-            _bigCarModel.transform.localPosition = new Vector3(0, 0, 0.567f);
+            _bigCarModel.transform.localPosition = _zeroPos;
             _bigCarModel.transform.localRotation = Quaternion.identity;
             _bigCarModel.GetComponent<Animator>().Play("Show0");
             TimerController.Instance.Remove(_bigCarModel);
