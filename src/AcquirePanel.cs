@@ -69,13 +69,13 @@ public class AcquirePanel: BaseUi
         {
             TimerController.Instance.AddDelayTimer(gc, count * 0.3f+0.3f, () => 
             {
-                Vector2 v2= gc.LocalToRoot(Vector2.zero,GRoot.inst);
+                Vector2 rootPos= gc.LocalToRoot(Vector2.zero,GRoot.inst);
 
                 _showItemList.RemoveChild(gc);
 
                 GRoot.inst.AddChild(gc);
 
-                gc.position = v2;
+                gc.position = rootPos;
 
                 gc.sortingOrder = 100;
 

@@ -272,20 +272,20 @@ public class AircraftPanel : BaseUi
         item.GetChild("HelpBtn").asButton.onClick.Add(HelpBtnClick);
         AddHlepTipOnClick(item, index, 10091);
 
-        List<GComponent> gList = new List<GComponent>();
+        List<GComponent> segments = new List<GComponent>();
         List<GoWrapper> holderPos = new List<GoWrapper>();
         // Each row's BarList holds 10 segments, one per phase. Each segment's holder gets its own
         // GoWrapper for the effect.
         for (int i = 0; i < 10; i++)
         {
-            gList.Add(item.GetChild("BarList").asList.GetChildAt(i).asCom);
+            segments.Add(item.GetChild("BarList").asList.GetChildAt(i).asCom);
             GoWrapper holderTemp = new GoWrapper();
             item.GetChild("BarList").asList.GetChildAt(i).asCom.GetChild("Bar").asCom.GetChild("holder").asGraph
                 .SetNativeObject(holderTemp);
             holderPos.Add(holderTemp);
         }
 
-        BarDic.Add(funnelType, gList);
+        BarDic.Add(funnelType, segments);
         holderPosDic.Add(funnelType, holderPos);
     }
 
@@ -303,8 +303,8 @@ public class AircraftPanel : BaseUi
             IDList.Remove(index);
         }
 
-        int valueI = 0;
-        int valueJ = 0;
+        int segmentIndex = 0;
+        int segmentUnits = 0;
 
         //方塔升级按钮
         Items[index].GetChild("UpGradeBtn").asButton.GetChild("ValueText").visible = false;
@@ -342,12 +342,12 @@ public class AircraftPanel : BaseUi
             // segments 0 and 1 get 5 each, segment 2 gets 2.
             for (int i = 0; i < funnelData.Level - 1; i++)
             {
-                valueJ++;
-                BarDic[funnelType][valueI].GetChild("Bar").asProgress.value += 1;
-                if (valueJ == 5)
+                segmentUnits++;
+                BarDic[funnelType][segmentIndex].GetChild("Bar").asProgress.value += 1;
+                if (segmentUnits == 5)
                 {
-                    valueJ = 0;
-                    valueI++;
+                    segmentUnits = 0;
+                    segmentIndex++;
                 }
             }
 

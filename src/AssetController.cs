@@ -239,14 +239,14 @@ public class AssetController : MonoBehaviour
     {
         // The cache key is the full texture name. For example, index 2 gives "Item_1003_2", loaded
         // from "Texture/Prop/Item_1003_2".
-        var result = "Item_1003_" + index;
-        if (_textureDictionary.TryGetValue(result, out var value))
+        var textureName = "Item_1003_" + index;
+        if (_textureDictionary.TryGetValue(textureName, out var value))
         {
             return value;
         }
 
-        var texture = Resources.Load<Texture>("Texture/Prop/" + result);
-        _textureDictionary.Add(result, texture);
+        var texture = Resources.Load<Texture>("Texture/Prop/" + textureName);
+        _textureDictionary.Add(textureName, texture);
         return texture;
     }
 

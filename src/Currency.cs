@@ -14,7 +14,7 @@ public class Currency : PropBase
 
     public GameObject effect;
 
-    private bool bol;
+    private bool _isHoming;
 
     public void Init(long value, EnumConfig.CurrencyType currencyType)
     {
@@ -28,12 +28,12 @@ public class Currency : PropBase
         RandomSpeed();
         SetModel();
         RandomCircle();
-        // bol is reset here so a reused instance does not start already homing.
-        bol = false;
+        // _isHoming is reset here so a reused instance does not start already homing.
+        _isHoming = false;
         if (Singleton<GameConfigManager>.Instance.IsInSpecial)
         {
             // In special mode the pickup starts homing on the player 0.8 s after Init.
-            TimerController.Instance.AddDelayTimer(gameObject, 0.8f, () => { bol = true; }, true, true);
+            TimerController.Instance.AddDelayTimer(gameObject, 0.8f, () => { _isHoming = true; }, true, true);
         }
     }
 
@@ -53,8 +53,8 @@ public class Currency : PropBase
     {
         // Spin rate is 3 to 4 times the ratio of x speed to the top x start speed. At the top x
         // speed that is 3 to 4.
-        var time = Random.Range(MoveSpeed.noScaleSpeed.x / _xStartSpeed[1] * 3f, MoveSpeed.noScaleSpeed.x / _xStartSpeed[1] * 4f);
-        _circleSpeed = new Speed(time, time,0f);
+        var spinRate = Random.Range(MoveSpeed.noScaleSpeed.x / _xStartSpeed[1] * 3f, MoveSpeed.noScaleSpeed.x / _xStartSpeed[1] * 4f);
+        _circleSpeed = new Speed(spinRate, spinRate,0f);
         _circleSpeed.IsMileScale = false;
         _timerId = TimerController.Instance.AddTimer(gameObject, 0.02f, -1,
             () => { gameObject.transform.Rotate(_circleSpeed.speed); }, isTimeScale: true);
@@ -76,7 +76,7 @@ public class Currency : PropBase
         // z is reduced by _aZSeed × TimeScale each step while it is above _maxZSpeed. At or below
         // that value it is left unchanged.
         MoveSpeed.z = MoveSpeed.noScaleSpeed.z - (MoveSpeed.noScaleSpeed.z <= _maxZSpeed ? 0f : _aZSeed * TimerController.Instance.TimeScale);
-        if (Singleton<GameConfigManager>.Instance.CheckIsNextToMagnet(transform, GameController.Instance.PlayerCar.transform) || (Singleton<GameConfigManager>.Instance.IsInSpecial && bol))
+        if (Singleton<GameConfigManager>.Instance.CheckIsNextToMagnet(transform, GameController.Instance.PlayerCar.transform) || (Singleton<GameConfigManager>.Instance.IsInSpecial && _isHoming))
         {
             var dis = transform.position - GameController.Instance.PlayerCar.transform.position;
             // Homing replaces the speed with a flat xz heading toward the car at 0.5 per step.

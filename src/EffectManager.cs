@@ -395,10 +395,10 @@ public class EffectManager : Singleton<EffectManager>
 
     private void ChangeAnimationEffectSpeed(GameObject effect, float scale)
     {
-        var allParticles = effect.GetComponentsInChildren<Animator>();
-        for (int i = 0; i < allParticles.Length; i++)
+        var allAnimators = effect.GetComponentsInChildren<Animator>();
+        for (int i = 0; i < allAnimators.Length; i++)
         {
-            allParticles[i].speed = scale;
+            allAnimators[i].speed = scale;
         }
     }
     private void ChangeMixEffectSpeed(GameObject effect, float scale)

@@ -181,10 +181,10 @@ public abstract class EnemyCarBase : MoveableGameObject
     {
         // In special mode two piles each get Random.Range(5, 11) / 2, which is 2 to 5 by integer
         // division. That makes 4 to 10 in total, against 5 to 10 normally.
-        int oneNum = GameConfigManager.Instance.IsInSpecial ? 2 : 1;
-        for (int i = 0; i < oneNum; i++)
+        int pileCount = GameConfigManager.Instance.IsInSpecial ? 2 : 1;
+        for (int i = 0; i < pileCount; i++)
         {
-            int num = (Random.Range(5, 11) / oneNum);
+            int num = (Random.Range(5, 11) / pileCount);
             GameObject obj = ObjectPoolManager.Instance.NotSafePop(AssetController.Instance.CurrencyPrefab.name);
             obj.GetComponent<Currency>().Init(num, EnumConfig.CurrencyType.Gold);
             obj.transform.position = new Vector3(transform.position.x, 0.5f, transform.position.z);
@@ -268,10 +268,10 @@ public abstract class EnemyCarBase : MoveableGameObject
         int dir = type == 0 ? 1 : -1;
         IsDestroy = true;
         MoveSpeed.speed = Vector3.zero;
-        float speedZ = (Random.Range(-150f, -200f) / 10f);
-        float speedy = (Random.Range(10f, 20f) * dir / 10f);
-        float speedX = (Random.Range(30f, 50f) * dir / 10f);
-        Speed speed = new Speed(speedZ, speedy, speedX);
+        float spinX = (Random.Range(-150f, -200f) / 10f);
+        float spinY = (Random.Range(10f, 20f) * dir / 10f);
+        float spinZ = (Random.Range(30f, 50f) * dir / 10f);
+        Speed speed = new Speed(spinX, spinY, spinZ);
         speed.IsMileScale = false;
         speed.IsSpeedScale = false;
         float toX = (type == 0 ? Random.Range(-1.5f, -0.5f) : Random.Range(0.5f, 1.5f));

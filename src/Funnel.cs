@@ -224,9 +224,9 @@ public class Funnel : MonoBehaviour,ShootInterface
 
 	void FollowShoot()
 	{
-        GameObject armor = ObjectPoolManager.Instance.SafePopWithPath(_bulletSource, AssetController.BulletSourcePath + _bulletSource);
-        armor.transform.position = transform.position + new Vector3(0, 0, 0.5f);
-        armor.GetComponent<FollowBullet>().Init(Atk);
+        GameObject bullet = ObjectPoolManager.Instance.SafePopWithPath(_bulletSource, AssetController.BulletSourcePath + _bulletSource);
+        bullet.transform.position = transform.position + new Vector3(0, 0, 0.5f);
+        bullet.GetComponent<FollowBullet>().Init(Atk);
         BaseClass.Singleton<EffectManager>.Instance.PlayFunnelFire(transform.position + new Vector3(0, 0, 0.5f), EnumConfig.FunnelType.FollowFunnel);
 	}
 
@@ -234,9 +234,9 @@ public class Funnel : MonoBehaviour,ShootInterface
 	{
 	    for (int i = 1; i >= 0; i--)
 	    {
-	        GameObject armor = ObjectPoolManager.Instance.SafePopWithPath(_bulletSource, AssetController.BulletSourcePath + _bulletSource);
-            armor.GetComponent<BoomBullet>().Init(Atk);
-            armor.transform.position = transform.position + new Vector3(i == 1 ? -0.1f : 0.1f, -0.1f, 0.5f);
+	        GameObject bullet = ObjectPoolManager.Instance.SafePopWithPath(_bulletSource, AssetController.BulletSourcePath + _bulletSource);
+            bullet.GetComponent<BoomBullet>().Init(Atk);
+            bullet.transform.position = transform.position + new Vector3(i == 1 ? -0.1f : 0.1f, -0.1f, 0.5f);
             BaseClass.Singleton<EffectManager>.Instance.PlayFunnelFire(transform.position + new Vector3(i == 1 ? -0.1f : 0.1f, -0.1f, 0.5f), EnumConfig.FunnelType.BoomFunnel);
         }
 	}

@@ -515,9 +515,9 @@ public class GameController : MonoBehaviour, InputInterface
             var posList = new float[] { -1, -.4f, .4f, 1 };
             for (int i = 0; i < 4; i++)
             {
-                GameObject bulletStation = ObjectPoolManager.Instance.SafePopWithPath(bulletSource, AssetController.BulletSourcePath + bulletSource);
-                bulletStation.transform.position = new Vector3(helicopter.transform.position.x + posList[i], 1.7f, .2f);
-                bulletStation.GetComponent<FollowBullet>().Init(100000);
+                GameObject bullet = ObjectPoolManager.Instance.SafePopWithPath(bulletSource, AssetController.BulletSourcePath + bulletSource);
+                bullet.transform.position = new Vector3(helicopter.transform.position.x + posList[i], 1.7f, .2f);
+                bullet.GetComponent<FollowBullet>().Init(100000);
             };
         }, true, () =>
         {
@@ -629,14 +629,14 @@ public class GameController : MonoBehaviour, InputInterface
                 }
                 canUseLine.Remove(createPos);
                 _carUseLine.Add(createPos);
-                var completeMile = GetMilePro();
+                var milePro = GetMilePro();
                 // Fire enemies appear only in wave 0, from 20% progress on, at most once per tenth
                 // of progress, and only when the gun-car flag is set. At 50% progress the count is
                 // Range(1, 2), which is 1.
-                if (isInit && completeMile >= .2 && _nextOutGunCar && _lastFireEnemyMile != (int)(completeMile * 10) && selectEnemyIdList.Count <= Mathf.FloorToInt(completeMile / .2f) && i == 0)
+                if (isInit && milePro >= .2 && _nextOutGunCar && _lastFireEnemyMile != (int)(milePro * 10) && selectEnemyIdList.Count <= Mathf.FloorToInt(milePro / .2f) && i == 0)
                 {
                     _nextOutGunCar = false;
-                    var num = UnityEngine.Random.Range(Mathf.FloorToInt(completeMile / .4f), Mathf.FloorToInt(completeMile / .2f));
+                    var num = UnityEngine.Random.Range(Mathf.FloorToInt(milePro / .4f), Mathf.FloorToInt(milePro / .2f));
                     isInit = false;
                     for (int j = 0; j < num; j++)
                     {
@@ -644,7 +644,7 @@ public class GameController : MonoBehaviour, InputInterface
                         createCarNum--;
 
                     }
-                    _lastFireEnemyMile = (int)(completeMile * 10);
+                    _lastFireEnemyMile = (int)(milePro * 10);
                 }
                 else
                 {

@@ -93,11 +93,11 @@ public class Global
 
         while (ListT.Count > 0)
         {
-            T temp = ListT[UnityEngine.Random.Range(0, ListT.Count)];
+            T item = ListT[UnityEngine.Random.Range(0, ListT.Count)];
 
-            newList.Add(temp);
+            newList.Add(item);
 
-            ListT.Remove(temp);
+            ListT.Remove(item);
         }
 
         return newList;
@@ -212,11 +212,11 @@ public class Global
         m_Rijndael.Mode = CipherMode.ECB;
         m_Rijndael.Padding = PaddingMode.PKCS7;
 
-        ICryptoTransform fff = m_Rijndael.CreateEncryptor();
+        ICryptoTransform encryptor = m_Rijndael.CreateEncryptor();
 
         byte[] inputarray = Encoding.UTF8.GetBytes(input);
 
-        byte[] final_array = fff.TransformFinalBlock(inputarray, 0, inputarray.Length);
+        byte[] final_array = encryptor.TransformFinalBlock(inputarray, 0, inputarray.Length);
 
         return Convert.ToBase64String(final_array, 0, final_array.Length);
     }
@@ -235,11 +235,11 @@ public class Global
         m_Rijndael.Mode = CipherMode.ECB;
         m_Rijndael.Padding = PaddingMode.PKCS7;
 
-        ICryptoTransform ddd = m_Rijndael.CreateDecryptor();
+        ICryptoTransform decryptor = m_Rijndael.CreateDecryptor();
 
         byte[] inputarray = Convert.FromBase64String(valueDense);
 
-        byte[] final_array = ddd.TransformFinalBlock(inputarray, 0, inputarray.Length);
+        byte[] final_array = decryptor.TransformFinalBlock(inputarray, 0, inputarray.Length);
 
         return Encoding.UTF8.GetString(final_array);
     }
@@ -252,9 +252,9 @@ public class Global
     /// <param name="numStr">number</param>
     public static string SetNumToKMB(string numStr)
     {
-        string returnNum = string.Empty;
+        string unit = string.Empty;
 
-        int unitLen = GetNumUnit(numStr, 3, out returnNum);
+        int unitLen = GetNumUnit(numStr, 3, out unit);
 
         string buff = numStr.Substring(0, numStr.Length - unitLen);
 
@@ -272,7 +272,7 @@ public class Global
             }
         }
 
-        buff += returnNum;
+        buff += unit;
 
         if (buff.Contains(".00"))
         {
@@ -287,9 +287,9 @@ public class Global
     /// </summary>
     public static string SetNum(string numStr)
     {
-        string returnNum = string.Empty;
+        string unit = string.Empty;
 
-        int unitLen = GetNumUnit(numStr, 6, out returnNum);
+        int unitLen = GetNumUnit(numStr, 6, out unit);
 
         string buff = numStr.Substring(0, numStr.Length - unitLen);
 
@@ -307,7 +307,7 @@ public class Global
             str = buff + str;
         }
 
-        return str + returnNum;
+        return str + unit;
     }
 
     public static int GetNumUnit(string str, int len, out string unit)

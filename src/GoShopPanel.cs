@@ -69,40 +69,40 @@ public class GoShopPanel : BaseUi
     {
         base.OpenPanel(values);
        EnumConfig.CurrencyType currencyType = (EnumConfig.CurrencyType)values[0];
-       string str = string.Empty;
-       string t = string.Empty;
+       string typeTextKey = string.Empty;
+       string iconName = string.Empty;
        switch (currencyType)
         {
             case EnumConfig.CurrencyType.Gold:
                 addType = AddType.Gold;
-                str = "10286";
-                t = "Giftbox_1001";
+                typeTextKey = "10286";
+                iconName = "Giftbox_1001";
                 break;
             case EnumConfig.CurrencyType.Diamond:
                 addType = AddType.Diamond;
-                str = "10287";
-                t = "Giftbox_1002";
+                typeTextKey = "10287";
+                iconName = "Giftbox_1002";
                 break;
             case EnumConfig.CurrencyType.Chip:
                 addType = AddType.Chip;
-                str = "10288";
-                t = "Giftbox_1003";
+                typeTextKey = "10288";
+                iconName = "Giftbox_1003";
 
                 break;
             case EnumConfig.CurrencyType.Gasoline:
                 addType = AddType.Oil;
-                str = "10289";
-                t = "Giftbox_1000";
+                typeTextKey = "10289";
+                iconName = "Giftbox_1000";
 
                 break;
         }
-       typeText.text = Singleton<TableManager>.Instance.LanguageTable.GetString(str);
+       typeText.text = Singleton<TableManager>.Instance.LanguageTable.GetString(typeTextKey);
         // Removes reward items left from an earlier opening before refilling. true disposes them.
         RDList.RemoveChildren(0, -1, true);
         // While PlayingPanel is open, no chest preview is built. The group is placed at a third of
         // the panel height and the second group is hidden.
         if(!Singleton<UIManager>.Instance.IsWindowOpen(UiEnum.PlayingPanel))
-        ChangeData(t);
+        ChangeData(iconName);
         else
         {
             ItemGroup.SetXY(0, contentPane.height / 3);
@@ -167,43 +167,43 @@ public class GoShopPanel : BaseUi
 
     #region Custom Function
     /// <summary>
-    /// Fills the chest reward preview for addType from LogonPanel's chest list. s is the chest icon
+    /// Fills the chest reward preview for addType from LogonPanel's chest list. iconName is the chest icon
     /// item name in the logon package. Expects LogonPanel to be open, because its window is used
     /// directly.
     /// </summary>
-    public void ChangeData(string s)
+    public void ChangeData(string iconName)
     {
         LogonPanel logonPanel = Singleton<UIManager>.Instance.GetOpenedWindow<LogonPanel>(UiEnum.LogonPanel);
 
         if (logonPanel.ChestItemDic.ContainsKey((int)addType))
         {
             // Dictionary keys are unique, so at most one entry passes the key check below.
-            foreach (var item1 in logonPanel.ChestItemDic)
+            foreach (var chestItem in logonPanel.ChestItemDic)
             {
-                if (item1.Key == (int)addType)
+                if (chestItem.Key == (int)addType)
                 {
                     ItemGroup02.visible = true;
                     // With the preview shown, the group sits at a fifth of the height instead of a
                     // third.
                     ItemGroup.SetXY(0, contentPane.height / 5);
-                    ChestIcon.url = UIPackage.GetItemURL(UiPackageEnum.LogonPackge.ToString(), s);
+                    ChestIcon.url = UIPackage.GetItemURL(UiPackageEnum.LogonPackge.ToString(), iconName);
 
 
                     // Takes the first chest of this type and refreshes it by ID. The rewards come
                     // from the refreshed data.
-                    ChestData chestData1 = Singleton<RoleDataManager>.Instance.GetChestData(item1.Key)[0];
+                    ChestData chestData = Singleton<RoleDataManager>.Instance.GetChestData(chestItem.Key)[0];
                     
-                    chestData1 = Singleton<RoleDataManager>.Instance.UpdateChestData(chestData1.ID);
+                    chestData = Singleton<RoleDataManager>.Instance.UpdateChestData(chestData.ID);
 
                     // Each key must parse as an int naming a CurrencyType, or int.Parse throws.
                     // Each value needs at least two entries.
-                    foreach (var item2 in chestData1.RewardRangeDic)
+                    foreach (var reward in chestData.RewardRangeDic)
                     {
                         Singleton<UIManager>.Instance.AddReward(RDList,
-                            item2.Value[1],
-                            (EnumConfig.CurrencyType)int.Parse(item2.Key), 1,
+                            reward.Value[1],
+                            (EnumConfig.CurrencyType)int.Parse(reward.Key), 1,
                             true,
-                            item2.Value[0]);
+                            reward.Value[0]);
                     }
                     
                 }
@@ -217,12 +217,12 @@ public class GoShopPanel : BaseUi
             // listed, in the preview shown as the first branch shows it.
             ItemGroup02.visible = true;
             ItemGroup.SetXY(0, contentPane.height / 5);
-            ChestIcon.url = UIPackage.GetItemURL(UiPackageEnum.LogonPackge.ToString(), s);
-            ChestData chestData1 = Singleton<RoleDataManager>.Instance.GetChestData(2)[0];
+            ChestIcon.url = UIPackage.GetItemURL(UiPackageEnum.LogonPackge.ToString(), iconName);
+            ChestData chestData = Singleton<RoleDataManager>.Instance.GetChestData(2)[0];
 
-            chestData1 = Singleton<RoleDataManager>.Instance.UpdateChestData(chestData1.ID);
+            chestData = Singleton<RoleDataManager>.Instance.UpdateChestData(chestData.ID);
 
-            foreach (var item in chestData1.RewardRangeDic)
+            foreach (var item in chestData.RewardRangeDic)
             {
                 Singleton<UIManager>.Instance.AddReward(RDList,
                     item.Value[1],

@@ -57,7 +57,7 @@ public class JobTable
             {
                 if(data.Type == 0 || data.Type == 1)
                 {
-                    bool bol = false;
+                    bool excluded = false;
                     Singleton<MissionManager>.Instance.NormalMissions.ForEach(mission =>
                     {
                         if (mission != null)
@@ -67,11 +67,11 @@ public class JobTable
                             // at least one Complete entry.
                             if (mission.Id == data.Id || mission.QuestType.ToString() == data.Complete[0])
                             {
-                                bol = true;
+                                excluded = true;
                             }
                         }
                     });
-                    if (!bol)
+                    if (!excluded)
                     {
                         dataList.Add(data);
                     }

@@ -142,7 +142,7 @@ public class JopPanel : BaseUi {
             item.GetChild("RewardList").asList.RemoveChildren();
             List<long[]> reward = TableManager.Instance.JobTable.GetMissionReward(Data.Id);
             // Each reward entry is [currency type, amount].
-            reward.ForEach(ints => { UIManager.Instance.AddReward(item.GetChild("RewardList").asList, ints[1], (EnumConfig.CurrencyType)ints[0]); });
+            reward.ForEach(entry => { UIManager.Instance.AddReward(item.GetChild("RewardList").asList, entry[1], (EnumConfig.CurrencyType)entry[0]); });
             if (MissionManager.Instance.CheckMissionComplete(Data.Id)) {
                 item.GetChild("CompleteBtn").visible = true;
                 item.GetChild("ProgressText").visible = false;
@@ -178,9 +178,9 @@ public class JopPanel : BaseUi {
         if (specialMission.IsCompleteAll) {
             // Times are divided by 1000 to get seconds for GetFormatBySecond. For example, a
             // difference of 90000 becomes 90.
-            long temp = (specialMission.RefreshTime - Global.GetTime()) / 1000;
+            long secondsLeft = (specialMission.RefreshTime - Global.GetTime()) / 1000;
 
-            lastTimeText.text = DateTool.Instance.GetFormatBySecond(temp,5);
+            lastTimeText.text = DateTool.Instance.GetFormatBySecond(secondsLeft,5);
             MissionManager.Instance.CurSpecialMission.IsCompleteAll = false;
         }
 
@@ -190,7 +190,7 @@ public class JopPanel : BaseUi {
             UIPackage.GetItemURL(UiPackageEnum.PublicPackage.ToString(), TableManager.Instance.PropTable.GetProData(specialMission.CollectPropId).SourceId);
         SpecialtaskWindow.GetChild("RewardList").asList.RemoveChildren();
         List<long[]> reward = TableManager.Instance.JobTable.GetMissionReward(specialMission.Id);
-        reward.ForEach(ints => { UIManager.Instance.AddReward(SpecialtaskWindow.GetChild("RewardList").asList, ints[1], (EnumConfig.CurrencyType)ints[0]); });
+        reward.ForEach(entry => { UIManager.Instance.AddReward(SpecialtaskWindow.GetChild("RewardList").asList, entry[1], (EnumConfig.CurrencyType)entry[0]); });
         if (specialMission.Pro >= specialMission.Quest) {
             taskProgress.GetChild("title").visible = false;
             SpecialtaskWindow.GetChild("completeImg").visible = true;
@@ -212,9 +212,9 @@ public class JopPanel : BaseUi {
                 SoundService.sharedInstance.PlayCilp(SoundType.Button_click,0.8f);
                 var rewardData = TableManager.Instance.JobTable.GetMissionReward(data.Id);
                 MissionManager.Instance.CompleteNMission(data.Id);
-                var temp = (data.RefreshTime - Global.GetTime()) / 1000;
-                gc.GetChild("TimeDataText").text = TableManager.Instance.LanguageTable.GetString("10004")+DateTool.Instance.GetFormatBySecond(temp,5);
-                // The popup data is keyed by these numeric ids, not by CurrencyType. Each currency
+                var secondsLeft = (data.RefreshTime - Global.GetTime()) / 1000;
+                gc.GetChild("TimeDataText").text = TableManager.Instance.LanguageTable.GetString("10004")+DateTool.Instance.GetFormatBySecond(secondsLeft,5);
+                // The popup data is keyed by the ids as ints, not by CurrencyType. Each currency
                 // can appear at most once per reward list, because a repeat makes Dictionary.Add
                 // throw.
                 Dictionary<int, long> acquireData = new Dictionary<int, long>();
@@ -336,8 +336,8 @@ public class JopPanel : BaseUi {
         if (normalTaskDic.Count != 0) {
             for (int i = 0; i < 3; i++) {
                 if (normalTaskDic.ContainsKey(Items[i]) &&normalTaskDic[Items[i]].IsCompleted) {
-                      long temp = (normalTaskDic[Items[i]].RefreshTime - Global.GetTime()) / 1000;
-                    Items[i].GetChild("TimeDataText").text = DateTool.Instance.GetFormatBySecond(temp,5);
+                      long secondsLeft = (normalTaskDic[Items[i]].RefreshTime - Global.GetTime()) / 1000;
+                    Items[i].GetChild("TimeDataText").text = DateTool.Instance.GetFormatBySecond(secondsLeft,5);
                     // When the refresh time has passed, the entry is replaced by the refreshed
                     // mission and the row is redrawn.
                     if (normalTaskDic[Items[i]].RefreshTime < Global.GetTime()) {
@@ -348,8 +348,8 @@ public class JopPanel : BaseUi {
             }
         }
         if (lastTimeText != null) {
-            var tempEndTime = (specialMission.RefreshTime - Global.GetTime()) / 1000;
-            lastTimeText.text = TableManager.Instance.LanguageTable.GetString("10004") + DateTool.Instance.GetFormatBySecond(tempEndTime,5);
+            var secondsLeft = (specialMission.RefreshTime - Global.GetTime()) / 1000;
+            lastTimeText.text = TableManager.Instance.LanguageTable.GetString("10004") + DateTool.Instance.GetFormatBySecond(secondsLeft,5);
             // Once the refresh time has passed, a new special mission is requested and displayed.
             if (specialMission.RefreshTime < Global.GetTime()) { //刷新
                 MissionManager.Instance.RefreshSMission();

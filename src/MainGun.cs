@@ -80,19 +80,19 @@ public class MainGun : MonoBehaviour
 	    if (bulletNum % 2 == 1)
 	    {
 	        // (bulletNum - 1) / 2 is integer division, so the Floor has no further effect.
-	        float tempX = -Mathf.Floor((bulletNum - 1) / 2) * gap;	        
-            CreateBullet(tempX);
+	        float firstX = -Mathf.Floor((bulletNum - 1) / 2) * gap;	        
+            CreateBullet(firstX);
 	        for (int i = 1; i < bulletNum; i++)
 	        {
-                CreateBullet(tempX + i * gap);
+                CreateBullet(firstX + i * gap);
 	        }
 	    }
         else
         {
-            float tempX = -(Mathf.Floor((bulletNum - 1) / 2) + 1) * gap + 0.07f;
+            float firstX = -(Mathf.Floor((bulletNum - 1) / 2) + 1) * gap + 0.07f;
             for (int i = 0; i < bulletNum; i++)
             {
-                CreateBullet(tempX + i * gap);
+                CreateBullet(firstX + i * gap);
             }
         }
 	}
@@ -146,19 +146,19 @@ public class MainGun : MonoBehaviour
         //子弹数量为奇数
         if (num % 2 == 1)
         {
-            float tempX = -Mathf.Floor((num - 1) / 2) * gap;
-            _fireList.Add(BaseClass.Singleton<EffectManager>.Instance.GetFire(transform, _firePos + new Vector3(tempX, 0, 0)));
+            float firstX = -Mathf.Floor((num - 1) / 2) * gap;
+            _fireList.Add(BaseClass.Singleton<EffectManager>.Instance.GetFire(transform, _firePos + new Vector3(firstX, 0, 0)));
             for (int i = 1; i < num; i++)
             {
-                _fireList.Add(BaseClass.Singleton<EffectManager>.Instance.GetFire(transform, _firePos + new Vector3(tempX + i * gap, 0, 0)));
+                _fireList.Add(BaseClass.Singleton<EffectManager>.Instance.GetFire(transform, _firePos + new Vector3(firstX + i * gap, 0, 0)));
             }
         }
         else
         {
-            float tempX = -(Mathf.Floor((num - 1) / 2) + 1) * gap + 0.07f;
+            float firstX = -(Mathf.Floor((num - 1) / 2) + 1) * gap + 0.07f;
             for (int i = 0; i < num; i++)
             {
-                _fireList.Add(BaseClass.Singleton<EffectManager>.Instance.GetFire(transform, _firePos + new Vector3(tempX + i * gap, 0, 0)));
+                _fireList.Add(BaseClass.Singleton<EffectManager>.Instance.GetFire(transform, _firePos + new Vector3(firstX + i * gap, 0, 0)));
             }
         }
     }

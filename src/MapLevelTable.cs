@@ -150,9 +150,9 @@ public class MapLevelTable
                 this._randomReward = Global.RandomSortList(this._randomReward);
             }
             // Index 0 gives 5% of the car value and index 18 gives 6.8%.
-            float random = (this.GetLevelIndexInChapter(level) + 50) / 1000f;
+            float goldRatio = (this.GetLevelIndexInChapter(level) + 50) / 1000f;
 
-            int goldReward = (int)(Singleton<TableManager>.Instance.PlayerCarTable.GetCarLevel10(level) * random);
+            int goldReward = (int)(Singleton<TableManager>.Instance.PlayerCarTable.GetCarLevel10(level) * goldRatio);
             list.Add(new[] { (int)RewardType.Money, goldReward });
             EnumConfig.CurrencyType curRandomReward = this._randomReward[0];
             this._randomReward.Remove(curRandomReward);

@@ -262,16 +262,16 @@ public class MissionManager : Singleton<MissionManager>
             return true;
         }
 
-        bool bol = false;
+        bool isComplete = false;
         NormalMissions.ForEach(mission =>
         {
             if (mission.Id == id && mission.Pro >= mission.Quest && mission.IsCompleted == false)
             {
-                bol = true;
+                isComplete = true;
             }
         });
 
-        return bol;
+        return isComplete;
     }
 
     public int GetNorMisIndex(string id)

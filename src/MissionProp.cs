@@ -42,8 +42,8 @@ public class MissionProp : PropBase
     protected override void RandomCircle()
     {
         // Spin rate is 3 to 4 times the ratio of x speed to the top x start speed.
-        var time = Random.Range(MoveSpeed.noScaleSpeed.x / _xStartSpeed[1] * 3f, MoveSpeed.noScaleSpeed.x / _xStartSpeed[1] * 4f);
-        _circleSpeed = new Speed(time, time,0f);
+        var spinSpeed = Random.Range(MoveSpeed.noScaleSpeed.x / _xStartSpeed[1] * 3f, MoveSpeed.noScaleSpeed.x / _xStartSpeed[1] * 4f);
+        _circleSpeed = new Speed(spinSpeed, spinSpeed,0f);
         _circleSpeed.IsMileScale = false;
         _timerId = TimerController.Instance.AddTimer(gameObject, 0.02f, -1,
             () => { gameObject.transform.Rotate(_circleSpeed.speed); }, isTimeScale: true);

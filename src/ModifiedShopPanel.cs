@@ -311,13 +311,13 @@ public class ModifiedShopPanel : BaseUi
     public void CreatShowImage()
     {
         modelGraph = contentPane.GetChild("ShowWindow").asCom.GetChild("ModelShow").asGraph;
-        RenderTexture text = Resources.Load<RenderTexture>("ShowModel/ModleRT");
+        RenderTexture renderTexture = Resources.Load<RenderTexture>("ShowModel/ModleRT");
         Material mat = Resources.Load<Material>("ShowModel/ModleMat");
         Image img = new Image();
         // The render texture is shown centred at scale 1 in the ModelShow graph.
         img.pivot = new Vector2(0.5f, 0.5f);
         img.SetScale(1, 1);
-        img.texture = new NTexture(text);
+        img.texture = new NTexture(renderTexture);
         img.material = mat;
         modelGraph.SetNativeObject(img);
     }
@@ -721,20 +721,20 @@ public class ModifiedShopPanel : BaseUi
         showModel.angel = showModel.modellist[1].transform.localRotation.eulerAngles.y;
         SwipeGesture swipe;
         swipe = (SwipeGesture)context.sender;
-        Vector3 a;
-        a = new Vector3();
+        Vector3 eulerDelta;
+        eulerDelta = new Vector3();
         // Only swipes that are mostly horizontal rotate the model, around the world Y axis,
-        // opposite to delta.x. Moves under 2 after rounding are dropped. For vertical swipes a
+        // opposite to delta.x. Moves under 2 after rounding are dropped. For vertical swipes eulerDelta
         // stays zero, so Rotate changes nothing.
         if (Mathf.Abs(swipe.delta.x) > Mathf.Abs(swipe.delta.y))
         {
-            a.y = -Mathf.Round(swipe.delta.x);
-            if (Mathf.Abs(a.y) < 2)
+            eulerDelta.y = -Mathf.Round(swipe.delta.x);
+            if (Mathf.Abs(eulerDelta.y) < 2)
             {
                 return;
             }
         }
-        Model.transform.Rotate(a, Space.World);
+        Model.transform.Rotate(eulerDelta, Space.World);
     }
 
     private void OnSwipeEnd(EventContext context)

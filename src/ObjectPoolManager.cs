@@ -39,17 +39,17 @@ public class ObjectPoolManager
         {
             if (stack.Count > 0)
             {
-                GameObject metoo = stack.Pop();
+                GameObject pooled = stack.Pop();
                 // Push deactivates instances, so they are reactivated here.
-                metoo.SetActive(true);
-                return metoo;
+                pooled.SetActive(true);
+                return pooled;
             }
             else
             {
-                GameObject meLove = null;
-                if (ObjectDictionary.TryGetValue(name, out meLove))
+                GameObject registeredPrefab = null;
+                if (ObjectDictionary.TryGetValue(name, out registeredPrefab))
                 {
-                    return Object.Instantiate(meLove);
+                    return Object.Instantiate(registeredPrefab);
                 }
                 else if (prefab != null)
                 {
@@ -65,11 +65,11 @@ public class ObjectPoolManager
         }
         else
         {
-            GameObject meLove = null;
-            if (ObjectDictionary.TryGetValue(name, out meLove))
+            GameObject registeredPrefab = null;
+            if (ObjectDictionary.TryGetValue(name, out registeredPrefab))
             {
                 PoolDictionary.Add(name, new Stack<GameObject>());
-                return Object.Instantiate(meLove);
+                return Object.Instantiate(registeredPrefab);
             }
             else if (prefab != null)
             {
@@ -127,15 +127,15 @@ public class ObjectPoolManager
 
         if (stack.Count > 0)
         {
-            GameObject metoo = stack.Pop();
-            metoo.SetActive(true);
-            return metoo;
+            GameObject pooled = stack.Pop();
+            pooled.SetActive(true);
+            return pooled;
         }
 
-        GameObject meLove = null;
-        ObjectDictionary.TryGetValue(name, out meLove);
+        GameObject prefab = null;
+        ObjectDictionary.TryGetValue(name, out prefab);
 
-        return Object.Instantiate(meLove);
+        return Object.Instantiate(prefab);
     }
 
     public void Push(GameObject gobj)
@@ -147,17 +147,17 @@ public class ObjectPoolManager
 
         // The pool comes from the instance name. For example, "Coin(Clone)" goes to "Coin". An
         // unknown name gets a new stack with no prefab.
-        string c = gobj.name.Replace("(Clone)", string.Empty);
+        string poolName = gobj.name.Replace("(Clone)", string.Empty);
         Stack<GameObject> stack = null;
-        if (PoolDictionary.ContainsKey(c))
+        if (PoolDictionary.ContainsKey(poolName))
         {
-            PoolDictionary.TryGetValue(c, out stack);
+            PoolDictionary.TryGetValue(poolName, out stack);
         }
         else
         {
-            LogTool.Warn("no such pool " + c);
+            LogTool.Warn("no such pool " + poolName);
             stack = new Stack<GameObject>();
-            PoolDictionary.Add(c, stack);
+            PoolDictionary.Add(poolName, stack);
         }
 
         gobj.SetActive(false);
@@ -168,15 +168,15 @@ public class ObjectPoolManager
     {
         // pname overrides the derived name. If a prefab or pool already exists under that name,
         // both are left unchanged.
-        string c = pname ?? gobj.name.Replace("(Clone)", string.Empty);
-        if (ObjectDictionary.ContainsKey(c) || PoolDictionary.ContainsKey(c))
+        string poolName = pname ?? gobj.name.Replace("(Clone)", string.Empty);
+        if (ObjectDictionary.ContainsKey(poolName) || PoolDictionary.ContainsKey(poolName))
         {
-            LogTool.Warn("already have this pool " + c);
+            LogTool.Warn("already have this pool " + poolName);
             return;
         }
 
-        ObjectDictionary.Add(c, gobj);
-        PoolDictionary.Add(c, new Stack<GameObject>());
+        ObjectDictionary.Add(poolName, gobj);
+        PoolDictionary.Add(poolName, new Stack<GameObject>());
     }
 
     public bool HasPool(string name)
@@ -189,11 +189,11 @@ public class ObjectPoolManager
     /// </summary>
     public void ClearPool(string name)
     {
-        GameObject metoo;
-        if (ObjectDictionary.TryGetValue(name, out metoo))
+        GameObject prefab;
+        if (ObjectDictionary.TryGetValue(name, out prefab))
         {
             ObjectDictionary.Remove(name);
-            metoo = null;
+            prefab = null;
         }
 
         Stack<GameObject> stack;

@@ -25,21 +25,21 @@ public class OilEnemy : EnemyCarBase
         GameObject[] carList = GameObject.FindGameObjectsWithTag(EnumConfig.TagConfig.EnemyCar);
         for (int i = carList.Length - 1; i >= 0; i--)
         {
-            GameObject temp = carList[i];
-            if (temp != null && temp != gameObject)
+            GameObject car = carList[i];
+            if (car != null && car != gameObject)
             {
-                float dis = (this.gameObject.transform.position - temp.transform.position).magnitude;
+                float dis = (this.gameObject.transform.position - car.transform.position).magnitude;
                 // The blast reaches every other enemy car within 4 world units. A FireEnemy takes
                 // OilCarAttack instead of being destroyed outright.
                 if (dis < 4)
                 {
-                    if (temp.GetComponent<FireEnemy>() != null)
+                    if (car.GetComponent<FireEnemy>() != null)
                     {
-                        temp.GetComponent<FireEnemy>().OilCarAttack();
+                        car.GetComponent<FireEnemy>().OilCarAttack();
                     }
                     else
                     {
-                        temp.GetComponent<EnemyCarBase>().CarDestroy();
+                        car.GetComponent<EnemyCarBase>().CarDestroy();
                     }
 
                 }

@@ -15,7 +15,7 @@ public class PausePanel : BaseUi
     private GComponent SpecialtaskWindow;
     private SpecialMission specialMission;
     private GProgressBar taskProgress;
-    private bool _isFirst=false;
+    private bool _hasShown=false;
     protected override void OnInit()
     {
         contentPane = UIPackage.CreateObject(UiPackageEnum.PausePackage.ToString(), UiEnum.PausePanel.ToString()).asCom;
@@ -96,9 +96,9 @@ public class PausePanel : BaseUi
     protected override void DoShowAnimation()
     {
         // The first show skips the base animation; later opens run it.
-        if (!_isFirst)
+        if (!_hasShown)
         {
-            _isFirst = true;
+            _hasShown = true;
         }
         else
         {

@@ -303,7 +303,7 @@ public class Player : MoveableGameObject, InputInterface
         DOTween.Kill(EnumConfig.DoTweenId.CarChangeRotate);
         DOTween.Kill(EnumConfig.DoTweenId.FunnelChangeRotate);
 
-        float globalRotationAngle = 0;
+        float returnTime = 0;
 
         if (_curShowId == 0)
         {
@@ -313,7 +313,7 @@ public class Player : MoveableGameObject, InputInterface
             // Return time scales with the current tilt: 10° under a 10° limit takes 0.22 s, 5°
             // takes 0.11 s. In a form other than 0 or 1 the duration stays 0 and the node snaps
             // back.
-            globalRotationAngle = Mathf.Abs(curNodeAngleY) / _maxAngleY * _changeRotationTime;
+            returnTime = Mathf.Abs(curNodeAngleY) / _maxAngleY * _changeRotationTime;
         }
         else if (_curShowId == 1)
         {
@@ -321,11 +321,11 @@ public class Player : MoveableGameObject, InputInterface
             curNodeAngleZ = GetAngle(curNodeAngleZ);
             
             // _maxAngleZ is 10 in this form. Form 0 sets it to 0 and never reaches this division.
-            globalRotationAngle = Mathf.Abs(curNodeAngleZ) / _maxAngleZ * _changeRotationTime;
+            returnTime = Mathf.Abs(curNodeAngleZ) / _maxAngleZ * _changeRotationTime;
             
         }
-        RotateNode.transform.DORotate(Vector3.zero, globalRotationAngle).SetId(EnumConfig.DoTweenId.CarChangeRotate);
-        ChangeFunnelRotation(globalRotationAngle, 1);
+        RotateNode.transform.DORotate(Vector3.zero, returnTime).SetId(EnumConfig.DoTweenId.CarChangeRotate);
+        ChangeFunnelRotation(returnTime, 1);
     }
 
     private void SetMaxRotation()
@@ -693,7 +693,7 @@ public class Player : MoveableGameObject, InputInterface
     /// </summary>
     private int ReSetShoot()
     {
-        var gunLevel = 0;
+        var extraAtk = 0;
         // Tier from main gun level, e.g. level 7 gives 6/4 + 1 = 2 and level 16 gives 5. The tier
         // is also the bullet count before buffs.
         var texId = (_carData.MainGunLevel == 16 ? 4 : (_carData.MainGunLevel - 1) / 4) + 1;
@@ -702,10 +702,10 @@ public class Player : MoveableGameObject, InputInterface
         // read, so callers add or remove the buff before calling this.
         if (BuffManager.HasBuff(BuffId.AtkBuff))
         {
-            gunLevel = 1;
+            extraAtk = 1;
             _bulletNum += 1;
         }
-        _atk = _baseAtk + gunLevel;
+        _atk = _baseAtk + extraAtk;
         _mainGun.ResetShoot(_bulletNum,_atk);
 
         return texId;
@@ -740,10 +740,10 @@ public class Player : MoveableGameObject, InputInterface
         Singleton<MissionManager>.Instance.CollectMissionNum(8, 1);
         // Slots fill left first, then right. With both taken no new funnel spawns, and the new 10
         // s buff goes to whichever slot ends sooner.
-        var leftFunnel = (TimeBuff)BuffManager.GetBuff(BuffId.LeftFunnel);
-        var rightFunnel = (TimeBuff)BuffManager.GetBuff(BuffId.RightFunnel);
+        var leftFunnelBuff = (TimeBuff)BuffManager.GetBuff(BuffId.LeftFunnel);
+        var rightFunnelBuff = (TimeBuff)BuffManager.GetBuff(BuffId.RightFunnel);
         BuffId newBuffId;
-        if (leftFunnel == null)
+        if (leftFunnelBuff == null)
         {
             var obj = ObjectPoolManager.Instance.NotSafePop(AssetController.Instance.FunnelPrefab.name);
             obj.transform.parent = transform;
@@ -755,7 +755,7 @@ public class Player : MoveableGameObject, InputInterface
             _leftFunnel.FunnelIn();
             newBuffId = BuffId.LeftFunnel;
         }
-        else if (rightFunnel == null)
+        else if (rightFunnelBuff == null)
         {
             var obj = ObjectPoolManager.Instance.NotSafePop(AssetController.Instance.FunnelPrefab.name);
             obj.transform.parent = transform;
@@ -765,7 +765,7 @@ public class Player : MoveableGameObject, InputInterface
             _rightFunnel.FunnelIn();
             newBuffId = BuffId.RightFunnel;
         }
-        else if (leftFunnel.EndTime < rightFunnel.EndTime)
+        else if (leftFunnelBuff.EndTime < rightFunnelBuff.EndTime)
         {
             newBuffId = BuffId.LeftFunnel;
         }

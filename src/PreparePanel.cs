@@ -75,9 +75,9 @@ public class PreparePanel : BaseUi
             if (item != null)
             {
                 // Slot 2 gives key "303002".
-                string index = (i + 303000).ToString();
+                string key = (i + 303000).ToString();
 
-                item.asCom.GetChild("BoostsText").asTextField.text = Singleton<TableManager>.Instance.LanguageTable.GetString(Singleton<TableManager>.Instance.PropTable.GetTextId(index));
+                item.asCom.GetChild("BoostsText").asTextField.text = Singleton<TableManager>.Instance.LanguageTable.GetString(Singleton<TableManager>.Instance.PropTable.GetTextId(key));
                 ChangeItemShow(i);
             }
         }

@@ -77,8 +77,8 @@ public class Road : MoveableGameObject
         // "a:0:b", where "0" entries are skipped.
         if (!string.IsNullOrEmpty(obstacle) && obstacle != "0")
         {
-            var obstacleId = ConvertUtils.GetStringListByString(obstacle, ':');
-            obstacleId.ForEach(id =>
+            var obstacleIds = ConvertUtils.GetStringListByString(obstacle, ':');
+            obstacleIds.ForEach(id =>
             {
                 if (!string.IsNullOrEmpty(id) && id != "0")
                 {
@@ -215,10 +215,10 @@ public class Road : MoveableGameObject
     {
         // Type 0 flings one way and any other type is mirrored on y and z. Spin runs for 50 ticks
         // while the move lasts 0.8 s.
-        int target = type == 0 ? 1 : -1;
+        int sign = type == 0 ? 1 : -1;
         var x = Random.Range(-150f, -200f) / 10f;
-        var y = (Random.Range(10f, 20f) * target) / 10f;
-        var z = (Random.Range(30f, 50f) * target) / 10f;
+        var y = (Random.Range(10f, 20f) * sign) / 10f;
+        var z = (Random.Range(30f, 50f) * sign) / 10f;
         var speed = new Speed(x, y, z);
         speed.IsMileScale = false;
         speed.IsSpeedScale = false;

@@ -111,8 +111,8 @@ public class RoadManager : BaseClass.Singleton<RoadManager>
         _leftLines = new List<int>();
         if (useLines.Count >= 5)
             return;
-        var temp = new[] { -2, -1, 0, 1, 2 };
-        foreach (var index in temp)
+        var allLines = new[] { -2, -1, 0, 1, 2 };
+        foreach (var index in allLines)
         {
             if (!useLines.Contains(index))
                 _leftLines.Add(index);

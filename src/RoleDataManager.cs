@@ -432,12 +432,12 @@ public class RoleDataManager : BaseClass.Singleton<RoleDataManager>
         // can give 20. A reward id repeated in one chest makes Add throw.
         for (int i = 0; i < _start.Count; i++)
         {
-            long r = (long)Random.Range(_start[i][1], _end[i][1] + 1);
+            long amount = (long)Random.Range(_start[i][1], _end[i][1] + 1);
             List<long> range = new List<long>();
             range.Add(_start[i][1]);
             range.Add(_end[i][1]);
-            value.rewardList.Add(new long[2] { _start[i][0], r });
-            value.ChestDataDic.Add(_start[i][0].ToString(), r);
+            value.rewardList.Add(new long[2] { _start[i][0], amount });
+            value.ChestDataDic.Add(_start[i][0].ToString(), amount);
             value.RewardRangeDic.Add(_start[i][0].ToString(), range);
         }
         // Chests are grouped under their type string, in the order received.
@@ -468,12 +468,12 @@ public class RoleDataManager : BaseClass.Singleton<RoleDataManager>
         value.NameID = chestData.Name;
         for (int i = 0; i < _start.Count; i++)
         {
-            long r = (long)Random.Range(_start[i][1], _end[i][1] + 1);
+            long amount = (long)Random.Range(_start[i][1], _end[i][1] + 1);
             List<long> range = new List<long>();
             range.Add(_start[i][1]);
             range.Add(_end[i][1]);
-            value.rewardList.Add(new long[2] { _start[i][0], r });
-            value.ChestDataDic.Add(_start[i][0].ToString(), r);
+            value.rewardList.Add(new long[2] { _start[i][0], amount });
+            value.ChestDataDic.Add(_start[i][0].ToString(), amount);
             value.RewardRangeDic.Add(_start[i][0].ToString(), range);
         }
         return value;

@@ -65,25 +65,25 @@ public class ShopPanel : BaseUi
         // values[0] must be an AddType. Oil scrolls to 30%, Gold to the bottom, and Chip or any
         // unlisted type to the top.
         AddType addType = (AddType)values[0];
-        float type = 0;
+        float percY = 0;
         switch (addType)
         {
             case AddType.Chip:
-                type = 0;
+                percY = 0;
                 break;
             case AddType.Oil:
-                type = 0.3f;
+                percY = 0.3f;
                 break;
             case AddType.Gold:
-                type = 1;
+                percY = 1;
                 break;
             case AddType.Diamond:
-                type = 0.75f;
+                percY = 0.75f;
                 break;
             default:
                 break;
         }
-        list.scrollPane.SetPercY(type, true);
+        list.scrollPane.SetPercY(percY, true);
     }
     public override void ClosePanel()
     {

@@ -22,7 +22,7 @@ public class SubGun : MonoBehaviour
     //两枪管开火位置距离车转折点的距离的一半
     private float _fireX = 0.44f;
     private List<GameObject> _fireList = new List<GameObject>();
-    private float tempX = 0.11f;//枪口间距
+    private float barrelSpacing = 0.11f;//枪口间距
     private float sxFix = 0.02f;//四个枪管射击x偏移
     private float dxFix = -0.06f;//五个枪管射击x偏移
     private float zFix = 0.5f;
@@ -85,28 +85,28 @@ public class SubGun : MonoBehaviour
     public void Shoot() 
     {
         int count = _bulletNum;
-        // Odd count: the first pair sits at z 0 and each later pair steps right by tempX and back
+        // Odd count: the first pair sits at z 0 and each later pair steps right by barrelSpacing and back
         // by 0.055. For count 3, x is -0.09, giving pairs at -0.09, 0.02 and 0.13.
         if (count % 2 == 1)
         {
-            float x = -Mathf.Floor((count - 1) / 2) * tempX + sxFix;
+            float x = -Mathf.Floor((count - 1) / 2) * barrelSpacing + sxFix;
             CreateBullet(x, 0f, 1);//右
             CreateBullet(x, 0f, -1);//左
             for (var i = 1; i < count; i++)
             {
-                CreateBullet(x + i * tempX, zFix * tempX * i, 1);
-                CreateBullet(x + i * tempX, zFix * tempX * i, -1);
+                CreateBullet(x + i * barrelSpacing, zFix * barrelSpacing * i, 1);
+                CreateBullet(x + i * barrelSpacing, zFix * barrelSpacing * i, -1);
             }
         }
         else
         {
             // Even count: for count 2, x is -0.17 and the +0.15 gives pairs at -0.02 and 0.09. A
             // count of 0 fires nothing.
-            float x = -(Mathf.Floor((count - 1) / 2) + 1) * tempX + dxFix;
+            float x = -(Mathf.Floor((count - 1) / 2) + 1) * barrelSpacing + dxFix;
             for (var i = 0; i < count; i++)
             {
-                CreateBullet(x + i * tempX + 0.15f, zFix * tempX * i, 1);
-                CreateBullet(x + i * tempX + 0.15f, zFix * tempX * i, -1);
+                CreateBullet(x + i * barrelSpacing + 0.15f, zFix * barrelSpacing * i, 1);
+                CreateBullet(x + i * barrelSpacing + 0.15f, zFix * barrelSpacing * i, -1);
             }
         }
     }

@@ -395,14 +395,14 @@ public class RpgTable
     /// Each cell is split on ':' into floats and the lane offset is appended last. Example: "3:0.5"
     /// on LineTwo becomes [3, 0.5, -1]. Cells equal to "—" mark an empty slot and are skipped.
     /// </summary>
-    private void GetOneLine(List<string> oneLineData, List<List<float>> list,float lines)
+    private void GetOneLine(List<string> oneLineData, List<List<float>> list,float lineOffset)
     {
         oneLineData.ForEach(str =>
             {
                 if (str != "—")
                 {
                     List<float> oneList = ConvertUtils.GetTListByString<float>(str, ':');
-                    oneList.Add(lines);
+                    oneList.Add(lineOffset);
                     list.Add(oneList);
                 }
             });
@@ -418,8 +418,8 @@ public class ShopTable
     public List<string> IdList = new List<string>();
     public ShopTable()
     {
-        ShopInfo propInfo = (ShopInfo)Resources.Load<ScriptableObject>("ScripTableObject/ShopInfo");
-        propInfo.Data.ForEach(data =>
+        ShopInfo shopInfo = (ShopInfo)Resources.Load<ScriptableObject>("ScripTableObject/ShopInfo");
+        shopInfo.Data.ForEach(data =>
         {
             if (data != null)
             {

@@ -25,23 +25,23 @@ public class WorkShopPanel : BaseUi
         modal = false;
         contentPane.GetChild("FullScreen").asGraph.height = GRoot.inst.height - UIManager.Instance.UiMoveDis;
         list = contentPane.GetChild("ItemList").asList;
-        foreach (KeyValuePair<string, PropData> VARIABLE in TableManager.Instance.PropTable.Table)
+        foreach (KeyValuePair<string, PropData> pair in TableManager.Instance.PropTable.Table)
         {
-            if (VARIABLE.Value.CanLevelUp)
+            if (pair.Value.CanLevelUp)
             {
                 GComponent item = list.AddItemFromPool().asCom;
                 item.GetChild("ItemIcon").asLoader.url =
-                    UIPackage.GetItemURL(UiPackageEnum.WorkShopPackage.ToString(), VARIABLE.Value.SourceId);
-                _itemList.Add(VARIABLE.Value.Id, item);
-                item.data = VARIABLE.Value.Id;
-                item.asCom.GetChild("ConfirmBtn").asButton.data = VARIABLE.Value.Id;
+                    UIPackage.GetItemURL(UiPackageEnum.WorkShopPackage.ToString(), pair.Value.SourceId);
+                _itemList.Add(pair.Value.Id, item);
+                item.data = pair.Value.Id;
+                item.asCom.GetChild("ConfirmBtn").asButton.data = pair.Value.Id;
                 GGraph obj = item.asCom.GetChild("holder").asGraph;
                 var effectResources = UnityEngine.Resources.Load("Effect/Prefab/" + "Special_ui_1007");
                 UnityEngine.GameObject effect = UnityEngine.Object.Instantiate(effectResources) as UnityEngine.GameObject;
                 effect.SetActive(false);
                 GoWrapper wrapper = new GoWrapper(effect);
                 obj.SetNativeObject(wrapper);
-                goWrappers.Add(VARIABLE.Value.Id,wrapper);
+                goWrappers.Add(pair.Value.Id,wrapper);
                 string id = item.asCom.GetChild("ConfirmBtn").asButton.data.ToString();
                 PropData data = TableManager.Instance.PropTable.GetProData(id);
                 item.GetChild("ItemText").asTextField.data = data.Name;
@@ -97,10 +97,10 @@ public class WorkShopPanel : BaseUi
     public override void AddEvent()
     {
         contentPane.GetChild("OKBtn").asButton.onClick.Add(CloseWindow);
-        foreach (var VARIABLE in _itemList)
+        foreach (var pair in _itemList)
         {
-            VARIABLE.Value.asCom.GetChild("ConfirmBtn").asButton.onClick.Add(LevelUpBtnClick);
-            VARIABLE.Value.asCom.GetChild("HelpBtn").asButton.onClick.Add(HelpBtnClick);
+            pair.Value.asCom.GetChild("ConfirmBtn").asButton.onClick.Add(LevelUpBtnClick);
+            pair.Value.asCom.GetChild("HelpBtn").asButton.onClick.Add(HelpBtnClick);
         }
 
         list.onClickItem.Add(OnClickItem);
@@ -109,10 +109,10 @@ public class WorkShopPanel : BaseUi
     public override void DelEvent()
     {
         contentPane.GetChild("OKBtn").asButton.onClick.Remove(CloseWindow);
-        foreach (var VARIABLE in _itemList)
+        foreach (var pair in _itemList)
         {
-            VARIABLE.Value.asCom.GetChild("ConfirmBtn").asButton.onClick.Remove(LevelUpBtnClick);
-            VARIABLE.Value.asCom.GetChild("HelpBtn").asButton.onClick.Remove(HelpBtnClick);
+            pair.Value.asCom.GetChild("ConfirmBtn").asButton.onClick.Remove(LevelUpBtnClick);
+            pair.Value.asCom.GetChild("HelpBtn").asButton.onClick.Remove(HelpBtnClick);
         }
 
         list.onClickItem.Remove(OnClickItem);
@@ -149,11 +149,11 @@ public class WorkShopPanel : BaseUi
 
     private void UpdateList()
     {
-        foreach (GObject VARIABLE in list.GetChildren())
+        foreach (GObject child in list.GetChildren())
         {
-            if (VARIABLE != null)
+            if (child != null)
             {
-                ItemShow(VARIABLE.asCom);
+                ItemShow(child.asCom);
             }
         }
     }
@@ -206,9 +206,9 @@ public class WorkShopPanel : BaseUi
     }
     private void HelpBtnClick(EventContext eventContext)
     {
-        foreach (var VARIABLE in _itemList)
+        foreach (var pair in _itemList)
         {
-            VARIABLE.Value.GetTransition("ShowTip").Stop(true,false);
+            pair.Value.GetTransition("ShowTip").Stop(true,false);
         }
         eventContext.StopPropagation();
     }

@@ -44,22 +44,22 @@ namespace Tool
             int minute = Mathf.FloorToInt((t - hour * 3600) / 60f);
             int second = Mathf.FloorToInt((t - hour * 3600) % 60);
 
-            string strHour = string.Empty, strMinute = string.Empty;
+            string strMinute = string.Empty, strSecond = string.Empty;
             if (minute == 0)
-                strHour = "00";
+                strMinute = "00";
             else if (minute < 10)
-                strHour = "0" + minute;
+                strMinute = "0" + minute;
             else
-                strHour = string.Empty + minute;
+                strMinute = string.Empty + minute;
 
             if (second == 0)
-                strMinute = "00";
+                strSecond = "00";
             else if (second < 10)
-                strMinute = "0" + second;
+                strSecond = "0" + second;
             else
-                strMinute = string.Empty + second;
+                strSecond = string.Empty + second;
 
-            return strHour + ":" + strMinute;
+            return strMinute + ":" + strSecond;
         }
 
         /// <summary>

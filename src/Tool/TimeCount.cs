@@ -30,17 +30,17 @@ namespace Tool
             Stack<TimeCount> timeCountList;
             if (_timeDictionary.TryGetValue(id, out timeCountList))
             {
-                TimeCount temp = timeCountList.Pop();
+                TimeCount timeCount = timeCountList.Pop();
 
-                if (temp.Type != 0)
+                if (timeCount.Type != 0)
                 {
-                    timeCountList.Push(temp);
+                    timeCountList.Push(timeCount);
                     return;
                 }
-                temp.Type = 1;
+                timeCount.Type = 1;
 
-                temp.EndTime = TimerController.Instance.GetRunTime(true);
-                timeCountList.Push(temp);
+                timeCount.EndTime = TimerController.Instance.GetRunTime(true);
+                timeCountList.Push(timeCount);
             }
             else
             {             
@@ -56,7 +56,7 @@ namespace Tool
             Stack<TimeCount> timeCountList;
             if (_timeDictionary.TryGetValue(id, out timeCountList))
             {
-                TimeCount temp = new TimeCount();
+                TimeCount timeCount = new TimeCount();
                 
                 // Only a paused count resumes.
                 if (timeCountList.Peek().Type != 1)
@@ -64,9 +64,9 @@ namespace Tool
                     return;
                 } 
                 
-                temp.Type = 0;
-                temp.StartTime = TimerController.Instance.GetRunTime(true);
-                timeCountList.Push(temp);
+                timeCount.Type = 0;
+                timeCount.StartTime = TimerController.Instance.GetRunTime(true);
+                timeCountList.Push(timeCount);
             }
             else
             {
@@ -82,14 +82,14 @@ namespace Tool
             Stack<TimeCount> timeCountList;
             if (_timeDictionary.TryGetValue(id, out timeCountList))
             {
-                TimeCount temp = timeCountList.Pop();
-                if (temp.Type == 0)
+                TimeCount timeCount = timeCountList.Pop();
+                if (timeCount.Type == 0)
                 {
-                    temp.EndTime = TimerController.Instance.GetRunTime(true);
+                    timeCount.EndTime = TimerController.Instance.GetRunTime(true);
                 }
                
-                temp.Type = 2;
-                timeCountList.Push(temp);
+                timeCount.Type = 2;
+                timeCountList.Push(timeCount);
             }
             else
             {
@@ -109,9 +109,9 @@ namespace Tool
                 
                 while (timeCountList.Count > 0)
                 {
-                    TimeCount temp = timeCountList.Pop();
+                    TimeCount timeCount = timeCountList.Pop();
 
-                    realTime += temp.EndTime - temp.StartTime;
+                    realTime += timeCount.EndTime - timeCount.StartTime;
                 }
                 
                 _timeDictionary.Remove(id);

@@ -36,7 +36,7 @@ namespace XChange
 
         public delegate void AudioCallBack();
         private AudioCallBack AudioCallback;
-        private Coroutine func;
+        private Coroutine callbackRoutine;
         public AudioSource GetAudio()
         {
             return _audio;
@@ -83,7 +83,7 @@ namespace XChange
             // The callback fires when the clip ends: its delay in samples, then clip.length seconds.
             if (callback != null)
             {
-                func = StartCoroutine(DelayedCallBack(delay / 44100f + _audio.clip.length));
+                callbackRoutine = StartCoroutine(DelayedCallBack(delay / 44100f + _audio.clip.length));
             }
         }
 
@@ -101,7 +101,7 @@ namespace XChange
                 // starts, and with no callback it ends doing nothing.
                 RChangeBGM();
             }
-            func = StartCoroutine(DelayedCallBack(delay + _audio.clip.length));
+            callbackRoutine = StartCoroutine(DelayedCallBack(delay + _audio.clip.length));
         }
 
         public async void RChangeBGM()
@@ -135,12 +135,12 @@ namespace XChange
         /// </summary>
         public void StopCallBackIEnumerator()
         {
-            // func is null until a coroutine has been started.
-            if (func != null)
+            // callbackRoutine is null until a coroutine has been started.
+            if (callbackRoutine != null)
             {
                 // Cleared first so a stopped wait can never invoke the old callback.
                 AudioCallback = null;
-                StopCoroutine(func);
+                StopCoroutine(callbackRoutine);
             }
         }
     }

@@ -280,18 +280,18 @@ namespace XChange
                 // key must already be in abSounds, or the indexer throws KeyNotFoundException.
                 SoundService.abSounds["BGM"]._audio.Stop();
 
-                int v = 0;
-                // Random.Range with int arguments excludes the upper bound, so v is 1 to 7. A
+                int bgmId = 0;
+                // Random.Range with int arguments excludes the upper bound, so bgmId is 1 to 7. A
                 // value set by PreloadSound is used once and then reset to -1, so later calls pick
                 // at random.
-                v = _defaultId == -1 ? UnityEngine.Random.Range(1, 8) : _defaultId;
+                bgmId = _defaultId == -1 ? UnityEngine.Random.Range(1, 8) : _defaultId;
                 _defaultId = -1;
-                if (!ac_clips.TryGetValue("BGM_" + v, out var c))
+                if (!ac_clips.TryGetValue("BGM_" + bgmId, out var clip))
                 {
-                    c = Resources.Load<AudioClip>("Sound/Cilp/" + "BGM_" + v);
-                    ac_clips.Add("BGM_" + v, c);
+                    clip = Resources.Load<AudioClip>("Sound/Cilp/" + "BGM_" + bgmId);
+                    ac_clips.Add("BGM_" + bgmId, clip);
                 }
-                return c;
+                return clip;
             }
         }
         bool isPlay;
@@ -324,15 +324,15 @@ namespace XChange
 
         public void PlayCilp1(SoundType soundType, float volum = 0.5F)
         {
-            string v = soundType.ToString();
-            if (ac_clips.TryGetValue(v, out var ac_clip))
+            string clipName = soundType.ToString();
+            if (ac_clips.TryGetValue(clipName, out var ac_clip))
             {
                 FightaudioSource.PlayOneShot(ac_clip, volum);
             }
             else
             {
-                var audioClip = Resources.Load<AudioClip>("Sound/Cilp/" + v);
-                ac_clips.Add(v, audioClip);
+                var audioClip = Resources.Load<AudioClip>("Sound/Cilp/" + clipName);
+                ac_clips.Add(clipName, audioClip);
                 FightaudioSource.PlayOneShot(audioClip, volum);
             }
         }
