@@ -169,7 +169,7 @@ public class AircraftPanel : BaseUi
 
         if (Singleton<UIManager>.Instance.IsWindowOpen(UiEnum.LogonPanel))
         {
-            Singleton<UIManager>.Instance.GetOpenedWindow<LogonPanel>(UiEnum.LogonPanel).IsRed();
+            Singleton<UIManager>.Instance.GetOpenedWindow<LogonPanel>(UiEnum.LogonPanel).UpdateRedDot();
         }
         // Assumes holderItemsDic keys run 302000, 302001, … without gaps, as AddSmallEffect
         // creates them.

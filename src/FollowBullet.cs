@@ -84,22 +84,22 @@ public class FollowBullet : BulletBase
 	float ChangAngle(float angle)
 	{
 		// Magnitudes above 180 are turned into the shorter way round, -(360 - |angle|). The result
-		// is then scaled by Global.GetSingle(angle).
-		float single = Global.GetSingle(angle);
+		// is then scaled by Global.GetSign(angle).
+		float sign = Global.GetSign(angle);
 		angle = Mathf.Abs(angle) % 360f;
 		if (angle > 180)
 		{
-			return -(360 - angle) * single;
+			return -(360 - angle) * sign;
 		}
 		else
 		{
-			return angle * single;
+			return angle * sign;
 		}
 	}
 
 	float GetAngle(float angle)
 	{
-		return Mathf.Abs(angle) > 5f ? 5f * Global.GetSingle(angle) : angle;
+		return Mathf.Abs(angle) > 5f ? 5f * Global.GetSign(angle) : angle;
 	}
 
 	void RandomCircle()

@@ -105,7 +105,7 @@ public class Global
     #endregion
 
     #region 比例
-    public static float GetSingle(float num)
+    public static float GetSign(float num)
     {
         if (Math.Abs(num) < PRECISION)
         {
@@ -115,14 +115,14 @@ public class Global
         return Mathf.Abs(num) / num;
     }
 
-    public static bool SingleIsZF(float value1, float value2)
+    public static bool HasOppositeSigns(float value1, float value2)
     {
         float value = value1 == 0 ? value1 / value2 : value2 / value1;
 
         return value < 0 ? true : false;
     }
 
-    public static int GetSingle(int num)
+    public static int GetSign(int num)
     {
         if (num == 0)
         {
@@ -197,14 +197,14 @@ public class Global
     #endregion
 
     #region 加密解密
-    public static string value = "YOUR_32_CHARACTER_AES_KEY_HERE!!";
+    public static string AesKey = "YOUR_32_CHARACTER_AES_KEY_HERE!!";
 
     /// <summary>
     /// 加密
     /// </summary>
     public static string ConductEncryption(string input)
     {
-        byte[] keybytes = Encoding.UTF8.GetBytes(value);
+        byte[] keybytes = Encoding.UTF8.GetBytes(AesKey);
 
         RijndaelManaged m_Rijndael = new RijndaelManaged();
 
@@ -227,7 +227,7 @@ public class Global
     /// </summary>
     public static string ConductDecrypt(string valueDense)
     {
-        byte[] keybytes = Encoding.UTF8.GetBytes(value);
+        byte[] keybytes = Encoding.UTF8.GetBytes(AesKey);
 
         RijndaelManaged m_Rijndael = new RijndaelManaged();
 

@@ -67,7 +67,7 @@ public class JopPanel : BaseUi {
         gList.scrollPane.SetPercY(0,true);
         topPanel.chipGroup.visible = false;
         if (UIManager.Instance.IsWindowOpen(UiEnum.LogonPanel)) {
-            UIManager.Instance.GetOpenedWindow<LogonPanel>(UiEnum.LogonPanel).IsRed();
+            UIManager.Instance.GetOpenedWindow<LogonPanel>(UiEnum.LogonPanel).UpdateRedDot();
         }
     }
 

@@ -51,7 +51,7 @@ public class LogonPanel : BaseUi
     {
         base.OpenPanel();
         UpdateChest();
-        IsRed();
+        UpdateRedDot();
     }
 
     public override void SetText()
@@ -124,7 +124,7 @@ public class LogonPanel : BaseUi
     /// <summary>
     /// The red dot on the mission button shows while a normal or special mission can be claimed.
     /// </summary>
-    public void IsRed()
+    public void UpdateRedDot()
     {
         _jobRed.visible = Singleton<MissionManager>.Instance.GetCompleteMission(2) != string.Empty;
     }

@@ -222,7 +222,7 @@ public class ModifiedShopPanel : BaseUi
 
         if (Singleton<UIManager>.Instance.IsWindowOpen(UiEnum.LogonPanel))
         {
-            Singleton<UIManager>.Instance.GetOpenedWindow<LogonPanel>(UiEnum.LogonPanel).IsRed();
+            Singleton<UIManager>.Instance.GetOpenedWindow<LogonPanel>(UiEnum.LogonPanel).UpdateRedDot();
         }
 
         // Unlockwrapper gets its target only in UnlockEffect for index 2, which the list renders

@@ -277,16 +277,16 @@ public class Player : MoveableGameObject, InputInterface
         var angleTempY = _maxAngleY * (moveX / moveSpeed);
         var angleTempZ = -_maxAngleZ * (moveX / moveSpeed);
 
-        angleTempY = Mathf.Abs(angleTempY) > _maxAngleY ? _maxAngleY * Global.GetSingle(angleTempY) : angleTempY;
-        angleTempZ = Mathf.Abs(angleTempZ) > _maxAngleZ ? _maxAngleZ * Global.GetSingle(angleTempZ) : angleTempZ;
+        angleTempY = Mathf.Abs(angleTempY) > _maxAngleY ? _maxAngleY * Global.GetSign(angleTempY) : angleTempY;
+        angleTempZ = Mathf.Abs(angleTempZ) > _maxAngleZ ? _maxAngleZ * Global.GetSign(angleTempZ) : angleTempZ;
 
         // Euler angles come back in 0..360. GetAngle makes them signed so the checks below compare
         // against ±max.
         var curNodeAngleY = GetAngle(RotateNode.transform.rotation.eulerAngles.y);
         var curNodeAngleZ = GetAngle(RotateNode.transform.rotation.eulerAngles.z);
         //只允许最大左右倾
-        angleTempY =  (Mathf.Abs(curNodeAngleY) < _maxAngleY || Global.SingleIsZF(curNodeAngleY, angleTempY)) ? angleTempY : 0;
-        angleTempZ =  (Mathf.Abs(curNodeAngleZ) < _maxAngleZ || Global.SingleIsZF(curNodeAngleZ, angleTempZ)) ? angleTempZ : 0;
+        angleTempY =  (Mathf.Abs(curNodeAngleY) < _maxAngleY || Global.HasOppositeSigns(curNodeAngleY, angleTempY)) ? angleTempY : 0;
+        angleTempZ =  (Mathf.Abs(curNodeAngleZ) < _maxAngleZ || Global.HasOppositeSigns(curNodeAngleZ, angleTempZ)) ? angleTempZ : 0;
         // Rotate adds to the current tilt, so the limit check above is what stops further tilt
         // once the node is at its maximum.
         RotateNode.transform.Rotate(new Vector3(0, angleTempY, angleTempZ));

@@ -242,10 +242,10 @@ public class ShopPanel : BaseUi
     {
         XChange.SoundService.sharedInstance.PlayCilp(SoundType.Button_click,0.5f);
         UIManager.Instance.CloseWindow(UiEnum.ShopPanel);
-        // Lets an open LogonPanel refresh through IsRed after the shop closes.
+        // Lets an open LogonPanel refresh through UpdateRedDot after the shop closes.
         if (UIManager.Instance.IsWindowOpen(UiEnum.LogonPanel))
         {
-            UIManager.Instance.GetOpenedWindow<LogonPanel>(UiEnum.LogonPanel).IsRed();
+            UIManager.Instance.GetOpenedWindow<LogonPanel>(UiEnum.LogonPanel).UpdateRedDot();
         }
     }
     public void BuyCurrency(string id, Dictionary<CurrencyType, GComponent> dic)
@@ -269,8 +269,8 @@ public class ShopPanel : BaseUi
                 RoleDataManager.Instance.AddCurrency(CurrencyType.Gold, CountCoins(shopData.Coins));
 
                 // PreSetText gets the same reward map before the popup opens.
-                UIManager.Instance.PreSetText(GetShopData(shopData));
-                UIManager.Instance.OpenWindow(UiEnum.AcquirePanel, UiLayer.Middle, UiPackageEnum.PublicPackage, GetShopData(shopData));
+                UIManager.Instance.PreSetText(GetRewards(shopData));
+                UIManager.Instance.OpenWindow(UiEnum.AcquirePanel, UiLayer.Middle, UiPackageEnum.PublicPackage, GetRewards(shopData));
                 // The popup closes itself after 1.5 s; the timer is owned by contentPane.
                 TimerController.Instance.AddDelayTimer(contentPane, 1.5f, () => {
                     UIManager.Instance.CloseWindow(UiEnum.AcquirePanel);
@@ -284,24 +284,24 @@ public class ShopPanel : BaseUi
     /// Builds the popup reward map and leaves out zero amounts, so a bundle with no rewards gives
     /// an empty map. The fuel entry is Live + LiveMax; for example 1 and 1 give 2.
     /// </summary>
-    public Dictionary<int, long> GetShopData(ShopData shopData)
+    public Dictionary<int, long> GetRewards(ShopData shopData)
     {
         Dictionary<int, long> itemlist = new Dictionary<int, long>();
         if (shopData.Coins != 0)
         {
-            itemlist.Add(50001, CountCoins(shopData.Coins));
+            itemlist.Add((int)CurrencyType.Gold, CountCoins(shopData.Coins));
         }
         if (shopData.Live != 0 || shopData.LiveMax != 0)
         {
-            itemlist.Add(50004, shopData.Live + shopData.LiveMax);
+            itemlist.Add((int)CurrencyType.Gasoline, shopData.Live + shopData.LiveMax);
         }
         if (shopData.Gems != 0)
         {
-            itemlist.Add(50002, shopData.Gems);
+            itemlist.Add((int)CurrencyType.Diamond, shopData.Gems);
         }
         if (shopData.Chips != 0)
         {
-            itemlist.Add(50003, shopData.Chips);
+            itemlist.Add((int)CurrencyType.Chip, shopData.Chips);
         }
         return itemlist;
     }
@@ -309,14 +309,14 @@ public class ShopPanel : BaseUi
     public void Buysuccess(string id, Dictionary<CurrencyType, GComponent> dic)
     {
         ShopData shopData = TableManager.Instance.ShopTable.GetShopData(id);
-        UIManager.Instance.PreSetText(GetShopData(shopData));
+        UIManager.Instance.PreSetText(GetRewards(shopData));
         RoleDataManager.Instance.AddCurrency(CurrencyType.Diamond, shopData.Gems);
         RoleDataManager.Instance.AddCurrency(CurrencyType.Chip, shopData.Chips);
         RoleDataManager.Instance.AddCurrency(CurrencyType.Gasoline, shopData.Live);
         RoleDataManager.Instance.AddCurrency(CurrencyType.Gold, CountCoins(shopData.Coins));
         // Progress is saved right after granting the rewards.
         LocalDataTool.SaveData();
-        UIManager.Instance.OpenWindow(UiEnum.AcquirePanel, UiLayer.Middle, UiPackageEnum.PublicPackage, GetShopData(shopData));
+        UIManager.Instance.OpenWindow(UiEnum.AcquirePanel, UiLayer.Middle, UiPackageEnum.PublicPackage, GetRewards(shopData));
         TimerController.Instance.AddDelayTimer(contentPane, 1.5f, () => {
             UIManager.Instance.CloseWindow(UiEnum.AcquirePanel);
         }, false, true);

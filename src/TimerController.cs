@@ -87,7 +87,7 @@ public class TimerController : MonoBehaviour //计时器控制器
             {
                 // The next due time is counted from now, not from the old due time. A late timer
                 // therefore fires at most once per tick and never catches up.
-                handler.NextRunTime = GetRunTime(handler.IsTimeScale) + handler.TempTime;
+                handler.NextRunTime = GetRunTime(handler.IsTimeScale) + handler.Interval;
                 if (handler.RepeatAction != null)
                     handler.RepeatAction();
 
@@ -127,39 +127,39 @@ public class TimerController : MonoBehaviour //计时器控制器
     }
 
     //新增计时器
-    public int AddTimer(object obj, float tempTime, int repeatTimes, System.Action repeatAction, bool isTimeScale, System.Action completeAction = null, float delayTime = 0, bool isDeleteSame = false)
+    public int AddTimer(object obj, float interval, int repeatTimes, System.Action repeatAction, bool isTimeScale, System.Action completeAction = null, float delayTime = 0, bool isDeleteSame = false)
     {
-        return CreateTimer(obj, tempTime, repeatTimes, repeatAction, isTimeScale, completeAction, delayTime, isDeleteSame);
+        return CreateTimer(obj, interval, repeatTimes, repeatAction, isTimeScale, completeAction, delayTime, isDeleteSame);
     }
 
     //新增计时器
-    public int AddTimer(object obj, float tempTime, int repeatTimes, System.Action repeatAction, bool isTimeScale, float delayTime = 0, bool isDeleteSame = false)
+    public int AddTimer(object obj, float interval, int repeatTimes, System.Action repeatAction, bool isTimeScale, float delayTime = 0, bool isDeleteSame = false)
     {
-        return CreateTimer(obj, tempTime, repeatTimes, repeatAction, isTimeScale, null, delayTime, isDeleteSame);
+        return CreateTimer(obj, interval, repeatTimes, repeatAction, isTimeScale, null, delayTime, isDeleteSame);
     }
 
     //新增计时器
-    public int AddTimer(object obj, float tempTime, int repeatTimes, System.Action repeatAction, bool isTimeScale, float delayTime = 0)
+    public int AddTimer(object obj, float interval, int repeatTimes, System.Action repeatAction, bool isTimeScale, float delayTime = 0)
     {
-        return CreateTimer(obj, tempTime, repeatTimes, repeatAction, isTimeScale, null, delayTime, false);
+        return CreateTimer(obj, interval, repeatTimes, repeatAction, isTimeScale, null, delayTime, false);
     }
 
     //新增计时器
-    public int AddTimer(object obj, float tempTime, int repeatTimes, System.Action repeatAction, bool isTimeScale, bool isDeleteSame = false)
+    public int AddTimer(object obj, float interval, int repeatTimes, System.Action repeatAction, bool isTimeScale, bool isDeleteSame = false)
     {
-        return CreateTimer(obj, tempTime, repeatTimes, repeatAction, isTimeScale, null, 0, isDeleteSame);
+        return CreateTimer(obj, interval, repeatTimes, repeatAction, isTimeScale, null, 0, isDeleteSame);
     }
 
     //新增计时器
-    public int AddTimer(object obj, float tempTime, int repeatTimes, System.Action repeatAction, bool isTimeScale)
+    public int AddTimer(object obj, float interval, int repeatTimes, System.Action repeatAction, bool isTimeScale)
     {
-        return CreateTimer(obj, tempTime, repeatTimes, repeatAction, isTimeScale, null, 0, true);
+        return CreateTimer(obj, interval, repeatTimes, repeatAction, isTimeScale, null, 0, true);
     }
 
     // Unscaled clock; replaces the same timer.
-    public int AddTimer(object obj, float tempTime, int repeatTimes, System.Action repeatAction)
+    public int AddTimer(object obj, float interval, int repeatTimes, System.Action repeatAction)
     {
-        return CreateTimer(obj, tempTime, repeatTimes, repeatAction, false);
+        return CreateTimer(obj, interval, repeatTimes, repeatAction, false);
     }
 
     //新增延迟性计时器
@@ -237,7 +237,7 @@ public class TimerController : MonoBehaviour //计时器控制器
     }
 
     //新建计时器
-    private int CreateTimer(object obj, float tempTime, int repeatTimes, System.Action repeatAction, bool isTimeScale, System.Action completeAction = null, float delayTime = 0, bool isDeleteSame = true)
+    private int CreateTimer(object obj, float interval, int repeatTimes, System.Action repeatAction, bool isTimeScale, System.Action completeAction = null, float delayTime = 0, bool isDeleteSame = true)
     {
         // The same timer has this owner and both of these actions. The old one is only queued for
         // removal, so it can coexist with the new one until the queue is applied.
@@ -249,7 +249,7 @@ public class TimerController : MonoBehaviour //计时器控制器
             });
 
         int id = GetId();
-        TimerHandler handler = new TimerHandler(id, obj, repeatTimes, tempTime, repeatAction, isTimeScale, completeAction);
+        TimerHandler handler = new TimerHandler(id, obj, repeatTimes, interval, repeatAction, isTimeScale, completeAction);
         // With delayTime 0 the timer is already due, so its first run happens on the next tick.
         handler.NextRunTime = GetRunTime(handler.IsTimeScale) + delayTime;
         _actions.Add(handler);

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// One timer's state. TempTime is the interval between runs, and RepeatTimes of -1 means endless.
+/// One timer's state. Interval is the time between runs, and RepeatTimes of -1 means endless.
 /// </summary>
 public class TimerHandler //计时器处理
 {
@@ -9,7 +9,7 @@ public class TimerHandler //计时器处理
 
     public object Obj;
     public int RepeatTimes;
-    public float TempTime;
+    public float Interval;
     public System.Action RepeatAction;
     public System.Action CompleteAction;
     public bool IsTimeScale;
@@ -17,13 +17,13 @@ public class TimerHandler //计时器处理
 
     public bool IsPaused;
 
-    public TimerHandler(int id, object obj, int repeatTimes, float tempTime, System.Action repeatAction, bool isTimeScale, System.Action completeAction)
+    public TimerHandler(int id, object obj, int repeatTimes, float interval, System.Action repeatAction, bool isTimeScale, System.Action completeAction)
     {
         Id = id;
         Obj = obj;
         IsTimeScale = isTimeScale;
         RepeatTimes = repeatTimes;
-        TempTime = tempTime;
+        Interval = interval;
         RepeatAction = repeatAction;
         CompleteAction = completeAction;
     }

@@ -70,14 +70,14 @@ public class WorkShopPanel : BaseUi
     {
         base.ClosePanel();
         list.scrollPane.SetPercY(0,true);
-        foreach (var VARIABLE in _itemList)
+        foreach (var pair in _itemList)
         {
-            VARIABLE.Value.GetTransition("ShowTip").Stop(true,false);
+            pair.Value.GetTransition("ShowTip").Stop(true,false);
         }
         
         if (UIManager.Instance.IsWindowOpen(UiEnum.LogonPanel))
         {
-            UIManager.Instance.GetOpenedWindow<LogonPanel>(UiEnum.LogonPanel).IsRed();
+            UIManager.Instance.GetOpenedWindow<LogonPanel>(UiEnum.LogonPanel).UpdateRedDot();
         }
     }
 

@@ -110,17 +110,17 @@ public class ShopTests
             RoleDataManager.Instance.CurLevel = 1;
             // Card 0: coins 2000 thousandths of level 1's 2000, gems and chips as they are.
             Assert.Equal(new Dictionary<int, long> { { 50001, 4000 }, { 50002, 60 }, { 50003, 50 } },
-                shop.GetShopData(table.GetShopData("304000")));
+                shop.GetRewards(table.GetShopData("304000")));
             // Fuel and max fuel are shown together.
             Assert.Equal(new Dictionary<int, long> { { 50004, 3 } },
-                shop.GetShopData(new ShopData { Live = 1, LiveMax = 2 }));
+                shop.GetRewards(new ShopData { Live = 1, LiveMax = 2 }));
             // The income bundle rewards nothing to show.
-            Assert.Empty(shop.GetShopData(table.GetShopData("304005")));
+            Assert.Empty(shop.GetRewards(table.GetShopData("304005")));
 
             RoleDataManager.Instance.CurLevel = LevelOfAnotherCar();
             long value = TableManager.Instance.PlayerCarTable.GetCarLevel10(RoleDataManager.Instance.CurLevel);
             Assert.NotEqual(2000, value);
-            Assert.Equal(value * 3, shop.GetShopData(table.GetShopData("304013"))[50001]);
+            Assert.Equal(value * 3, shop.GetRewards(table.GetShopData("304013"))[50001]);
         }
         finally
         {

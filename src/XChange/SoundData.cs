@@ -63,7 +63,7 @@ namespace XChange
         /// <summary>
         /// 声音类型
         /// </summary>
-        public SounLenthdType Sound { get; set; }
+        public SoundLengthType Sound { get; set; }
         /// <summary>
         /// 是否静音
         /// </summary>

@@ -27,7 +27,7 @@ namespace XChange
         System.Collections.Generic.Dictionary<string, AudioClip> ac_clips;
         System.Collections.Generic.Dictionary<string, SoundData> m_clips;
 
-        private System.Collections.Generic.Dictionary<SounLenthdType, System.Collections.Generic.Dictionary<string, SoundData>> _allClips;
+        private System.Collections.Generic.Dictionary<SoundLengthType, System.Collections.Generic.Dictionary<string, SoundData>> _allClips;
 
 
         Transform root;
@@ -46,9 +46,9 @@ namespace XChange
             m_clips = new System.Collections.Generic.Dictionary<string, SoundData>();
             // Must be built before the volume setters below run, because they index both type
             // maps.
-            _allClips = new System.Collections.Generic.Dictionary<SounLenthdType, System.Collections.Generic.Dictionary<string, SoundData>> {
-            {SounLenthdType.Music,new System.Collections.Generic.Dictionary<string, SoundData>()},
-            {SounLenthdType.Sound,new System.Collections.Generic.Dictionary<string, SoundData>()},
+            _allClips = new System.Collections.Generic.Dictionary<SoundLengthType, System.Collections.Generic.Dictionary<string, SoundData>> {
+            {SoundLengthType.Music,new System.Collections.Generic.Dictionary<string, SoundData>()},
+            {SoundLengthType.Sound,new System.Collections.Generic.Dictionary<string, SoundData>()},
             };
 
             isPlay = true;
@@ -73,7 +73,7 @@ namespace XChange
             FightaudioSource = fightsource_object.GetComponent<AudioSource>();
             // Registered as Sound so the effects volume and SoundMute setters apply to this
             // source.
-            AddClip("Fight", fightsource_object.GetComponent<SoundData>(), SounLenthdType.Sound);
+            AddClip("Fight", fightsource_object.GetComponent<SoundData>(), SoundLengthType.Sound);
             // AddClip does not touch Mute, so the saved effect mute is applied here.
             fightsource_object.GetComponent<SoundData>().Mute = SoundMute;
         }
@@ -106,7 +106,7 @@ namespace XChange
             set
             {
                 _soundEffectsVolume = Mathf.Clamp(value, 0, 1);
-                foreach (SoundData data in _allClips[SounLenthdType.Sound].Values)
+                foreach (SoundData data in _allClips[SoundLengthType.Sound].Values)
                 {
                     data.Volume = _soundEffectsVolume;
                 }
@@ -123,7 +123,7 @@ namespace XChange
             set
             {
                 _soundMusicBGMVolume = Mathf.Clamp(value, 0, 1);
-                foreach (SoundData data in _allClips[SounLenthdType.Music].Values)
+                foreach (SoundData data in _allClips[SoundLengthType.Music].Values)
                 {
                     data.Volume = _soundMusicBGMVolume;
                 }
@@ -140,7 +140,7 @@ namespace XChange
             set
             {
                 _musicMute = value;
-                foreach (SoundData data in _allClips[SounLenthdType.Music].Values)
+                foreach (SoundData data in _allClips[SoundLengthType.Music].Values)
                 {
                     data.Mute = _musicMute;
                 }
@@ -157,7 +157,7 @@ namespace XChange
             set
             {
                 _soundMute = value;
-                foreach (SoundData data in _allClips[SounLenthdType.Sound].Values)
+                foreach (SoundData data in _allClips[SoundLengthType.Sound].Values)
                 {
                     data.Mute = _soundMute;
                 }
@@ -202,7 +202,7 @@ namespace XChange
         /// </summary>
         /// <param name="clipName"></param>
         /// <param name="data"></param>
-        private void AddClip(string clipName, SoundData data, SounLenthdType type)
+        private void AddClip(string clipName, SoundData data, SoundLengthType type)
         {
             lock (m_clips)
             {
@@ -242,7 +242,7 @@ namespace XChange
                 // added the first time.
                 if (!IsContainClip(clipName))
                 {
-                    AddClip(clipName, asource, SounLenthdType.Sound);
+                    AddClip(clipName, asource, SoundLengthType.Sound);
                 }
 
                 PlayMusic(clipName, asource, action);
@@ -266,7 +266,7 @@ namespace XChange
                 asource.Mute = MusicMute;
                 if (!IsContainClip(clipName))
                 {
-                    AddClip(clipName, asource, SounLenthdType.Music);
+                    AddClip(clipName, asource, SoundLengthType.Music);
                 }
                 PlayMusic(clipName, asource, action);
             }
@@ -404,7 +404,7 @@ namespace XChange
             // invoked.
             if (!asource.IsPlaying)
             {
-                if (asource.Sound == SounLenthdType.Sound)
+                if (asource.Sound == SoundLengthType.Sound)
                 {
                     // AudioSource.Play(ulong) takes its delay in samples at 44100 Hz, e.g. delay
                     // 44100 is about one second. The action runs when the clip ends.

@@ -3,7 +3,7 @@ namespace XChange
     /// <summary>
     /// Sound groups: background music or effects.
     /// </summary>
-    public enum SounLenthdType
+    public enum SoundLengthType
     {
         Music,
         Sound,
